@@ -1541,13 +1541,13 @@ namespace PTAnalyzer
         }
 
         /// <summary>
-        /// Refreshes the status message, then refuses spreads that fail the leg check, spreads with
+        /// Refreshes the status message, then refuses spreads with a non-standard option leg, spreads with
         /// index legs and spreads with future-option legs. Each refusal shows a message box.
         /// </summary>
         private bool IsSpreadTradable(ISpread spread)
         {
             ((BarItem)barStaticItemMessage).Caption=(m_GAModel.OrderManager.LastMessage.HasValue ? m_GAModel.OrderManager.LastMessage.Value : "");
-            if (!spread.HasNonStandardOptionLeg())
+            if (spread.HasNonStandardOptionLeg())
             {
                 string text10 = Resources.Nonstandardspreadnottradable;
                 XtraMessageBox.Show(text10, Resources.ErrorString, MessageBoxButtons.OK, MessageBoxIcon.Hand);

@@ -58,7 +58,7 @@ namespace PTAnalyzer
 
             _calc.AddSpread(sp);
 
-            if(oi.PositionAction == PositionActionType.Rolling)
+            if(oi.PositionAction == PositionActionType.Roll)
             {
                 ISpread sp1 = this.CreateSpread(oi, true);
 
@@ -88,9 +88,9 @@ namespace PTAnalyzer
             //for simplicity we just using totals as is
             foreach (var nvp in e.Values.Where((nvp) => { return nvp.Value != null && nvp.Value is double; }))
             {
-                if (_oinfo.PositionAction == PositionActionType.Rolling)
+                if (_oinfo.PositionAction == PositionActionType.Roll)
                     ProcessRollingTick((int)e.Tag, nvp);
-                else if (_oinfo.PositionAction == PositionActionType.Closing)
+                else if (_oinfo.PositionAction == PositionActionType.Close)
                     ProcessClosingTick((int)e.Tag, nvp);
                 else
                     ProcessOpeningTick((int)e.Tag, nvp);

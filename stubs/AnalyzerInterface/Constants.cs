@@ -1,6 +1,7 @@
 // Stand-in for the maker's shared constants: colours, formats and the order bar's lists.
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 
 namespace AnalyzerInterface
 {
@@ -19,6 +20,15 @@ namespace AnalyzerInterface
         public static Color BidBackShadeColor = Color.FromArgb(220, 235, 255);
         public static Color AskBackShadeColor = Color.FromArgb(255, 225, 225);
         public static string ExpirationFormat = "MMM dd yy";
+
+        /// <summary>Colours of rising and falling values (the base colours adjusted to the skin).</summary>
+        public static Color UpColor = Color.Green;
+        public static Color DownColor = Color.Red;
+        /// <summary>Colour of error texts in the status bar and the symbol label.</summary>
+        public static Color ErrorForeColor = Color.Red;
+
+        /// <summary>The culture that the program formats with (set at start from the host's locale).</summary>
+        public static CultureInfo CurrentCulture = CultureInfo.CurrentCulture;
 
         public static readonly List<DurationTag> EquityDurations = new List<DurationTag>();
         public static readonly List<DurationTag> OptionDurations = new List<DurationTag>();
