@@ -368,12 +368,12 @@ namespace PTAnalyzer
         /// </summary>
         private void VolatilityStrategy_DataChanged(object sender)
         {
-            _ctlGraphs.GraphPosition(getSpreadsToGraph(), bShowReal: true);
+            _ctlGraphs.GraphPosition(getSpreadsToGraph(), updateRotating: true);
         }
 
         private void Analyzing_PriceChanged(object sender, EventArgs e)
         {
-            _ctlGraphs.GraphPosition(getSpreadsToGraph(), bShowReal: true);
+            _ctlGraphs.GraphPosition(getSpreadsToGraph(), updateRotating: true);
         }
 
         /// <summary>
@@ -725,13 +725,13 @@ namespace PTAnalyzer
         {
             if (e.Spread.Legs.Count != 0)
             {
-                _orderHelper.OnClosePosition(sender, e.Spread, autoSendOrder: true);
+                _orderHelper.OnClosePosition(sender, e.Spread, ShowOrderBar: true);
             }
         }
 
         /// <summary>
-        /// Close actions send automatically. Only in quick trading mode does Ctrl-click stop that,
-        /// so the order can be reviewed first.
+        /// Close actions show the order bar, so the order can be reviewed first. Only in quick
+        /// trading mode does Ctrl-click send the order at once.
         /// </summary>
         private void spreadsMartixControl1_ClosePosition(object sender, RealPositionEventArgs e)
         {
@@ -767,7 +767,7 @@ namespace PTAnalyzer
         }
 
         /// <summary>
-        /// Rolls from the position lists have no target spread and are always sent automatically.
+        /// Rolls from the position lists have no target spread and always show the order bar.
         /// </summary>
         private void realPositionsListControl1_OnRollPosition(object sender, RollPositionEventArgs e)
         {
@@ -832,10 +832,10 @@ namespace PTAnalyzer
         {
             string selectedSymbol = underlierTickerControl1.GetSelectedSymbol();
             m_GAModel.SelectedSymbol = selectedSymbol;
-            _ctlChains.InitSpreadMatrix(bAllowSwitching: true);
+            _ctlChains.InitSpreadMatrix(RefreshAllSubs: true);
             _ctlPositions.SetPositionsControlFilter();
             _ctlPortfolio.SetPositionsControlFilter();
-            _ctlGraphs.GraphPosition(getSpreadsToGraph(), bShowReal: true);
+            _ctlGraphs.GraphPosition(getSpreadsToGraph(), updateRotating: true);
             m_GAModel.Engine.Search.SetSymbol(selectedSymbol);
         }
 
@@ -860,7 +860,7 @@ namespace PTAnalyzer
         /// </summary>
         private void timer1_Tick(object sender, EventArgs e)
         {
-            _ctlGraphs.GraphPosition(getSpreadsToGraph(), bShowReal: true);
+            _ctlGraphs.GraphPosition(getSpreadsToGraph(), updateRotating: true);
             if (m_scheduledUpdates > 0)
             {
                 m_scheduledUpdates--;
@@ -1004,7 +1004,7 @@ namespace PTAnalyzer
                         initTickerControl(e.Symbol);
                         _ctlPositions.SetPositionsControlFilter();
                         _ctlPortfolio.SetPositionsControlFilter();
-                        _ctlGraphs.GraphPosition(getSpreadsToGraph(), bShowReal: true);
+                        _ctlGraphs.GraphPosition(getSpreadsToGraph(), updateRotating: true);
                         // After a successful load, the graph is refreshed every second ten times
                         // while quotes arrive.
                         updateGraph(10, 1000);
@@ -1187,7 +1187,7 @@ namespace PTAnalyzer
                 // Filter to the current symbol so the newly added spread is visible.
                 _ctlPositions.PositionsFilter = ShowPositionsType.SymbolOnly;
                 _ctlPositions.positionListControl1.SetSpread(spread);
-                _ctlGraphs.GraphPosition(getSpreadsToGraph(), bShowReal: true);
+                _ctlGraphs.GraphPosition(getSpreadsToGraph(), updateRotating: true);
             }
         }
 
@@ -1217,7 +1217,7 @@ namespace PTAnalyzer
 
         private void PositionListControl1PositionListDataChanged(object sender, DataColumnChangeEventArgs e)
         {
-            _ctlGraphs.GraphPosition(getSpreadsToGraph(), bShowReal: true);
+            _ctlGraphs.GraphPosition(getSpreadsToGraph(), updateRotating: true);
         }
 
         /// <summary>
@@ -1377,7 +1377,7 @@ namespace PTAnalyzer
                     row.QuickTradingMode = false;
                 }
             }
-            _ctlGraphs.GraphPosition(getSpreadsToGraph(), bShowReal: true);
+            _ctlGraphs.GraphPosition(getSpreadsToGraph(), updateRotating: true);
         }
 
         /// <summary>

@@ -92,7 +92,7 @@ namespace PTAnalyzer
             if (!File.Exists(settingsFile))
                 return;
 
-            var dataset = new SettingsControl.SettingsDataSet();
+            var dataset = new PTAControls.Controls.SettingsControl.SettingsDataSet();
             try
             {
                 dataset.Settings.BeginLoadData();

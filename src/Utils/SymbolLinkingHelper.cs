@@ -10,6 +10,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using AnalyzerInterface;
 using AnalyzerInterface.Utils;
+using PTAnalyzer.Interops;
 using PTAnalyzer.Properties;
 using TradeStation.WinForms.Controls;
 using TradeStation.WinForms.Controls.Controls;

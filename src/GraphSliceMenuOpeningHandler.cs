@@ -1,0 +1,4 @@
+namespace PTAnalyzer
+{
+    public delegate void GraphSliceMenuOpeningHandler(object sender, GraphSliceMenuOpeningEventArgs e);
+}

@@ -1,0 +1,662 @@
+// Stand-in for the UI suite's docking: dock panels with captions, tabs, auto-hide strips, floating, and layouts saved as XML.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using DevExpress.Skins;
+using DevExpress.Utils;
+
+namespace DevExpress.XtraBars.Docking
+{
+    public enum DockVisibility { Visible, Hidden, AutoHide }
+    public enum DockingStyle { Float, Top, Bottom, Left, Right, Fill }
+
+    public delegate void SizingEventHandler(object sender, SizingEventArgs e);
+
+    public class SizingEventArgs : EventArgs
+    {
+        public SizingEventArgs(DockPanel panel, Size newSize)
+        {
+            Panel = panel;
+            NewSize = newSize;
+        }
+
+        public DockPanel Panel { get; }
+        public Size NewSize { get; }
+    }
+
+    public class DockPanelOptions
+    {
+        public bool AllowFloating { get; set; } = true;
+        public bool AllowDockAsTabbedDocument { get; set; } = true;
+        public bool AllowDockFill { get; set; } = true;
+        public bool AllowDockLeft { get; set; } = true;
+        public bool AllowDockRight { get; set; } = true;
+        public bool AllowDockTop { get; set; } = true;
+        public bool AllowDockBottom { get; set; } = true;
+        public bool FloatOnDblClick { get; set; } = true;
+        public bool ShowAutoHideButton { get; set; } = true;
+        public bool ShowCloseButton { get; set; } = true;
+        public bool ShowMaximizeButton { get; set; } = true;
+    }
+
+    public class DockManagerSerializationOptions
+    {
+        public bool RestoreDockPanelsText { get; set; } = true;
+    }
+
+    public class ControlContainer : Panel
+    {
+    }
+
+    public class AutoHideContainer : Panel
+    {
+        internal readonly List<DockPanel> Panels = new List<DockPanel>();
+        private readonly List<Rectangle> _buttons = new List<Rectangle>();
+
+        internal DockManager Manager { get; set; }
+        private bool Vertical => Dock == DockStyle.Left || Dock == DockStyle.Right;
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            _buttons.Clear();
+            int pos = 4;
+            foreach (DockPanel panel in Panels)
+            {
+                int length = TextRenderer.MeasureText(panel.Text, Font).Width + 12;
+                Rectangle r = Vertical ? new Rectangle(0, pos, Width - 1, length) : new Rectangle(pos, 0, length, Height - 1);
+                _buttons.Add(r);
+                pos += length + 4;
+                e.Graphics.DrawRectangle(SystemPens.ControlDark, r);
+                var state = e.Graphics.Save();
+                e.Graphics.TranslateTransform(Vertical ? r.Right : r.X + 6, Vertical ? r.Y + 6 : r.Y);
+                e.Graphics.RotateTransform(Vertical ? 90 : 0);
+                using (SolidBrush brush = new SolidBrush(ForeColor))
+                {
+                    e.Graphics.DrawString(panel.Text, Font, brush, 0, 1);
+                }
+                e.Graphics.Restore(state);
+            }
+        }
+
+        protected override void OnMouseClick(MouseEventArgs e)
+        {
+            base.OnMouseClick(e);
+            int index = _buttons.FindIndex(r => r.Contains(e.Location));
+            if (index >= 0 && index < Panels.Count)
+            {
+                Manager?.ToggleSlide(Panels[index]);
+            }
+        }
+    }
+
+    public class DockPanel : Panel
+    {
+        private const int CaptionHeight = 20;
+        private DockingStyle _dock = DockingStyle.Left;
+        private DockVisibility _visibility;
+        private DockPanel _activeChild;
+        private bool _tabbed;
+        private ToolStrip _tabStrip;
+
+        public DockPanel()
+        {
+            SetStyle(ControlStyles.ResizeRedraw | ControlStyles.OptimizedDoubleBuffer, true);
+            new Skinner(this, Appearance, null, true, false);
+        }
+
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public DockPanelOptions Options { get; } = new DockPanelOptions();
+        public DockManager DockManager { get; internal set; }
+        public int DockTabIndex { get; set; }
+        public int SavedIndex { get; set; }
+        public DockingStyle SavedDock { get; set; } = DockingStyle.Left;
+        public Size FloatSize { get; set; } = new Size(200, 200);
+        public Size OriginalSize { get; set; }
+        public bool FloatVertical { get; set; }
+        public Guid ID { get; set; } = Guid.NewGuid();
+
+        public new DockingStyle Dock
+        {
+            get => _dock;
+            set
+            {
+                SavedDock = value == DockingStyle.Float && _dock != DockingStyle.Float ? _dock : SavedDock;
+                _dock = value;
+                Changed();
+            }
+        }
+
+        public DockVisibility Visibility
+        {
+            get => _visibility;
+            set
+            {
+                _visibility = value;
+                Changed();
+            }
+        }
+
+        public bool Tabbed
+        {
+            get => _tabbed;
+            set
+            {
+                _tabbed = value;
+                if (value && _tabStrip == null)
+                {
+                    _tabStrip = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, Renderer = Ribbon.StripRenderer.Instance, CanOverflow = false };
+                    Controls.Add(_tabStrip);
+                }
+                UpdateTabs();
+            }
+        }
+
+        public DockPanel ActiveChild
+        {
+            get => ShownChildren.Contains(_activeChild) ? _activeChild : ShownChildren.FirstOrDefault();
+            set
+            {
+                _activeChild = value;
+                UpdateTabs();
+            }
+        }
+
+        internal DockPanel ParentPanel { get; private set; }
+        internal IEnumerable<DockPanel> ChildPanels => Controls.OfType<DockPanel>().OrderBy(p => p.DockTabIndex);
+        private IEnumerable<DockPanel> ShownChildren => ChildPanels.Where(p => p.Visibility != DockVisibility.Hidden);
+        private bool HasCaption => ParentPanel == null && !_tabbed && !(_dock == DockingStyle.Float && _visibility == DockVisibility.Visible);
+
+        public new void Show() => Visibility = DockVisibility.Visible;
+
+        public void HideImmediately() => DockManager?.Collapse(this);
+
+        internal void SetControlDock(DockStyle style) => base.Dock = style;
+
+        private void Changed()
+        {
+            if (ParentPanel != null)
+            {
+                ParentPanel.UpdateTabs();
+            }
+            else
+            {
+                DockManager?.Arrange();
+            }
+            UpdateChrome();
+        }
+
+        internal void UpdateTabs()
+        {
+            DockPanel active = ActiveChild;
+            foreach (DockPanel child in ChildPanels)
+            {
+                child.SetControlDock(DockStyle.Fill);
+                child.Visible = child == active;
+            }
+            if (_tabStrip == null)
+            {
+                return;
+            }
+            _tabStrip.Items.Clear();
+            foreach (DockPanel child in ShownChildren)
+            {
+                DockPanel tab = child;
+                _tabStrip.Items.Add(new ToolStripButton(child.Text, null, (s, e) =>
+                {
+                    if (DockManager != null)
+                    {
+                        DockManager.ActivePanel = tab;
+                    }
+                    else
+                    {
+                        ActiveChild = tab;
+                    }
+                }) { Checked = child == active });
+            }
+            _tabStrip.BackColor = BackColor;
+            _tabStrip.ForeColor = ForeColor;
+            _tabStrip.SendToBack();
+        }
+
+        internal void UpdateChrome()
+        {
+            Padding = new Padding(0, HasCaption ? CaptionHeight : 0, 0, 0);
+            Invalidate();
+        }
+
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            if (e.Control is DockPanel child)
+            {
+                child.ParentPanel = this;
+                child.UpdateChrome();
+                UpdateTabs();
+            }
+            else if (e.Control is ControlContainer)
+            {
+                e.Control.Dock = DockStyle.Fill;
+                e.Control.BringToFront();
+            }
+        }
+
+        protected override void OnControlRemoved(ControlEventArgs e)
+        {
+            base.OnControlRemoved(e);
+            if (e.Control is DockPanel child && child.ParentPanel == this)
+            {
+                child.ParentPanel = null;
+                UpdateTabs();
+            }
+        }
+
+        protected override void OnTextChanged(EventArgs e)
+        {
+            base.OnTextChanged(e);
+            ParentPanel?.UpdateTabs();
+            DockManager?.AutoHideContainers.ForEach(c => c.Invalidate());
+            if (Parent is Form && _dock == DockingStyle.Float)
+            {
+                Parent.Text = Text;
+            }
+            Invalidate();
+        }
+
+        protected override void OnBackColorChanged(EventArgs e)
+        {
+            base.OnBackColorChanged(e);
+            UpdateTabs();
+        }
+
+        protected override void OnForeColorChanged(EventArgs e)
+        {
+            base.OnForeColorChanged(e);
+            UpdateTabs();
+        }
+
+        private Rectangle CaptionRect => new Rectangle(Padding.Left, Padding.Top - CaptionHeight, Width - Padding.Horizontal, CaptionHeight);
+        private Rectangle CloseRect => Options.ShowCloseButton ? new Rectangle(CaptionRect.Right - 18, CaptionRect.Y + 2, 16, 16) : Rectangle.Empty;
+        private Rectangle PinRect => Options.ShowAutoHideButton ? new Rectangle(CaptionRect.Right - (Options.ShowCloseButton ? 36 : 18), CaptionRect.Y + 2, 16, 16) : Rectangle.Empty;
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            if (!HasCaption)
+            {
+                return;
+            }
+            Rectangle c = CaptionRect, x = CloseRect, pin = PinRect;
+            using (SolidBrush back = new SolidBrush(Skin.Blend(BackColor, ForeColor, 0.15f)))
+            using (Pen pen = new Pen(ForeColor))
+            {
+                e.Graphics.FillRectangle(back, c);
+                TextRenderer.DrawText(e.Graphics, Text, Font, new Rectangle(c.X + 4, c.Y, c.Width - 44, c.Height), ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+                if (!x.IsEmpty)
+                {
+                    e.Graphics.DrawLine(pen, x.X + 4, x.Y + 4, x.Right - 4, x.Bottom - 4);
+                    e.Graphics.DrawLine(pen, x.X + 4, x.Bottom - 4, x.Right - 4, x.Y + 4);
+                }
+                if (!pin.IsEmpty && Visibility == DockVisibility.AutoHide)
+                {
+                    // A lying pin when auto-hidden, an upright one when docked.
+                    e.Graphics.DrawRectangle(pen, pin.X + 6, pin.Y + 5, 6, 5);
+                    e.Graphics.DrawLine(pen, pin.X + 2, pin.Y + 8, pin.X + 6, pin.Y + 8);
+                }
+                else if (!pin.IsEmpty)
+                {
+                    e.Graphics.DrawRectangle(pen, pin.X + 5, pin.Y + 3, 5, 6);
+                    e.Graphics.DrawLine(pen, pin.X + 8, pin.Y + 9, pin.X + 8, pin.Y + 13);
+                }
+            }
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (HasCaption && CloseRect.Contains(e.Location))
+            {
+                Visibility = DockVisibility.Hidden;
+            }
+            else if (HasCaption && PinRect.Contains(e.Location))
+            {
+                Visibility = Visibility == DockVisibility.AutoHide ? DockVisibility.Visible : DockVisibility.AutoHide;
+            }
+        }
+
+        protected override void OnMouseDoubleClick(MouseEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            if (HasCaption && CaptionRect.Contains(e.Location) && Options.FloatOnDblClick && Options.AllowFloating)
+            {
+                Dock = DockingStyle.Float;
+            }
+        }
+    }
+
+    public class DockManager : Component, ISupportInitialize
+    {
+        private readonly List<DockPanel> _panels = new List<DockPanel>();
+        private readonly Dictionary<DockPanel, Form> _floatForms = new Dictionary<DockPanel, Form>();
+        private readonly Dictionary<DockPanel, Splitter> _splitters = new Dictionary<DockPanel, Splitter>();
+        private bool _initialized;
+        private int _updateCount;
+        private DockPanel _active;
+        private DockPanel _slid;
+
+        public event LayoutAllowEventHandler BeforeLoadLayout;
+        public event SizingEventHandler Sizing;
+        public ContainerControl Form { get; set; }
+        public List<AutoHideContainer> AutoHideContainers { get; } = new List<AutoHideContainer>();
+        public List<DockPanel> RootPanels { get; } = new List<DockPanel>();
+        public int AutoHideSpeed { get; set; }
+        public BarAndDockingController Controller { get; set; }
+        public string LayoutVersion { get; set; } = "";
+        public DockManagerSerializationOptions SerializationOptions { get; } = new DockManagerSerializationOptions();
+        public bool ShowTabCaption { get; set; }
+        public List<string> TopZIndexControls { get; } = new List<string>();
+        public IList<DockPanel> Panels => _panels.AsReadOnly();
+
+        public DockPanel ActivePanel
+        {
+            get => _active;
+            set
+            {
+                _active = value;
+                if (value?.ParentPanel != null)
+                {
+                    value.ParentPanel.ActiveChild = value;
+                }
+                else if (value?.Visibility == DockVisibility.AutoHide && _slid != value)
+                {
+                    ToggleSlide(value);
+                }
+            }
+        }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit() => Initialize();
+
+        public void ForceInitialize()
+        {
+            if (!_initialized)
+            {
+                Initialize();
+            }
+        }
+
+        public void BeginUpdate() => _updateCount++;
+
+        public void EndUpdate()
+        {
+            _updateCount = Math.Max(0, _updateCount - 1);
+            Arrange();
+        }
+
+        public void SaveLayoutToXml(string path)
+        {
+            using (FileStream stream = File.Create(path))
+            {
+                SaveLayoutToStream(stream);
+            }
+        }
+
+        public void RestoreLayoutFromXml(string path)
+        {
+            using (FileStream stream = File.OpenRead(path))
+            {
+                RestoreLayoutFromStream(stream);
+            }
+        }
+
+        public void SaveLayoutToStream(Stream stream)
+        {
+            ForceInitialize();
+            new XElement("DockLayout", new XAttribute("LayoutVersion", LayoutVersion ?? ""), _panels.Select(p => new XElement("Panel",
+                new XAttribute("ID", p.ID), new XAttribute("Name", p.Name ?? ""), new XAttribute("Text", p.Text ?? ""), new XAttribute("Dock", p.Dock),
+                new XAttribute("SavedDock", p.SavedDock), new XAttribute("Visibility", p.Visibility), new XAttribute("Width", p.Width), new XAttribute("Height", p.Height),
+                new XAttribute("FloatWidth", p.FloatSize.Width), new XAttribute("FloatHeight", p.FloatSize.Height), new XAttribute("TabIndex", p.DockTabIndex),
+                new XAttribute("ActiveChild", p.ActiveChild?.ID.ToString() ?? "")))).Save(stream);
+        }
+
+        // Reads a saved layout; BeforeLoadLayout gets its version and may refuse it.
+        public void RestoreLayoutFromStream(Stream stream)
+        {
+            XElement root = XElement.Load(stream);
+            LayoutAllowEventArgs e = new LayoutAllowEventArgs((string)root.Attribute("LayoutVersion") ?? "");
+            BeforeLoadLayout?.Invoke(this, e);
+            if (!e.Allow)
+            {
+                return;
+            }
+            ForceInitialize();
+            BeginUpdate();
+            try
+            {
+                Apply(root.Elements("Panel").ToList());
+            }
+            finally
+            {
+                EndUpdate();
+            }
+        }
+
+        private void Apply(List<XElement> panels)
+        {
+            foreach (XElement el in panels)
+            {
+                DockPanel p = Find((string)el.Attribute("ID")) ?? _panels.FirstOrDefault(x => x.Name == (string)el.Attribute("Name"));
+                if (p != null)
+                {
+                    p.Size = new Size((int)el.Attribute("Width"), (int)el.Attribute("Height"));
+                    p.FloatSize = new Size((int)el.Attribute("FloatWidth"), (int)el.Attribute("FloatHeight"));
+                    p.DockTabIndex = (int)el.Attribute("TabIndex");
+                    p.SavedDock = (DockingStyle)Enum.Parse(typeof(DockingStyle), (string)el.Attribute("SavedDock"));
+                    p.Dock = (DockingStyle)Enum.Parse(typeof(DockingStyle), (string)el.Attribute("Dock"));
+                    p.Visibility = (DockVisibility)Enum.Parse(typeof(DockVisibility), (string)el.Attribute("Visibility"));
+                    p.Text = SerializationOptions.RestoreDockPanelsText ? (string)el.Attribute("Text") : p.Text;
+                }
+            }
+            foreach (XElement el in panels)
+            {
+                DockPanel p = Find((string)el.Attribute("ID")), child = Find((string)el.Attribute("ActiveChild"));
+                if (p != null && child != null)
+                {
+                    p.ActiveChild = child;
+                }
+            }
+        }
+
+        internal void ToggleSlide(DockPanel panel)
+        {
+            _slid = _slid == panel ? null : panel;
+            Arrange();
+            _slid?.SelectNextControl(_slid, true, true, true, true);
+        }
+
+        internal void Collapse(DockPanel panel)
+        {
+            if (_slid == panel)
+            {
+                ToggleSlide(panel);
+            }
+        }
+
+        private void Initialize()
+        {
+            _initialized = true;
+            _panels.Clear();
+            RootPanels.ForEach(Collect);
+            foreach (AutoHideContainer c in AutoHideContainers)
+            {
+                c.Manager = this;
+                c.Controls.OfType<DockPanel>().ToList().ForEach(Collect);
+            }
+            Form?.Controls.OfType<DockPanel>().ToList().ForEach(Collect);
+            Arrange();
+        }
+
+        private void Collect(DockPanel panel)
+        {
+            if (!_panels.Contains(panel))
+            {
+                panel.DockManager = this;
+                _panels.Add(panel);
+                panel.Leave += (s, e) => Collapse(panel);
+                panel.ChildPanels.ToList().ForEach(Collect);
+            }
+        }
+
+        private AutoHideContainer ContainerFor(DockingStyle side)
+        {
+            DockStyle dock = side == DockingStyle.Left ? DockStyle.Left : side == DockingStyle.Top ? DockStyle.Top : side == DockingStyle.Bottom ? DockStyle.Bottom : DockStyle.Right;
+            AutoHideContainer c = AutoHideContainers.FirstOrDefault(x => x.Dock == dock);
+            if (c == null)
+            {
+                c = new AutoHideContainer { Dock = dock, Width = 17, Height = 17, Manager = this };
+                AutoHideContainers.Add(c);
+            }
+            if (c.Parent != Form)
+            {
+                Form.Controls.Add(c);
+            }
+            return c;
+        }
+
+        internal void Arrange()
+        {
+            if (!_initialized || _updateCount > 0 || Form == null)
+            {
+                return;
+            }
+            Form.SuspendLayout();
+            AutoHideContainers.ForEach(c => c.Panels.Clear());
+            List<DockPanel> fills = new List<DockPanel>();
+            foreach (DockPanel p in _panels.Where(x => x.ParentPanel == null))
+            {
+                bool floating = p.Visibility == DockVisibility.Visible && p.Dock == DockingStyle.Float;
+                _slid = _slid == p && p.Visibility != DockVisibility.AutoHide ? null : _slid;
+                if (!floating)
+                {
+                    CloseFloat(p);
+                }
+                if (p.Visibility == DockVisibility.Hidden)
+                {
+                    p.Visible = false;
+                }
+                else if (floating)
+                {
+                    ShowFloat(p);
+                }
+                else
+                {
+                    if (p.Parent != Form)
+                    {
+                        Form.Controls.Add(p);
+                    }
+                    bool hidden = p.Visibility == DockVisibility.AutoHide;
+                    DockingStyle d = p.Dock;
+                    p.SetControlDock(hidden ? DockStyle.None : d == DockingStyle.Fill ? DockStyle.Fill : d == DockingStyle.Left ? DockStyle.Left : d == DockingStyle.Top ? DockStyle.Top : d == DockingStyle.Bottom ? DockStyle.Bottom : DockStyle.Right);
+                    p.Visible = !hidden || p == _slid;
+                    if (hidden)
+                    {
+                        ContainerFor(d).Panels.Add(p);
+                    }
+                    else if (d == DockingStyle.Fill)
+                    {
+                        fills.Add(p);
+                    }
+                    else
+                    {
+                        // A splitter docked just inside the panel lets the user resize it.
+                        Splitter splitter = SplitterFor(p);
+                        splitter.Dock = p.Parent == Form ? ((Control)p).Dock : DockStyle.None;
+                        splitter.SendToBack();
+                        p.SendToBack();
+                    }
+                }
+                if (_splitters.TryGetValue(p, out Splitter old))
+                {
+                    old.Visible = p.Visible && p.Parent == Form && ((Control)p).Dock != DockStyle.Fill && ((Control)p).Dock != DockStyle.None;
+                }
+                p.UpdateChrome();
+            }
+            for (int i = AutoHideContainers.Count - 1; i >= 0; i--)
+            {
+                AutoHideContainers[i].Visible = AutoHideContainers[i].Panels.Count > 0;
+                AutoHideContainers[i].SendToBack();
+                AutoHideContainers[i].Invalidate();
+            }
+            fills.ForEach(p => p.BringToFront());
+            Form.ResumeLayout(true);
+            if (_slid != null)
+            {
+                AutoHideContainer c = ContainerFor(_slid.Dock);
+                Size s = _slid.Size;
+                _slid.Bounds = _slid.Dock == DockingStyle.Left ? new Rectangle(c.Right, c.Top, s.Width, c.Height)
+                    : _slid.Dock == DockingStyle.Top ? new Rectangle(c.Left, c.Bottom, c.Width, s.Height)
+                    : _slid.Dock == DockingStyle.Bottom ? new Rectangle(c.Left, c.Top - s.Height, c.Width, s.Height)
+                    : new Rectangle(c.Left - s.Width, c.Top, s.Width, c.Height);
+                _slid.BringToFront();
+            }
+        }
+
+        private Splitter SplitterFor(DockPanel p)
+        {
+            if (!_splitters.TryGetValue(p, out Splitter splitter))
+            {
+                splitter = new Splitter();
+                splitter.SplitterMoved += (s, e) => Sizing?.Invoke(this, new SizingEventArgs(p, p.Size));
+                _splitters[p] = splitter;
+            }
+            if (splitter.Parent != Form)
+            {
+                Form.Controls.Add(splitter);
+            }
+            return splitter;
+        }
+
+        private void ShowFloat(DockPanel p)
+        {
+            if (_floatForms.ContainsKey(p))
+            {
+                return;
+            }
+            Form form = new Form { Text = p.Text, FormBorderStyle = FormBorderStyle.SizableToolWindow, ShowInTaskbar = false, StartPosition = FormStartPosition.CenterParent, ClientSize = p.FloatSize };
+            form.FormClosing += (s, e) =>
+            {
+                if (e.CloseReason == CloseReason.UserClosing)
+                {
+                    e.Cancel = true;
+                    p.Visibility = DockVisibility.Hidden;
+                }
+            };
+            form.Resize += (s, e) => p.FloatSize = form.ClientSize;
+            _floatForms[p] = form;
+            form.Controls.Add(p);
+            p.SetControlDock(DockStyle.Fill);
+            p.Visible = true;
+            form.Show(Form.FindForm());
+        }
+
+        private void CloseFloat(DockPanel p)
+        {
+            if (_floatForms.TryGetValue(p, out Form form))
+            {
+                _floatForms.Remove(p);
+                Form.Controls.Add(p);
+                form.Dispose();
+            }
+        }
+
+        private DockPanel Find(string id) => Guid.TryParse(id, out Guid guid) ? _panels.FirstOrDefault(p => p.ID == guid) : null;
+    }
+}
