@@ -150,6 +150,9 @@ namespace PTAnalyzer
             // The font is applied before any form is created so the splash and main forms pick it
             // up.
             SetApplicationFont(sPath);
+            // The order bar's colours, durations, order types and countries come from the
+            // platform's customization, read once at start.
+            new CustomizationApi().ReadSettings();
             _model = new AnalyzerModel();
             _splashForm = new SplashForm();
             _splashForm.Show();

@@ -70,7 +70,7 @@ namespace PTAnalyzer
             double xpos = 0, sigma = 0, prob = 0;
             if (right != null)
             {
-                double start = (left == null) ? sliceLines[index].Price : left.Price;
+                double start = sliceLines[index].Price;
                 xpos = right.XPos;
                 CommonFunctions.CalcProbability(histVol, last, start, xpos, days, out prob, out sigma);
 

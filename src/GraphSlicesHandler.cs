@@ -871,7 +871,7 @@ namespace PTAnalyzer
 
             double scalingFactor = 0;
             if (OnDTENeeded != null)
-                OnDTENeeded(iIndex ,out scalingFactor);
+                OnDTENeeded(plotId, out scalingFactor);
             sliceLines.AddLine(iIndex, plotId, 0.0, scalingFactor, dXCood);
         }
 

@@ -1032,9 +1032,7 @@ namespace PTAnalyzer
                     var msgs = errorMessage.Split('§');
                     foreach (var msg in msgs)
                     {
-                        // This tests the whole message and not the current piece, so empty pieces
-                        // from the split are still shown.
-                        if (!string.IsNullOrEmpty(errorMessage))
+                        if (!string.IsNullOrEmpty(msg))
                         {
                             LogHelper.For(this).Info(msg);
                             if (XtraMessageBox.Show(msg, "TradeStation", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
@@ -1226,7 +1224,7 @@ namespace PTAnalyzer
         {
             try
             {
-                LogHelper.For(this).InfoFormat("User Requested to Create Duplicate Order");
+                LogHelper.For(this).InfoFormat("User Requested to Create Opposite Order");
                 // The spread is inverted in place before formatting, so the caller's spread is
                 // changed too.
                 SpreadHelper.Invert(e.Spread);

@@ -1,5 +1,3 @@
-using System.Drawing;
-using System.Windows.Forms;
 using DevExpress.XtraWaitForm;
 using PTAnalyzer.Properties;
 
@@ -10,23 +8,9 @@ namespace PTAnalyzer
     /// </summary>
     public class WaitForm1 : WaitForm
     {
-        private readonly ProgressPanel progressPanel1;
-
         public WaitForm1()
         {
-            progressPanel1 = new ProgressPanel { Dock = DockStyle.Fill, Description = Resources.Loading };
-            Size = new Size(246, 73);
-            Controls.Add(progressPanel1);
-        }
-
-        public override void SetCaption(string caption)
-        {
-            progressPanel1.Caption = caption;
-        }
-
-        public override void SetDescription(string description)
-        {
-            progressPanel1.Description = description;
+            SetDescription(Resources.Loading);
         }
     }
 }

@@ -214,7 +214,7 @@ namespace DevExpress.XtraBars
         {
             BaseEdit editor = (Edit ?? new RepositoryItemTextEdit()).CreateEditor();
             editor.Width = EditWidth;
-            editor.Dock = DockStyle.Right;
+            editor.Dock = DockStyle.Fill;
             editor.EditValue = _editValue;
             editor.EditValueChanged += (s, e) =>
             {

@@ -97,16 +97,15 @@ namespace DevExpress.XtraBars.Docking
 
     public class DockPanel : Panel
     {
-        private const int CaptionHeight = 20;
+        private readonly ToolStrip _bar = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, Renderer = Ribbon.StripRenderer.Instance, CanOverflow = false };
         private DockingStyle _dock = DockingStyle.Left;
         private DockVisibility _visibility;
         private DockPanel _activeChild;
         private bool _tabbed;
-        private ToolStrip _tabStrip;
 
         public DockPanel()
         {
-            SetStyle(ControlStyles.ResizeRedraw | ControlStyles.OptimizedDoubleBuffer, true);
+            Controls.Add(_bar);
             new Skinner(this, Appearance, null, true, false);
         }
 
@@ -120,7 +119,10 @@ namespace DevExpress.XtraBars.Docking
         public Size OriginalSize { get; set; }
         public bool FloatVertical { get; set; }
         public Guid ID { get; set; } = Guid.NewGuid();
+        public DockVisibility Visibility { get => _visibility; set { _visibility = value; Changed(); } }
+        public bool Tabbed { get => _tabbed; set { _tabbed = value; UpdateBar(); } }
 
+        // Where the panel docks; Float shows it in its own window.
         public new DockingStyle Dock
         {
             get => _dock;
@@ -132,66 +134,35 @@ namespace DevExpress.XtraBars.Docking
             }
         }
 
-        public DockVisibility Visibility
-        {
-            get => _visibility;
-            set
-            {
-                _visibility = value;
-                Changed();
-            }
-        }
-
-        public bool Tabbed
-        {
-            get => _tabbed;
-            set
-            {
-                _tabbed = value;
-                if (value && _tabStrip == null)
-                {
-                    _tabStrip = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, Renderer = Ribbon.StripRenderer.Instance, CanOverflow = false };
-                    Controls.Add(_tabStrip);
-                }
-                UpdateTabs();
-            }
-        }
-
+        // The shown tab of a tabbed panel: the chosen child, or the first shown one.
         public DockPanel ActiveChild
         {
             get => ShownChildren.Contains(_activeChild) ? _activeChild : ShownChildren.FirstOrDefault();
-            set
-            {
-                _activeChild = value;
-                UpdateTabs();
-            }
+            set { _activeChild = value; UpdateBar(); }
         }
 
         internal DockPanel ParentPanel { get; private set; }
         internal IEnumerable<DockPanel> ChildPanels => Controls.OfType<DockPanel>().OrderBy(p => p.DockTabIndex);
         private IEnumerable<DockPanel> ShownChildren => ChildPanels.Where(p => p.Visibility != DockVisibility.Hidden);
-        private bool HasCaption => ParentPanel == null && !_tabbed && !(_dock == DockingStyle.Float && _visibility == DockVisibility.Visible);
 
         public new void Show() => Visibility = DockVisibility.Visible;
 
+        // Closes the panel's slide-out at once if it is auto-hidden and shown.
         public void HideImmediately() => DockManager?.Collapse(this);
 
         internal void SetControlDock(DockStyle style) => base.Dock = style;
 
         private void Changed()
         {
-            if (ParentPanel != null)
-            {
-                ParentPanel.UpdateTabs();
-            }
-            else
+            if (ParentPanel == null)
             {
                 DockManager?.Arrange();
             }
-            UpdateChrome();
+            (ParentPanel ?? this).UpdateBar();
         }
 
-        internal void UpdateTabs()
+        // Shows the active child, and the bar: tabs of a tabbed panel, or the caption with the auto-hide and close buttons.
+        internal void UpdateBar()
         {
             DockPanel active = ActiveChild;
             foreach (DockPanel child in ChildPanels)
@@ -199,35 +170,34 @@ namespace DevExpress.XtraBars.Docking
                 child.SetControlDock(DockStyle.Fill);
                 child.Visible = child == active;
             }
-            if (_tabStrip == null)
+            _bar.Items.Clear();
+            if (_tabbed)
             {
-                return;
-            }
-            _tabStrip.Items.Clear();
-            foreach (DockPanel child in ShownChildren)
-            {
-                DockPanel tab = child;
-                _tabStrip.Items.Add(new ToolStripButton(child.Text, null, (s, e) =>
+                foreach (DockPanel child in ShownChildren)
                 {
-                    if (DockManager != null)
-                    {
-                        DockManager.ActivePanel = tab;
-                    }
-                    else
-                    {
-                        ActiveChild = tab;
-                    }
-                }) { Checked = child == active });
+                    DockPanel tab = child;
+                    _bar.Items.Add(new ToolStripButton(child.Text, null, (s, e) => ActiveChild = tab) { Checked = child == active });
+                }
             }
-            _tabStrip.BackColor = BackColor;
-            _tabStrip.ForeColor = ForeColor;
-            _tabStrip.SendToBack();
-        }
-
-        internal void UpdateChrome()
-        {
-            Padding = new Padding(0, HasCaption ? CaptionHeight : 0, 0, 0);
-            Invalidate();
+            else if (ParentPanel == null && !(_dock == DockingStyle.Float && _visibility == DockVisibility.Visible))
+            {
+                ToolStripLabel caption = new ToolStripLabel(Text) { DoubleClickEnabled = true };
+                caption.DoubleClick += (s, e) => Dock = Options.AllowFloating && Options.FloatOnDblClick ? DockingStyle.Float : Dock;
+                _bar.Items.Add(caption);
+                if (Options.ShowCloseButton)
+                {
+                    _bar.Items.Add(new ToolStripButton("x", null, (s, e) => Visibility = DockVisibility.Hidden) { Alignment = ToolStripItemAlignment.Right, ToolTipText = "Close" });
+                }
+                if (Options.ShowAutoHideButton)
+                {
+                    bool hidden = _visibility == DockVisibility.AutoHide;
+                    _bar.Items.Add(new ToolStripButton(hidden ? "+" : "-", null, (s, e) => Visibility = hidden ? DockVisibility.Visible : DockVisibility.AutoHide) { Alignment = ToolStripItemAlignment.Right, ToolTipText = hidden ? "Dock" : "Auto Hide" });
+                }
+            }
+            _bar.Visible = _bar.Items.Count > 0;
+            _bar.BackColor = Skin.Blend(BackColor, ForeColor, _tabbed ? 0f : 0.15f);
+            _bar.ForeColor = ForeColor;
+            _bar.SendToBack();
         }
 
         protected override void OnControlAdded(ControlEventArgs e)
@@ -236,8 +206,8 @@ namespace DevExpress.XtraBars.Docking
             if (e.Control is DockPanel child)
             {
                 child.ParentPanel = this;
-                child.UpdateChrome();
-                UpdateTabs();
+                child.UpdateBar();
+                UpdateBar();
             }
             else if (e.Control is ControlContainer)
             {
@@ -252,90 +222,31 @@ namespace DevExpress.XtraBars.Docking
             if (e.Control is DockPanel child && child.ParentPanel == this)
             {
                 child.ParentPanel = null;
-                UpdateTabs();
+                UpdateBar();
             }
         }
 
         protected override void OnTextChanged(EventArgs e)
         {
             base.OnTextChanged(e);
-            ParentPanel?.UpdateTabs();
+            (ParentPanel ?? this).UpdateBar();
             DockManager?.AutoHideContainers.ForEach(c => c.Invalidate());
             if (Parent is Form && _dock == DockingStyle.Float)
             {
                 Parent.Text = Text;
             }
-            Invalidate();
         }
 
         protected override void OnBackColorChanged(EventArgs e)
         {
             base.OnBackColorChanged(e);
-            UpdateTabs();
+            UpdateBar();
         }
 
         protected override void OnForeColorChanged(EventArgs e)
         {
             base.OnForeColorChanged(e);
-            UpdateTabs();
-        }
-
-        private Rectangle CaptionRect => new Rectangle(Padding.Left, Padding.Top - CaptionHeight, Width - Padding.Horizontal, CaptionHeight);
-        private Rectangle CloseRect => Options.ShowCloseButton ? new Rectangle(CaptionRect.Right - 18, CaptionRect.Y + 2, 16, 16) : Rectangle.Empty;
-        private Rectangle PinRect => Options.ShowAutoHideButton ? new Rectangle(CaptionRect.Right - (Options.ShowCloseButton ? 36 : 18), CaptionRect.Y + 2, 16, 16) : Rectangle.Empty;
-
-        protected override void OnPaint(PaintEventArgs e)
-        {
-            base.OnPaint(e);
-            if (!HasCaption)
-            {
-                return;
-            }
-            Rectangle c = CaptionRect, x = CloseRect, pin = PinRect;
-            using (SolidBrush back = new SolidBrush(Skin.Blend(BackColor, ForeColor, 0.15f)))
-            using (Pen pen = new Pen(ForeColor))
-            {
-                e.Graphics.FillRectangle(back, c);
-                TextRenderer.DrawText(e.Graphics, Text, Font, new Rectangle(c.X + 4, c.Y, c.Width - 44, c.Height), ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
-                if (!x.IsEmpty)
-                {
-                    e.Graphics.DrawLine(pen, x.X + 4, x.Y + 4, x.Right - 4, x.Bottom - 4);
-                    e.Graphics.DrawLine(pen, x.X + 4, x.Bottom - 4, x.Right - 4, x.Y + 4);
-                }
-                if (!pin.IsEmpty && Visibility == DockVisibility.AutoHide)
-                {
-                    // A lying pin when auto-hidden, an upright one when docked.
-                    e.Graphics.DrawRectangle(pen, pin.X + 6, pin.Y + 5, 6, 5);
-                    e.Graphics.DrawLine(pen, pin.X + 2, pin.Y + 8, pin.X + 6, pin.Y + 8);
-                }
-                else if (!pin.IsEmpty)
-                {
-                    e.Graphics.DrawRectangle(pen, pin.X + 5, pin.Y + 3, 5, 6);
-                    e.Graphics.DrawLine(pen, pin.X + 8, pin.Y + 9, pin.X + 8, pin.Y + 13);
-                }
-            }
-        }
-
-        protected override void OnMouseUp(MouseEventArgs e)
-        {
-            base.OnMouseUp(e);
-            if (HasCaption && CloseRect.Contains(e.Location))
-            {
-                Visibility = DockVisibility.Hidden;
-            }
-            else if (HasCaption && PinRect.Contains(e.Location))
-            {
-                Visibility = Visibility == DockVisibility.AutoHide ? DockVisibility.Visible : DockVisibility.AutoHide;
-            }
-        }
-
-        protected override void OnMouseDoubleClick(MouseEventArgs e)
-        {
-            base.OnMouseDoubleClick(e);
-            if (HasCaption && CaptionRect.Contains(e.Location) && Options.FloatOnDblClick && Options.AllowFloating)
-            {
-                Dock = DockingStyle.Float;
-            }
+            UpdateBar();
         }
     }
 
@@ -587,7 +498,7 @@ namespace DevExpress.XtraBars.Docking
                 {
                     old.Visible = p.Visible && p.Parent == Form && ((Control)p).Dock != DockStyle.Fill && ((Control)p).Dock != DockStyle.None;
                 }
-                p.UpdateChrome();
+                p.UpdateBar();
             }
             for (int i = AutoHideContainers.Count - 1; i >= 0; i--)
             {

@@ -401,7 +401,7 @@ namespace DevExpress.XtraLayout
                 }
                 if (HasCaption)
                 {
-                    TextRenderer.DrawText(g, (ExpandButtonVisible ? (_expanded ? "- " : "+ ") : "") + Text, font, new Rectangle(r.X + 4, r.Y, r.Width - 8, CaptionHeight), fore, TextFormatFlags.VerticalCenter);
+                    TextRenderer.DrawText(g, Text, font, new Rectangle(r.X + 4, r.Y, r.Width - 8, CaptionHeight), fore, TextFormatFlags.VerticalCenter);
                 }
             }
             foreach (BaseLayoutItem item in ShownItems)
@@ -413,17 +413,6 @@ namespace DevExpress.XtraLayout
         internal IEnumerable<BaseLayoutItem> AllItems() => Items.SelectMany(i => new[] { i }.Concat((i as LayoutControlGroup)?.AllItems() ?? Enumerable.Empty<BaseLayoutItem>()));
 
         internal IEnumerable<LayoutControlItem> ShownControlItems() => ShownItems.SelectMany(i => (i as LayoutControlGroup)?.ShownControlItems() ?? new[] { i as LayoutControlItem }.Where(c => c != null));
-
-        internal bool ToggleExpand(Point p)
-        {
-            Rectangle r = ScreenBounds;
-            if (ExpandButtonVisible && HasCaption && new Rectangle(r.X, r.Y, r.Width, CaptionHeight).Contains(p))
-            {
-                Expanded = !Expanded;
-                return true;
-            }
-            return ShownItems.OfType<LayoutControlGroup>().Any(g => g.ToggleExpand(p));
-        }
     }
 
     public class LayoutControl : Control, ISupportInitialize
@@ -500,10 +489,6 @@ namespace DevExpress.XtraLayout
             base.OnMouseDown(e);
             _dragging = SplitterAt(e.Location);
             _dragFrom = e.Location;
-            if (_dragging == null && _root != null && _root.ToggleExpand(e.Location))
-            {
-                PerformLayout();
-            }
         }
 
         protected override void OnMouseMove(MouseEventArgs e)

@@ -70,75 +70,46 @@ namespace DevExpress.XtraSplashScreen
 
 namespace DevExpress.XtraWaitForm
 {
+    // A small form without a control box showing a caption and a description.
     public class WaitForm : XtraForm
     {
+        private string _caption = "Please Wait", _description = "Loading ...";
+
         public WaitForm()
         {
             FormBorderStyle = FormBorderStyle.FixedSingle;
             ControlBox = false;
             ShowInTaskbar = false;
             Text = "";
+            ClientSize = new Size(240, 60);
+            SetStyle(ControlStyles.ResizeRedraw, true);
         }
 
         public virtual void SetCaption(string caption)
         {
+            _caption = caption;
+            Invalidate();
         }
 
         public virtual void SetDescription(string description)
         {
+            _description = description;
+            Invalidate();
         }
 
         public virtual void ProcessCommand(Enum cmd, object arg)
         {
         }
-    }
-
-    public class ProgressPanel : Control
-    {
-        private readonly Timer _timer = new Timer { Interval = 100, Enabled = true };
-        private int _step;
-
-        public ProgressPanel()
-        {
-            SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.SupportsTransparentBackColor, true);
-            _timer.Tick += (s, e) => Invalidate(_step++ >= 0);
-        }
-
-        public string Caption { get; set; } = "Please Wait";
-        public string Description { get; set; } = "Loading ...";
-        public bool ShowCaption { get; set; } = true;
-        public bool ShowDescription { get; set; } = true;
-        public AppearanceObject Appearance { get; } = new AppearanceObject();
 
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            int cy = Height / 2;
-            for (int i = 0; i < 8; i++)
-            {
-                double a = Math.PI * i / 4;
-                using (SolidBrush b = new SolidBrush(Color.FromArgb(40 + 215 * ((i - _step % 8 + 8) % 8) / 7, ForeColor)))
-                {
-                    e.Graphics.FillEllipse(b, 16 + (int)(10 * Math.Cos(a)), cy - 2 + (int)(10 * Math.Sin(a)), 5, 5);
-                }
-            }
+            int half = ClientSize.Height / 2;
             using (Font bold = new Font(Font, FontStyle.Bold))
             {
-                TextRenderer.DrawText(e.Graphics, ShowCaption ? Caption : "", bold, new Rectangle(40, 0, Width - 40, cy), ForeColor, TextFormatFlags.Bottom);
+                TextRenderer.DrawText(e.Graphics, _caption, bold, new Rectangle(16, 0, ClientSize.Width - 16, half), ForeColor, TextFormatFlags.Bottom);
             }
-            if (ShowDescription)
-            {
-                TextRenderer.DrawText(e.Graphics, Description, Font, new Rectangle(40, cy, Width - 40, cy), ForeColor, TextFormatFlags.Top);
-            }
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                _timer.Dispose();
-            }
-            base.Dispose(disposing);
+            TextRenderer.DrawText(e.Graphics, _description, Font, new Rectangle(16, half, ClientSize.Width - 16, half), ForeColor, TextFormatFlags.Top);
         }
     }
 }
