@@ -234,9 +234,10 @@ namespace DevExpress.XtraBars
         internal override void UpdateView(ToolStripItem view)
         {
             base.UpdateView(view);
-            Control label = ((ToolStripControlHost)view).Control.Controls[1];
+            Control panel = ((ToolStripControlHost)view).Control, label = panel.Controls[1];
             label.Text = Caption;
-            view.Width = label.PreferredSize.Width + EditWidth + 6;
+            // The size is pinned because some tool strips size hosted controls by their preferred size.
+            panel.MinimumSize = panel.MaximumSize = view.Size = new Size(label.PreferredSize.Width + EditWidth + 6, 22);
         }
     }
 
@@ -472,6 +473,7 @@ namespace DevExpress.XtraBars.Ribbon
                 {
                     page.Visible = page.Tag == value;
                 }
+                Items.ForEach(i => i.UpdateViews());
             }
         }
 
@@ -593,8 +595,9 @@ namespace DevExpress.XtraBars.Ribbon
             box.Controls.Add(strip);
             box.Controls.Add(new Label { Text = group.Text, Dock = DockStyle.Bottom, Height = 16, TextAlign = ContentAlignment.MiddleCenter });
             int captionWidth = TextRenderer.MeasureText(group.Text ?? "", Font).Width;
-            EventHandler fit = (s, e) => box.Width = Math.Max(strip.Width, captionWidth) + 8;
-            strip.SizeChanged += fit;
+            EventHandler fit = (s, e) => box.Width = Math.Max(strip.PreferredSize.Width, captionWidth) + 8;
+            strip.LayoutCompleted += fit;
+            box.VisibleChanged += fit;
             fit(null, EventArgs.Empty);
             box.Paint += (s, e) => e.Graphics.DrawLine(SystemPens.ControlDark, box.Width - 1, 4, box.Width - 1, box.Height - 4);
             return box;

@@ -428,7 +428,8 @@ namespace DevExpress.XtraBars.Docking
 
         private AutoHideContainer ContainerFor(DockingStyle side)
         {
-            DockStyle dock = side == DockingStyle.Left ? DockStyle.Left : side == DockingStyle.Top ? DockStyle.Top : side == DockingStyle.Bottom ? DockStyle.Bottom : DockStyle.Right;
+            // The docking styles have the numbers of the matching dock styles; floating and filling panels hide to the right.
+            DockStyle dock = side == DockingStyle.Float || side == DockingStyle.Fill ? DockStyle.Right : (DockStyle)side;
             AutoHideContainer c = AutoHideContainers.FirstOrDefault(x => x.Dock == dock);
             if (c == null)
             {
@@ -475,7 +476,7 @@ namespace DevExpress.XtraBars.Docking
                     }
                     bool hidden = p.Visibility == DockVisibility.AutoHide;
                     DockingStyle d = p.Dock;
-                    p.SetControlDock(hidden ? DockStyle.None : d == DockingStyle.Fill ? DockStyle.Fill : d == DockingStyle.Left ? DockStyle.Left : d == DockingStyle.Top ? DockStyle.Top : d == DockingStyle.Bottom ? DockStyle.Bottom : DockStyle.Right);
+                    p.SetControlDock(hidden ? DockStyle.None : (DockStyle)d);
                     p.Visible = !hidden || p == _slid;
                     if (hidden)
                     {

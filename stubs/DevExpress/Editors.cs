@@ -538,10 +538,6 @@ namespace DevExpress.XtraEditors
 
     public class ImageComboBoxEdit : ComboBoxEdit
     {
-
-        public new RepositoryItemImageComboBox Properties => (RepositoryItemImageComboBox)base.Properties;
-
-        protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemImageComboBox();
     }
 
     public class DateEdit : PopupBaseEdit
@@ -670,6 +666,8 @@ namespace DevExpress.XtraEditors
             set => EditValue = value;
         }
 
+        public override string Text { get => Properties.Caption; set => Properties.Caption = value; }
+
         internal override bool IsEditor => false;
 
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemCheckEdit();
@@ -728,6 +726,7 @@ namespace DevExpress.XtraEditors
 
         public SplitContainerControl()
         {
+            new Skinner(this, new AppearanceObject(), null, true, false);
             Controls.Add(Panel2);
             Controls.Add(_splitter);
             Controls.Add(Panel1);
@@ -981,11 +980,6 @@ namespace DevExpress.XtraEditors.Repository
             SelectedIndexChanged?.Invoke(editor, EventArgs.Empty);
             SelectedValueChanged?.Invoke(editor, EventArgs.Empty);
         }
-    }
-
-    public class RepositoryItemImageComboBox : RepositoryItemComboBox
-    {
-        public override BaseEdit CreateEditor() => new ImageComboBoxEdit().Attach(this);
     }
 
     public class RepositoryItemFontEdit : RepositoryItemComboBox

@@ -51,8 +51,9 @@ namespace DevExpress.XtraLayout
 
     public abstract class BaseLayoutItem : Component, ISupportInitialize
     {
-        private Rectangle _bounds;
-        private Size? _designSize;
+        // Design is the item's rectangle as designed (then moved by splitters and X); layouts place it at _bounds.
+        private Rectangle _design;
+        private Rectangle? _bounds;
         private LayoutVisibility _visibility;
 
         public string Name { get; set; }
@@ -70,39 +71,38 @@ namespace DevExpress.XtraLayout
         public AppearanceObject AppearanceItemCaption { get; } = new AppearanceObject();
         public LayoutControlGroup Parent { get; internal set; }
         public LayoutVisibility Visibility { get => _visibility; set { _visibility = value; Owner?.PerformLayout(); } }
-        public Point Location { get => _bounds.Location; set => _bounds.Location = value; }
-        public Size Size { get => _bounds.Size; set => _bounds.Size = value; }
-        public int Y { get => _bounds.Y; set => _bounds.Y = value; }
-        public int Width { get => _bounds.Width; set => _bounds.Width = value; }
-        public int Height { get => _bounds.Height; set => _bounds.Height = value; }
+        public Point Location { get => Current.Location; set => _design.Location = value; }
+        public Size Size { get => Current.Size; set => _design.Size = value; }
+        public int Y { get => Current.Y; set => _design.Y = value; }
+        public int Width { get => Current.Width; set => _design.Width = value; }
+        public int Height { get => Current.Height; set => _design.Height = value; }
 
         public int X
         {
-            get => _bounds.X;
+            get => Current.X;
             set
             {
                 if (Parent == null)
                 {
-                    _bounds.X = value;
+                    _design.X = value;
                     return;
                 }
-                Parent.Shift(this, value - _bounds.X);
+                Parent.Shift(this, value - Current.X);
                 Owner?.PerformLayout();
             }
         }
 
-        internal int Right => _bounds.Right;
-        internal int Bottom => _bounds.Bottom;
+        internal Rectangle Design => _design;
+        internal Rectangle Current => _bounds ?? _design;
         internal virtual LayoutControl Owner => Parent?.Owner;
         internal bool IsShown => _visibility == LayoutVisibility.Always || _visibility == LayoutVisibility.OnlyInRuntime;
-        internal Size DesignSize => _designSize ?? _bounds.Size;
 
         internal Rectangle ScreenBounds
         {
             get
             {
                 Point o = Parent?.ClientOrigin ?? Point.Empty;
-                return new Rectangle(o.X + _bounds.X, o.Y + _bounds.Y, _bounds.Width, _bounds.Height);
+                return new Rectangle(o.X + Current.X, o.Y + Current.Y, Current.Width, Current.Height);
             }
         }
 
@@ -114,11 +114,9 @@ namespace DevExpress.XtraLayout
 
         internal virtual int FixedWidth => 0;
 
-        internal virtual void Place(Rectangle local)
-        {
-            _designSize = _designSize ?? _bounds.Size;
-            _bounds = local;
-        }
+        internal virtual void Place(Rectangle local) => _bounds = local;
+
+        internal void Adjust(int dx, int dy, int dw, int dh) => _design = new Rectangle(_design.X + dx, _design.Y + dy, _design.Width + dw, _design.Height + dh);
 
         internal virtual void Paint(Graphics g, Font font, Color fore)
         {
@@ -148,8 +146,11 @@ namespace DevExpress.XtraLayout
         {
             get
             {
+                // Labels and check boxes take the width of their text, as do controls whose width is pinned.
                 Size max = Control?.MaximumSize ?? Size.Empty;
-                return max.Width > 0 && max.Width == Control.MinimumSize.Width ? max.Width + TextWidth + Padding.Left + Padding.Right + Spacing.Left + Spacing.Right : 0;
+                int text = Control is LabelControl || Control is CheckEdit ? TextRenderer.MeasureText(Control.Text, Control.Font).Width + (Control is CheckEdit ? 24 : 2) : 0;
+                int width = max.Width > 0 && max.Width == Control.MinimumSize.Width ? max.Width : text;
+                return width > 0 ? width + TextWidth + Padding.Left + Padding.Right + Spacing.Left + Spacing.Right : 0;
             }
         }
 
@@ -163,7 +164,7 @@ namespace DevExpress.XtraLayout
             if (vertical)
             {
                 // Single-line editors, buttons and labels keep their height, as do rows designed short.
-                return !(Control is BaseEdit || Control is SimpleButton || Control is LabelControl) && DesignSize.Height > 30 && !(max.Height > 0 && max.Height == min.Height);
+                return !(Control is BaseEdit || Control is SimpleButton || Control is LabelControl) && Design.Height > 30 && !(max.Height > 0 && max.Height == min.Height);
             }
             return !(Control is LabelControl || Control is CheckEdit) && !(max.Width > 0 && max.Width == min.Width);
         }
@@ -301,7 +302,7 @@ namespace DevExpress.XtraLayout
             }
             else if (items.Count > 1 && !Distribute(items, r, true) && !Distribute(items, r, false))
             {
-                items.ForEach(i => i.Place(new Rectangle(i.Location, i.Size)));
+                items.ForEach(i => i.Place(i.Design));
             }
         }
 
@@ -309,14 +310,14 @@ namespace DevExpress.XtraLayout
         {
             List<List<BaseLayoutItem>> bands = new List<List<BaseLayoutItem>>();
             int end = int.MinValue;
-            foreach (BaseLayoutItem item in items.OrderBy(i => vertical ? i.Y : i.X))
+            foreach (BaseLayoutItem item in items.OrderBy(i => vertical ? i.Design.Y : i.Design.X))
             {
-                if (bands.Count == 0 || (vertical ? item.Y : item.X) >= end)
+                if (bands.Count == 0 || (vertical ? item.Design.Y : item.Design.X) >= end)
                 {
                     bands.Add(new List<BaseLayoutItem>());
                 }
                 bands[bands.Count - 1].Add(item);
-                end = Math.Max(end, vertical ? item.Bottom : item.Right);
+                end = Math.Max(end, vertical ? item.Design.Bottom : item.Design.Right);
             }
             if (bands.Count < 2)
             {
@@ -328,7 +329,7 @@ namespace DevExpress.XtraLayout
             for (int i = 0; i < n; i++)
             {
                 List<BaseLayoutItem> band = bands[i];
-                size[i] = vertical ? band.Max(x => x.Bottom) - band.Min(x => x.Y) : band.Max(x => x.Right) - band.Min(x => x.X);
+                size[i] = vertical ? band.Max(x => x.Design.Bottom) - band.Min(x => x.Design.Y) : band.Max(x => x.Design.Right) - band.Min(x => x.Design.X);
                 int fixedWidth = !vertical && band.Count == 1 ? band[0].FixedWidth : 0;
                 size[i] = fixedWidth > 0 ? fixedWidth : size[i];
                 if (fixedWidth == 0 && band.Any(x => x.Flexible(vertical)))
@@ -357,37 +358,47 @@ namespace DevExpress.XtraLayout
             return true;
         }
 
+        // Moves an item along its row by dx (on screen), taking the space from the nearest stretchable neighbours.
         internal void Shift(BaseLayoutItem item, int dx)
         {
-            List<BaseLayoutItem> row = Items.Where(i => i != item && i.IsShown && i.Y < item.Bottom && i.Bottom > item.Y).ToList();
-            BaseLayoutItem left = row.Where(i => i.Right <= item.X && i.Flexible(false)).OrderByDescending(i => i.Right).FirstOrDefault();
-            BaseLayoutItem right = row.Where(i => i.X >= item.Right && i.Flexible(false)).OrderBy(i => i.X).FirstOrDefault();
+            Rectangle d = item.Design;
+            List<BaseLayoutItem> row = Items.Where(i => i != item && i.IsShown && i.Design.Y < d.Bottom && i.Design.Bottom > d.Y).ToList();
+            BaseLayoutItem left = row.Where(i => i.Design.Right <= d.X && i.Flexible(false)).OrderByDescending(i => i.Design.Right).FirstOrDefault();
+            BaseLayoutItem right = row.Where(i => i.Design.X >= d.Right && i.Flexible(false)).OrderBy(i => i.Design.X).FirstOrDefault();
             if (left == null || right == null)
             {
                 return;
             }
-            dx = Math.Max(-left.Width, Math.Min(right.Width, dx));
-            foreach (BaseLayoutItem between in row.Where(i => i.X >= left.Right && i.Right <= right.X).Concat(new[] { item }))
+            // Both neighbours stretch by the same factor, so the designed move is the screen move divided by it.
+            float stretch = (float)(left.Current.Width + right.Current.Width) / Math.Max(1, left.Design.Width + right.Design.Width);
+            int move = Math.Max(-left.Design.Width, Math.Min(right.Design.Width, (int)Math.Round(dx / Math.Max(0.01f, stretch))));
+            // Hidden items between them move too, so they still fit when shown again.
+            foreach (BaseLayoutItem between in Items.Where(i => i != left && i != right && i.Design.Y < d.Bottom && i.Design.Bottom > d.Y && i.Design.X >= left.Design.Right && i.Design.Right <= right.Design.X).ToList())
             {
-                between.Location = new Point(between.X + dx, between.Y);
+                between.Adjust(move, 0, 0, 0);
             }
-            left.Width += dx;
-            right.Location = new Point(right.X + dx, right.Y);
-            right.Width -= dx;
+            left.Adjust(0, 0, move, 0);
+            right.Adjust(move, 0, -move, 0);
         }
 
+        // Moves a splitter by d (on screen), growing the items on one side and shrinking those on the other.
         internal void MoveSplitter(SplitterItem s, int d)
         {
             bool bar = s.IsHorizontalBar;
-            List<BaseLayoutItem> across = Items.Where(i => i.IsShown && (bar ? i.X < s.Right && i.Right > s.X : i.Y < s.Bottom && i.Bottom > s.Y)).ToList();
-            List<BaseLayoutItem> before = across.Where(i => bar ? i.Bottom == s.Y : i.Right == s.X).ToList();
-            List<BaseLayoutItem> after = across.Where(i => bar ? i.Y == s.Bottom : i.X == s.Right).ToList();
-            before.ForEach(i => d = Math.Max(d, 20 - (bar ? i.Height : i.Width)));
-            after.ForEach(i => d = Math.Min(d, (bar ? i.Height : i.Width) - 20));
-            Size grow = bar ? new Size(0, d) : new Size(d, 0);
-            before.ForEach(i => i.Size += grow);
-            after.ForEach(i => { i.Location += grow; i.Size -= grow; });
-            s.Location += grow;
+            Rectangle r = s.Design;
+            List<BaseLayoutItem> across = Items.Where(i => i.IsShown && (bar ? i.Design.X < r.Right && i.Design.Right > r.X : i.Design.Y < r.Bottom && i.Design.Bottom > r.Y)).ToList();
+            List<BaseLayoutItem> before = across.Where(i => bar ? i.Design.Bottom == r.Y : i.Design.Right == r.X).ToList();
+            List<BaseLayoutItem> after = across.Where(i => bar ? i.Design.Y == r.Bottom : i.Design.X == r.Right).ToList();
+            Func<BaseLayoutItem, int> extent = i => bar ? i.Design.Height : i.Design.Width;
+            // The items stretch on screen, so the designed move is the screen move scaled back.
+            int shown = before.Concat(after).Sum(i => bar ? i.Current.Height : i.Current.Width);
+            d = (int)Math.Round(d * (float)before.Concat(after).Sum(extent) / Math.Max(1, shown));
+            before.ForEach(i => d = Math.Max(d, 20 - extent(i)));
+            after.ForEach(i => d = Math.Min(d, extent(i) - 20));
+            int dx = bar ? 0 : d, dy = bar ? d : 0;
+            before.ForEach(i => i.Adjust(0, 0, dx, dy));
+            after.ForEach(i => i.Adjust(dx, dy, -dx, -dy));
+            s.Adjust(dx, dy, 0, 0);
         }
 
         internal override void Paint(Graphics g, Font font, Color fore)

@@ -220,11 +220,13 @@ namespace DevExpress.Skins
                 SkinColors c = container.Skin.Colors;
                 Bitmap bmp = new Bitmap(side, side);
                 using (Graphics g = Graphics.FromImage(bmp))
+                using (SolidBrush window = new SolidBrush(c["Window"]), accent = new SolidBrush(c["Highlight"]))
+                using (Pen border = new Pen(c["ControlText"]))
                 {
                     g.Clear(c["Control"]);
-                    g.FillRectangle(new SolidBrush(c["Window"]), side / 4, side / 3, side * 3 / 4, side * 2 / 3);
-                    g.FillRectangle(new SolidBrush(c["Highlight"]), 0, 0, side, side / 4);
-                    g.DrawRectangle(new Pen(c["ControlText"]), 0, 0, side - 1, side - 1);
+                    g.FillRectangle(window, side / 4, side / 3, side * 3 / 4, side * 2 / 3);
+                    g.FillRectangle(accent, 0, 0, side, side / 4);
+                    g.DrawRectangle(border, 0, 0, side - 1, side - 1);
                 }
                 _icons[key] = bmp;
             }
