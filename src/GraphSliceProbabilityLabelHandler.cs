@@ -54,7 +54,7 @@ namespace PTAnalyzer
             zeroSlice.Probability = prob;
             AddSingleProbability(counter++, zeroSlice, null, prob, sigma, LeftRight.Left, hasValidPlot);
 
-            foreach (var pair in sliceLines)
+            foreach (var pair in sliceLines.OrderBy(x => x.Value.XPos).ToList())
                 UpdateProbability(counter++, pair.Key, histVol, last, days, hasValidPlot);
         }
 
