@@ -76,5 +76,13 @@ namespace OrderEntryControls
             SetData();
             PlaceOrder?.Invoke(this, oi);
         }
+
+        /// <summary>A shown dialog that its caller hides has ended, as with the real dialog.</summary>
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (!Visible && Modal)
+                DialogResult = DialogResult.OK;
+        }
     }
 }
