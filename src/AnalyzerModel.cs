@@ -92,6 +92,8 @@ namespace PTAnalyzer
             InstrumentsSet = new InstrumentsDataSet();
             Engine = new OptionsEngine(InstrumentsSet);
             OrderManager = new OXOrderManager(InstrumentsSet);
+            // The held positions' instruments come from the feed, so that positions of any underlying show their values.
+            Engine.LoadInstruments(OrderManager.DataSet.RealPositions.Select(r => r.RP_Symbol));
             MarketDataProvider = new MarketDataProvider(Engine.Feed);
             PriceMonitor = new SymbolPriceMonitor(InstrumentsSet);
             var table = _settings.Settings;

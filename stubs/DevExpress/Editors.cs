@@ -766,10 +766,14 @@ namespace DevExpress.XtraEditors
 
         public void BeginInit()
         {
+            Panel1.SuspendLayout();
         }
 
         public void EndInit()
         {
+            // The first panel takes its docked extent before its children's anchors are measured, as designed.
+            Panel1.Size = _horizontal ? new Size(Panel1.Width, ClientSize.Height) : new Size(ClientSize.Width, Panel1.Height);
+            Panel1.ResumeLayout(false);
         }
     }
 

@@ -57,6 +57,8 @@ namespace TradeStation.WinForms.Controls
         private void PlaceAtCorner()
         {
             Location = new Point(System.Math.Max(0, _owner.ClientSize.Width - Width - 2), 2);
+            // Already first among the form's controls, the strip is restacked so that its window shows above them.
+            SendToBack();
             BringToFront();
         }
     }

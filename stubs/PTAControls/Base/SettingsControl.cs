@@ -54,6 +54,14 @@ namespace PTAControls.Controls.SettingsControl
                     _grid.CommitEdit(DataGridViewDataErrorContexts.Commit);
                 }
             };
+            // A click on a check box takes effect at once, not when the cell is left.
+            _grid.CellContentClick += (s, e) =>
+            {
+                if (_grid.CurrentCell is DataGridViewCheckBoxCell)
+                {
+                    _grid.EndEdit();
+                }
+            };
             _grid.CellValueChanged += Grid_CellValueChanged;
             _grid.CellDoubleClick += Grid_CellDoubleClick;
             _grid.DataError += (s, e) => e.ThrowException = false;
@@ -154,6 +162,11 @@ namespace PTAControls.Controls.SettingsControl
                 }
             }
             BuildGrid();
+            FillUnsetAccounts();
+        }
+
+        private void FillUnsetAccounts()
+        {
             if (string.IsNullOrEmpty(Row.OrderEntryAccount) && _equityAccounts.Count > 0)
             {
                 Row.OrderEntryAccount = _equityAccounts[0];
@@ -185,6 +198,7 @@ namespace PTAControls.Controls.SettingsControl
                 Row.RaisePropertyChanged(col.ColumnName);
             }
             SettingsChanged?.Invoke(this, null);
+            FillUnsetAccounts();
         }
 
         private void Settings_ColumnChanged(object sender, DataColumnChangeEventArgs e)
