@@ -595,7 +595,14 @@ namespace DevExpress.XtraBars.Ribbon
             box.Controls.Add(strip);
             box.Controls.Add(new Label { Text = group.Text, Dock = DockStyle.Bottom, Height = 16, TextAlign = ContentAlignment.MiddleCenter });
             int captionWidth = TextRenderer.MeasureText(group.Text ?? "", Font).Width;
-            EventHandler fit = (s, e) => box.Width = Math.Max(strip.PreferredSize.Width, captionWidth) + 8;
+            // The box is not laid out here: fit runs inside the strip's own layout, where the strip's resize would not
+            // lay its items out again; the strip asks its box for a layout afterwards.
+            EventHandler fit = (s, e) =>
+            {
+                box.SuspendLayout();
+                box.Width = Math.Max(strip.PreferredSize.Width, captionWidth) + 8;
+                box.ResumeLayout(false);
+            };
             strip.LayoutCompleted += fit;
             box.VisibleChanged += fit;
             fit(null, EventArgs.Empty);
