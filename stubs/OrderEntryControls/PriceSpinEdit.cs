@@ -58,7 +58,12 @@ namespace OrderEntryControls
                 base.UpdateEditText();
                 return;
             }
-            UserEdit = false;
+            if (UserEdit)
+            {
+                // Typed text that is left without Enter (the focus moves on) is taken as Enter takes it.
+                ValidateEditText();
+                return;
+            }
             ChangingText = true;
             Text = f.FormatPrice((double)base.Value);
             ChangingText = false;

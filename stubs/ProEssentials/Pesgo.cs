@@ -305,7 +305,8 @@ namespace Gigasoft.ProEssentials
                     bool line = IsLineType(type) || type == (int)AnnotationGraphType.LineStart;
                     if (IsLineType(type) && i > 0 && ga.X.IsSet(i - 1))
                     {
-                        using (var pen = new Pen(c, 2))
+                        // A line takes the colour of the point it starts from.
+                        using (var pen = new Pen(Or(ga.Color[i - 1], PeColor.GraphForeground), 2))
                         {
                             if (type == (int)AnnotationGraphType.LineWithArrowhead)
                                 pen.CustomEndCap = new AdjustableArrowCap(4, 4);

@@ -429,7 +429,10 @@ namespace PTAControls.Controls.UnderlierControl
             foreach (RealPositionSpread position in PositionsProvider.GetPositionSpreads(symbol, _instruments == null ? null : _instruments.Instruments))
             {
                 RealPositionSpread p = position;
-                string text = MenuText(p, TradingAction.ClosingOrder, "Close Position") + (string.IsNullOrEmpty(p.Account) ? "" : " (" + p.Account + ")");
+                // The close item reads as the closing order: the position's legs inverted.
+                var closing = new Spread(p);
+                SpreadHelper.Invert(closing);
+                string text = MenuText(closing, TradingAction.ClosingOrder, "Close Position") + (string.IsNullOrEmpty(p.Account) ? "" : " (" + p.Account + ")");
                 menu.Items.Add(new DXMenuItem(text, (s, e) => ClosePosition?.Invoke(this, new RealPositionEventArgs(p, Keys.None))) { BeginGroup = first });
                 first = false;
             }
