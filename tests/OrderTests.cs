@@ -243,5 +243,32 @@ namespace PTAnalyzer.Tests
             Ui.PumpUntil(() => Orders(w).ShownOrders.Contains(order));
             return order;
         }
+
+        [Fact]
+        public void TheOrderBarsDefaultOptionFilterIsKeptForTheNextStart()
+        {
+            var w = new Win();
+            var filter = w.Bar.SymbolSearchControl.OptionsFilterSettings;
+            filter.SetAsDefault = true;
+            filter.ShowPuts = false;
+            filter.MaxDaysToExpiration = 40;
+            w.Helper.OnAddToOrderBar(new SpreadClickEventArgs(w.Spread("SPY035C500", 1), Keys.None, false));
+            Assert.False(w.Model.GetSettings().Settings[0].IsOptionSearchFilterNull());
+            w.Analyzer.Close();
+
+            GraphAnalyzer again = Ui.Start(w.Data);
+            try
+            {
+                var restored = Ui.Field<OrderEntryControls.SpreadOrderControl>(again.Form, "spreadOrderControl1").ViewModel.DataModel.SymbolSearchControl.OptionsFilterSettings;
+                Assert.True(restored.SetAsDefault);
+                Assert.False(restored.ShowPuts);
+                Assert.Equal(40, restored.MaxDaysToExpiration);
+            }
+            finally
+            {
+                again.Close();
+                w.Data.Dispose();
+            }
+        }
     }
 }
