@@ -56,7 +56,6 @@ namespace PTAnalyzer
         private string _selectedSymbol;
         private bool _useMidPrice;
         private readonly List<MarketDataSpreadCalculator> _calculators = new List<MarketDataSpreadCalculator>();
-        private ISearchControlDataModel _searchModel;
 
         public OptionsEngine Engine { get; private set; }
         public OXOrderManager OrderManager { get; private set; }
@@ -249,7 +248,6 @@ namespace PTAnalyzer
         /// outlook picked (rerun on the panel's Search and when the ticker's symbol changes).</summary>
         public void InitSearch(ISearchControlDataModel dataModel, ISpreadBuilder spreadBuilder)
         {
-            _searchModel = dataModel;
             var search = Engine.Search;
             var outlooks = search.MktOutlookCatBuilder.Categories;
             dataModel.SetCategories(outlooks.Select(o => o.GetDescription()), search.Outlook.GetDescription());
