@@ -135,6 +135,10 @@ namespace PTAnalyzer.Tests
                 Assert.All(w.Matrix.Spreads, s => Assert.Single(s.Legs.Select(l => l.DataRow.Strike.Value).Distinct()));
                 // The 480 straddle of the first expiration: bid 20.21 + 0.08, ask 20.83 + 0.12.
                 Assert.StartsWith("480\t20.29\t20.95\t", w.Matrix.GetRowTexts()[1]);
+
+                // A covered call counts its 100 shares and its contract per share: 499.98 - 20.83, 500.02 - 20.21.
+                types.Select(types.Links.Single(l => l.SpreadName == "Covered/Married Stock"));
+                Assert.StartsWith("479.15\t479.81\t479.48\t", w.Matrix.GetRowTexts()[1]);
             }
         }
 
@@ -234,8 +238,10 @@ namespace PTAnalyzer.Tests
             public readonly TestData Data = new TestData();
             public readonly GraphAnalyzer Analyzer;
 
-            public Win()
+            /// <param name="files">Writes the test's own data files before the start.</param>
+            public Win(Action<TestData> files = null)
             {
+                files?.Invoke(Data);
                 Analyzer = Ui.Start(Data);
                 Ui.PumpUntil(() => Model.CurrentLoadedSymbol == "SPY");
                 var om = Model.OrderManager;

@@ -1,7 +1,11 @@
 using System.Drawing;
 using System.Linq;
+using System.Windows.Forms;
 using AnalyzerInterface;
+using OrderEntryControls;
+using PTAControls;
 using Xunit;
+using static PTAnalyzer.Tests.AnalyzerModelTests;
 
 namespace PTAnalyzer.Tests
 {
@@ -25,9 +29,9 @@ namespace PTAnalyzer.Tests
             "Country.US=United States",
             "AdvanceOptionEnabledEquities=true",
             "AdvanceOptionEnabledOptions=false",
-            "OrderInfoShowRoute=true",
+            "OrderInfoShowRoute=false",
             "OrderBarOpIsSpreadEnable=false",
-            "ExerciseOptionEnabled=true",
+            "ExerciseOptionEnabled=false",
         };
 
         private static void ClearConstants()
@@ -38,22 +42,30 @@ namespace PTAnalyzer.Tests
         }
 
         [Fact]
-        public void ReadSettingsFillsConstants()
+        public void TheStartReadsTheSettingsThatTheOrderEntryFollows()
         {
-            using (var data = new TestData())
+            ClearConstants();
+            using (var w = new Win(data => data.Write("Customization.ini", Settings)))
             {
-                ClearConstants();
-                data.Write("Customization.ini", Settings);
-
-                Assert.True(new CustomizationApi().ReadSettings());
-
                 Assert.Equal(Color.FromArgb(0, 128, 255), Constants.BuyColor);
                 Assert.Equal(Color.Empty, Constants.SellColor);
                 Assert.Equal(new[] { "DAY", "GTD" }, Constants.EquityDurations.Select(d => d.Tag));
                 Assert.Equal(new[] { "MKT", "LMT" }, Constants.EquityOrderTypes.Select(d => d.Tag));
                 Assert.Equal("United States", Constants.Countries.Single().Name);
-                Assert.True(Constants.DisableSpreadsTrading);
                 Assert.False(Constants.AdvanceOptionEnabledOptions);
+
+                // No route shown, no spread orders, no exercise.
+                Assert.Null(Find<Label>(w.F<SpreadOrderControl>("spreadOrderControl1"), l => l.Text == "Route"));
+                w.Helper.OnSendOrder(w, new SpreadClickEventArgs(w.Spread("SPY035C500", 1, "SPY035C505", -1), Keys.None, false));
+                using (var boxes = new Boxes("OK"))
+                {
+                    Assert.False(w.Bar.Send());
+                    Assert.Equal("Order: Spread trading is disabled.", boxes.Captions.Single());
+                }
+                using (new Boxes("Cancel"))
+                    Menu(OrderTests.Portfolio(w), OrderTests.Held("SPY063P480"), "Exercise Options");
+                Assert.False(Find<Button>(Ui.Field<ExerciseConfirmDialog>(w.Helper, "_exerciseConfirmDialog"), b => b.Text == "Exercise").Enabled);
+                Assert.Empty(w.Model.OrderManager.DataSet.Orders);
             }
         }
 

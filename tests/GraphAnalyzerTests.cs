@@ -58,6 +58,7 @@ namespace PTAnalyzer.Tests
                 Assert.Equal("Symbol ZZZZ not found.", label.Text);
                 Assert.Equal(label.Text, Caption(view, "barStaticItem1"));
                 Assert.Equal("AAPL", view.m_GAModel.CurrentLoadedSymbol);
+                Assert.DoesNotContain("ZZZZ", File.ReadAllText(Path.Combine(data.Folder, "OSPro", "Symbols.xml")));
             });
         }
 
@@ -112,6 +113,15 @@ namespace PTAnalyzer.Tests
                 Assert.Equal(1.0, engine.InterestRate, 10);
                 settings.InterestRateType = 1;
                 Assert.Equal(0.045, engine.InterestRate, 10);
+
+                // The stock volatility adjustment is typed in the settings panel, in percent; the chain's theoretical
+                // values follow at once, with no new quote.
+                var matrix = Ui.Field<Controls.CtlChains>(view, "_ctlChains").spreadsMartixControl1;
+                string row = matrix.GetRowTexts()[1];
+                DataGridView panel = All(Ui.Field<SettingsControl>(view, "settingsControl1")).OfType<DataGridView>().Single();
+                panel.Rows.Cast<DataGridViewRow>().Single(r => (r.Tag as SettingInfo)?.Name == "StockVolatilityAdjustment").Cells[1].Value = "10";
+                Assert.Equal(0.10, engine.CoreCalculator.VolatilityShift, 10);
+                Ui.PumpUntil(() => matrix.GetRowTexts()[1] != row);
             });
         }
 

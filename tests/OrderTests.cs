@@ -50,6 +50,11 @@ namespace PTAnalyzer.Tests
                 w.Bar.SetOrderType("MKT");
                 Assert.True(w.Bar.Send());
                 Assert.Null(w.Model.OrderManager.DataSet.RealPositions.FindByAccountSymbol("SIM1001", "SPY035C510"));
+
+                // Analyzed, then closed from the theoretical positions: still in the account that holds it.
+                Menu(Portfolio(w), Held("SPY007P495"), "Analyze");
+                Menu(w.Theoretical, r => r.Selected, "Close Position");
+                Assert.Equal("SIM1002: Buy 3 SPY007P495 Close", w.Bar.OrderInfo.Account + ": " + Legs(w.Bar.OrderInfo));
             }
         }
 
@@ -103,6 +108,16 @@ namespace PTAnalyzer.Tests
                     Assert.Equal(refused[i + 1], w.F<DevExpress.XtraBars.BarStaticItem>("barStaticItemMessage").Caption);
                     Assert.Null(w.Bar.OrderInfo);
                 }
+
+                // A leg typed as a symbol that does not exist: the order book rejects the order.
+                w.Helper.OnSendOrder(w, new SpreadClickEventArgs(w.Spread("SPY035C500", 1), Keys.None, false));
+                w.Bar.SetLegSymbol(w.Bar.OrderInfo.Legs[0], "XYZ999");
+                using (var boxes = new Boxes("OK"))
+                {
+                    w.Bar.Send();
+                    Assert.Equal(Properties.Resources.Validation + ": Unknown symbol XYZ999.", boxes.Captions.Single());
+                }
+                Assert.Empty(w.Model.OrderManager.DataSet.Orders);
             }
         }
 
@@ -198,12 +213,15 @@ namespace PTAnalyzer.Tests
         {
             using (var w = new Win())
             {
+                // Steps of 0.01 up to 3.00 and of 0.05 above: the call at 10.36 steps by 0.05.
+                w["SPY035C500"].MinMove.Value = -3.0105;
                 var order = Place(w, w.Spread("SPY035C500", 1), "LMT", 1.00, "GTC");
 
                 Menu(Orders(w), r => r.Tag == order, "Customize Order...");
                 var oi = w.Bar.OrderInfo;
                 Assert.Equal(PositionActionType.Replace, oi.PositionAction);
                 Assert.Equal(order.OR_OrderId + " 1 GTC", oi.OrderId + " " + oi.LimitPrice + " " + oi.Duration);
+                Assert.Equal(0.05, w.Bar.OrderSettings.PriceInc, 10);
                 oi.LimitPrice = 11;
                 Assert.True(w.Bar.Send());
                 Assert.Equal("Filled", order.OR_Status);
@@ -225,11 +243,11 @@ namespace PTAnalyzer.Tests
 
         private static OrderListControl Orders(Win w) => w.F<Controls.CtlOrders>("_ctlOrders").orderListControl;
 
-        private static RealPositionsListControl Portfolio(Win w) => w.F<Controls.CtlPortfolio>("_ctlPortfolio").realPositionsListControl1;
+        internal static RealPositionsListControl Portfolio(Win w) => w.F<Controls.CtlPortfolio>("_ctlPortfolio").realPositionsListControl1;
 
         private static DataGridViewRow[] Rows(Control list) => Find<DataGridView>(list).Rows.Cast<DataGridViewRow>().ToArray();
 
-        private static Func<DataGridViewRow, bool> Held(string symbol) => r => (r.Tag as RealPositionsListControl.PositionItem)?.Symbol == symbol;
+        internal static Func<DataGridViewRow, bool> Held(string symbol) => r => (r.Tag as RealPositionsListControl.PositionItem)?.Symbol == symbol;
 
         /// <summary>Sends the spread from the order helper to the order bar, sets the order there and presses Send.</summary>
         private static OXDataSet.OrdersRow Place(Win w, ISpread spread, string type, double? limit = null, string duration = "DAY")

@@ -34,12 +34,16 @@ namespace PTAnalyzer.Tests
             return owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(owner, args);
         }
 
-        /// <summary>Copies the stand-ins' sample data into the test's data folder.</summary>
+        /// <summary>Copies the stand-ins' sample data into the test's data folder, keeping the files that the test wrote.</summary>
         public static void CopySampleData(TestData data)
         {
             string sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
             foreach (string file in Directory.GetFiles(sample))
-                File.Copy(file, Path.Combine(data.Folder, Path.GetFileName(file)), true);
+            {
+                string copy = Path.Combine(data.Folder, Path.GetFileName(file));
+                if (!File.Exists(copy))
+                    File.Copy(file, copy);
+            }
         }
 
         /// <summary>Starts the plug-in as the host does, with its program folder under the test's data folder.</summary>

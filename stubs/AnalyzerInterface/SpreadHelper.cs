@@ -139,14 +139,14 @@ namespace AnalyzerInterface
 
         #region Prices
 
-        /// <summary>Net price at which the spread can be sold, in ratio units: bought legs at their bid, sold legs at
+        /// <summary>Net price at which the spread can be sold, per share: bought legs at their bid, sold legs at
         /// their ask. Null when a leg lacks that quote.</summary>
         public static double? GetBid(ISpread spread)
         {
             return NetPrice(spread, false);
         }
 
-        /// <summary>Net price at which the spread can be bought, in ratio units: bought legs at their ask, sold legs at
+        /// <summary>Net price at which the spread can be bought, per share: bought legs at their ask, sold legs at
         /// their bid. Null when a leg lacks that quote.</summary>
         public static double? GetAsk(ISpread spread)
         {
@@ -162,11 +162,14 @@ namespace AnalyzerInterface
             return (bid.Value + ask.Value) / 2;
         }
 
+        /// <summary>Each leg counts in shares (ratio x contract size), so that a stock leg of 100 shares and an option leg
+        /// of one contract add up; the sum is per share of the largest contract.</summary>
         private static double? NetPrice(ISpread spread, bool buying)
         {
             if (spread == null || spread.Legs.Count == 0)
                 return null;
             double sum = 0;
+            int size = 1;
             foreach (var leg in spread.Legs)
             {
                 if (leg.DataRow == null)
@@ -175,9 +178,10 @@ namespace AnalyzerInterface
                 var quote = useAsk ? leg.DataRow.Ask : leg.DataRow.Bid;
                 if (quote.Empty || double.IsNaN(quote.Value))
                     return null;
-                sum += leg.Ratio * quote.Value;
+                size = Math.Max(size, ContractSizeOf(leg.DataRow));
+                sum += leg.Ratio * ContractSizeOf(leg.DataRow) * quote.Value;
             }
-            return sum;
+            return sum / size;
         }
 
         /// <summary>What the position is worth when closed now, in the units and sign of RealPositionSpread.TradeCost

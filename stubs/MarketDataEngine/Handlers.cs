@@ -9,8 +9,8 @@ namespace MarketDataEngine
     /// <summary>One indicator: computes a value of a spread as an NVP named FieldName; Caption is its column header
     /// (the one-argument constructors take the caption and make the field name from it without spaces, so that
     /// "Max Reward" gives the field "MaxReward").
-    /// Price values are per unit of the spread (ratios divided by their common divisor) in price units. Greeks are
-    /// per unit and per share with PerUnit, else totals of the position (ratio x contract size).</summary>
+    /// Price values are per unit of the spread (ratios divided by their common divisor) and per share of its largest
+    /// contract. Greeks are per unit and per share with PerUnit, else totals of the position (ratio x contract size).</summary>
     public abstract class HandlerBase
     {
         private CoreCalculator _core;
@@ -215,9 +215,10 @@ namespace MarketDataEngine
                 double s = Core.LegUnderlyingPrice(leg.DataRow, main, null);
                 if (double.IsNaN(s))
                     return new NVP(FieldName, null);
-                value += leg.Ratio * Core.LegGreeks(leg.DataRow, s, Core.Clock(), out exact).Value;
+                value += leg.Ratio * Math.Max(1, leg.DataRow.ContractSize.Value) * Core.LegGreeks(leg.DataRow, s, Core.Clock(), out exact).Value;
             }
-            value /= Units(sw.Spread);
+            // Per share of the largest contract, as the spread's prices are.
+            value /= Units(sw.Spread) * (double)sw.Spread.Legs.Max(l => Math.Max(1, l.DataRow.ContractSize.Value));
             return new NVP(FieldName, value, FormattersFactory.GetPriceFormatterCR(sw.Spread).FormatPrice(value));
         }
     }

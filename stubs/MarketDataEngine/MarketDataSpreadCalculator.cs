@@ -8,9 +8,9 @@ using AnalyzerInterface;
 namespace MarketDataEngine
 {
     /// <summary>A set of spreads and a list of indicator handlers. Refresh (and, when live and subscribed, every quote
-    /// change of a leg or its underlying) computes each handler for each spread and raises SpreadTick with the spread,
-    /// its values (named by the handlers' FieldName) and its SpreadID as Tag. The column choice (the handlers' field
-    /// names) is kept in FilePath.</summary>
+    /// change of a leg or its underlying, and the engine's pricing changes) computes each handler for each spread and
+    /// raises SpreadTick with the spread, its values (named by the handlers' FieldName) and its SpreadID as Tag. The
+    /// column choice (the handlers' field names) is kept in FilePath.</summary>
     public class MarketDataSpreadCalculator : IDisposable
     {
         private readonly List<ISpread> _spreads = new List<ISpread>();
@@ -33,6 +33,7 @@ namespace MarketDataEngine
             AvailableHandlers = new List<HandlerBase>();
             _subscribed = live;
             QuoteBatch.Completed += QuoteBatch_Completed;
+            OptionsEngine.PricingChanged += OptionsEngine_PricingChanged;
         }
 
         public bool Live { get; private set; }
@@ -270,6 +271,12 @@ namespace MarketDataEngine
             Flush();
         }
 
+        private void OptionsEngine_PricingChanged(object sender, EventArgs e)
+        {
+            if (_subscribed)
+                Refresh(false);
+        }
+
         private void Flush()
         {
             if (_dirty.Count == 0)
@@ -286,6 +293,7 @@ namespace MarketDataEngine
         {
             UnsubscribeSymbols();
             QuoteBatch.Completed -= QuoteBatch_Completed;
+            OptionsEngine.PricingChanged -= OptionsEngine_PricingChanged;
         }
     }
 }

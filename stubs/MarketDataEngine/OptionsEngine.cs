@@ -161,6 +161,7 @@ namespace MarketDataEngine
             {
                 CoreCalculator.VolatilityShift = VolatilityStrategy.StockVolStrategy.Adjustment / 100.0;
                 VolatilityStrategy.RaiseDataChanged();
+                RaisePricingChanged();
             };
             BetaWeightCalculator = new BetaWeightCalculator(this);
             Search = new SpreadSearch(this);
@@ -201,14 +202,33 @@ namespace MarketDataEngine
         public PricingModelId Model
         {
             get { return CoreCalculator.Model; }
-            set { CoreCalculator.Model = value; }
+            set
+            {
+                CoreCalculator.Model = value;
+                RaisePricingChanged();
+            }
         }
 
         /// <summary>Annual rate (a fraction) used in pricing.</summary>
         public double InterestRate
         {
             get { return CoreCalculator.InterestRate; }
-            set { CoreCalculator.InterestRate = value; }
+            set
+            {
+                CoreCalculator.InterestRate = value;
+                RaisePricingChanged();
+            }
+        }
+
+        /// <summary>Raised when an engine's pricing model, rate or volatility adjustment is set: the spread calculators that
+        /// follow quotes recompute at once, as on a quote.</summary>
+        public static event EventHandler PricingChanged;
+
+        private void RaisePricingChanged()
+        {
+            var handler = PricingChanged;
+            if (handler != null)
+                handler(this, EventArgs.Empty);
         }
 
         /// <summary>Milliseconds between polls of the feed's file for new quotes (0: none).</summary>

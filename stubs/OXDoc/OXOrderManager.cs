@@ -284,6 +284,9 @@ namespace OXDoc
                 return "The quantity must be greater than zero.";
             if (oi.Legs.Any(l => string.IsNullOrEmpty(l.Symbol)))
                 return "A leg of the order has no symbol.";
+            var unknown = oi.Legs.FirstOrDefault(l => SymbolLine(l.Symbol) == null);
+            if (unknown != null)
+                return "Unknown symbol " + unknown.Symbol + ".";
             if ((oi.OrderType == "LMT" || oi.OrderType == "STL") && !oi.LimitPrice.HasValue)
                 return "A limit order needs a limit price.";
             if ((oi.OrderType == "STP" || oi.OrderType == "STL") && !oi.StopPrice.HasValue)
@@ -346,6 +349,8 @@ namespace OXDoc
                 return;
             }
             int units = Math.Max(1, row.OR_Quantity);
+            // Per share of the largest contract, as spread prices are (a stock leg of 100 shares and one option contract add up).
+            int size = legs.Max(l => l.OL_CNTRSIZE);
             var prices = new double[legs.Length];
             double cost = 0;
             for (int i = 0; i < legs.Length; i++)
@@ -358,7 +363,7 @@ namespace OXDoc
                     return;
                 }
                 prices[i] = quote.Value;
-                cost += (double)legs[i].OL_Quantity / units * quote.Value;
+                cost += (double)legs[i].OL_Quantity / units * legs[i].OL_CNTRSIZE / size * quote.Value;
             }
             if (row.OR_OrderType == "LMT")
             {
@@ -443,17 +448,7 @@ namespace OXDoc
             }
             else
             {
-                if (_symbolFile == null)
-                {
-                    _symbolFile = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
-                    foreach (var entry in StubData.ReadCsv("MarketData.csv"))
-                    {
-                        _symbolFile[Cell(entry, "Symbol")] = entry;
-                    }
-                }
-                Dictionary<string, string> line;
-                _symbolFile.TryGetValue(symbol, out line);
-                line = line ?? new Dictionary<string, string>();
+                var line = SymbolLine(symbol) ?? new Dictionary<string, string>();
                 type = Cell(line, "Type").Length > 0 ? Cell(line, "Type") : InstrumentType.Stock.ToString();
                 underlying = Cell(line, "Underlying");
                 int.TryParse(Cell(line, "ContractSize"), out size);
@@ -463,6 +458,22 @@ namespace OXDoc
             row.RP_Type = parsed.ToString();
             row.RP_Underlying = string.IsNullOrEmpty(underlying) ? symbol : underlying;
             row.RP_CNTRSIZE = size > 0 ? size : (InstrumentHelper.IsOption(parsed) ? 100 : 1);
+        }
+
+        /// <summary>The symbol's line in MarketData.csv, or null.</summary>
+        private Dictionary<string, string> SymbolLine(string symbol)
+        {
+            if (_symbolFile == null)
+            {
+                _symbolFile = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
+                foreach (var entry in StubData.ReadCsv("MarketData.csv"))
+                {
+                    _symbolFile[Cell(entry, "Symbol")] = entry;
+                }
+            }
+            Dictionary<string, string> line;
+            _symbolFile.TryGetValue(symbol, out line);
+            return line;
         }
 
         public bool CanReplaceOrder(string orderId)

@@ -56,7 +56,7 @@ namespace OrderEntryControls
         public void SetData()
         {
             var oi = OrderInfo;
-            _exercise.Enabled = oi != null && oi.Legs.Count > 0;
+            _exercise.Enabled = Constants.IsExerciseOptionEnabled && oi != null && oi.Legs.Count > 0;
             if (oi == null)
                 return;
             _account.Text = "Account: " + oi.Account;

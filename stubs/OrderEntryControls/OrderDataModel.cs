@@ -78,7 +78,10 @@ namespace OrderEntryControls.ViewModel
             {
                 _orderInfo = value;
                 if (value != null)
+                {
                     FitToSettings(value);
+                    TakeLastFromQuotes(value);
+                }
                 GeneratedInfo.Attach(value);
                 OrderInfoChanged?.Invoke(this, EventArgs.Empty);
             }
@@ -109,6 +112,23 @@ namespace OrderEntryControls.ViewModel
                 foreach (var leg in oi.Legs)
                     UpdateOpenClose(leg);
             }
+        }
+
+        /// <summary>A single-leg order handed over without a last price (customize, duplicate, opposite) takes it from
+        /// its instrument's quotes (the last, else the mid), as new orders do; its price step was then given for the
+        /// lowest price band of a packed minimum move (-threshold.below above, e.g. -3.0105), so it becomes the band's of
+        /// that price.</summary>
+        private void TakeLastFromQuotes(IOrderInfo oi)
+        {
+            IInstrument inst = !oi.IsSingleLeg || oi.Last != 0 || GeneratedInfo.InstrumentProvider == null ? null
+                : GeneratedInfo.InstrumentProvider.GetInstrument(oi.Legs[0].Symbol);
+            if (inst == null)
+                return;
+            oi.Last = !inst.Last.Empty && inst.Last.Value != 0 ? inst.Last.Value : (inst.Ask.Value + inst.Bid.Value) / 2;
+            int packed = (int)(oi.MinMove * -10000.0);
+            int below = packed % 10000 / 100, above = packed % 100;
+            if (packed > 0 && below > 0 && oi.Last > packed / 10000)
+                OrderSettings.PriceInc = OrderSettings.PriceInc / below * above;
         }
 
         private static string Pick(IEnumerable<string> list, string wanted)
@@ -175,6 +195,8 @@ namespace OrderEntryControls.ViewModel
         {
             if (oi.Legs.Count == 0)
                 return "The order has no legs.";
+            if (oi.Legs.Count > 1 && Constants.DisableSpreadsTrading)
+                return "Spread trading is disabled.";
             if (oi.Legs.Any(l => string.IsNullOrEmpty(l.Symbol)))
                 return "Choose a symbol for every leg.";
             if (oi.Legs.Any(l => l.Quantity == 0) || oi.Quantity <= 0)

@@ -45,7 +45,8 @@ namespace OrderEntryControls
             AddField("Stop", _stop);
             AddField("Account", _account);
             AddField("Duration", _duration);
-            AddField("Route", _route);
+            if (Constants.ShowRoute)
+                AddField("Route", _route);
             _prices.Controls.Add(_send);
             _prices.Controls.Add(_analyze);
             _prices.Controls.Add(_clear);

@@ -244,7 +244,8 @@ namespace SymbolLookup
             }
         }
 
-        /// <summary>Takes the typed symbol: newest in the recent list (saved), shown as the caption, and reported with its type.</summary>
+        /// <summary>Takes the typed symbol: newest in the recent list (saved) when the market data knows it, shown as the
+        /// caption, and reported with its type.</summary>
         private void Commit(string text)
         {
             string symbol = (text ?? "").Trim().ToUpperInvariant();
@@ -254,11 +255,14 @@ namespace SymbolLookup
             }
             IMarketDataProvider provider = MarketDataProvider ?? (_master != null ? _master.MarketDataProvider : null);
             InstrumentType type = provider != null ? provider.GetInstrumentType(symbol) : InstrumentType.Unknown;
-            _mru.Symbols.Remove(symbol);
-            _mru.Symbols.Insert(0, symbol);
-            Trim();
-            _mru.RaiseChanged();
-            SaveSymbols();
+            if (type != InstrumentType.Unknown)
+            {
+                _mru.Symbols.Remove(symbol);
+                _mru.Symbols.Insert(0, symbol);
+                Trim();
+                _mru.RaiseChanged();
+                SaveSymbols();
+            }
             Caption = symbol;
             NewSymbol?.Invoke(this, new NewSymbolEventArgs(symbol, type));
         }

@@ -82,7 +82,7 @@ namespace PTAControls.Controls.SettingsControl
             new SettingInfo("InterestRateTrimValue", typeof(double), 0.0),
             new SettingInfo("InterestRateFrom", typeof(double), 0.0),
             new SettingInfo("InterestRateTo", typeof(double), 10.0),
-            new SettingInfo("StockVolatilityAdjustment", typeof(double), 0.0),
+            new SettingInfo("StockVolatilityAdjustment", typeof(double), 0.0, Data, "Stock volatility adjustment (%)"),
             new SettingInfo("ExcludeOptionsWithZeroBidPrices", typeof(bool), true, Data, "Volatility average: exclude zero bids"),
             new SettingInfo("ExcludeOptionsWithZeroOpenInterest", typeof(bool), false, Data, "Volatility average: exclude zero open interest"),
             new SettingInfo("ExcludeOptionsOutsideOfStrikeProximity", typeof(bool), false, Data, "Volatility average: strikes shown only"),

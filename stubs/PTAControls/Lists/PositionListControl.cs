@@ -248,7 +248,7 @@ namespace PTAControls.Controls
         {
             if (spread == null || spread.Legs.Count == 0)
                 return;
-            var copy = new Spread(spread);
+            var copy = CopyOf(spread);
             if (string.IsNullOrEmpty(copy.Name))
                 copy.Name = SpreadHelper.GetSpreadName(copy);
             _suspendEvents = true;
@@ -563,7 +563,13 @@ namespace PTAControls.Controls
                 return;
             var handler = handlerOf();
             if (handler != null)
-                raise(handler, new Spread(entry.Spread));
+                raise(handler, CopyOf(entry.Spread));
+        }
+
+        /// <summary>A copy of the same type: a real position keeps its account and cost.</summary>
+        private static Spread CopyOf(ISpread spread)
+        {
+            return spread is RealPositionSpread ? new RealPositionSpread(spread) : new Spread(spread);
         }
 
         private void SetCalculator(CalculatorColumns values, MarketDataSpreadCalculator calc, Func<Entry, IEnumerable<ISpread>> spreadsOf)

@@ -270,7 +270,7 @@ namespace PTAControls.Controls.RealPositionsControl
         public void SetConnected(bool connected, string user, bool isMock)
         {
             _connected = connected;
-            _status.Tag = connected ? (string.IsNullOrEmpty(user) ? "Connected" : user) + (isMock ? " (simulated)" : "") : "Not connected";
+            _status.Tag = connected ? (string.IsNullOrEmpty(user) ? "Connected" : user) : "Not connected";
             ShowStatus();
         }
 
