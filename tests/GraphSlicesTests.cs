@@ -124,6 +124,9 @@ namespace PTAnalyzer.Tests
                 Assert.Equal(8, w.P.PeAnnotation.Table.Rows);
                 Assert.Equal(new[] { 475.0, 500, 525, 450, 550, 425, 575 }, w.Prices);
                 Assert.False(w.P.PeAnnotation.Table.HotSpot[0, Add]);
+                // The graph legend moves down with the plot area, off the table's lower rows.
+                var legend = Ui.Field<CustomLegend.GraphLegend>(Ui.Field<CustomLegend.LegendHandler>(w.View._ctlGraphs, "graphLegend"), "topLegend");
+                Assert.True(legend.Top > w.P.PeFunction.GetRectGraph().Top);
 
                 w.ClickCell(2, Remove);
 

@@ -1335,7 +1335,7 @@ namespace PTAnalyzer.Controls
 
         private void gsh_OnSlicesReset(object sender, EventArgs e)
         {
-            graphLegend.PositionBottom();
+            graphLegend.PositionLegends();
         }
 
         private void gsh_OnPriceChanged(object sender, GraphSlicesHandler.OnPriceChangedEventArgs e)
@@ -1402,7 +1402,7 @@ namespace PTAnalyzer.Controls
 
             gsh.AddPinnedSlice();
             gsh.PriceTick((double)ur.Last);
-            graphLegend.PositionBottom();       // move legend below graph
+            graphLegend.PositionLegends();      // move legends below graph
 
         }
         private void gsh_OnSliceRemoved(object sender)
@@ -1416,7 +1416,7 @@ namespace PTAnalyzer.Controls
                 gsh.UpdateProbabilities(sliceVol, SpreadHelper.GetUnderlying(arr[0]).Last.Value);
             }
 
-            graphLegend.PositionBottom();       // move legend below graph
+            graphLegend.PositionLegends();      // move legends below graph
         }
         private void gsh_OnSliceXMoved(object sender, GraphSlicesHandler.OnSliceXMovedEventArgs e)
         {
