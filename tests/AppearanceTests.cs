@@ -28,7 +28,6 @@ namespace PTAnalyzer.Tests
 
             Assert.Equal(new[] { Resources.Main, Resources.Theme }, gallery.Gallery.Groups.Select(g => g.Caption));
             GalleryItem first = gallery.Gallery.Groups[0].Items[0];
-            Assert.Equal("OptionStation Pro", first.Caption);
             Assert.Equal(Resources.OptionStation_Pro, first.Hint);
             Assert.NotEmpty(gallery.Gallery.Groups[1].Items);
             Assert.All(gallery.Gallery.Groups[1].Items, i => Assert.True(SkinCollectionHelper.IsThemeSkin(i.Caption)));

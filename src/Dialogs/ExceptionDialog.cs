@@ -13,7 +13,7 @@ namespace PTAnalyzer.Dialogs
 
         public ExceptionDialog()
         {
-            Text = "Error";
+            Text = Properties.Resources.OptionStationProException;
             Size = new Size(560, 360);
             StartPosition = FormStartPosition.CenterParent;
             txtException = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill, WordWrap = false };
