@@ -11,9 +11,11 @@ using PTAControls.Controls.SettingsControl;
 
 namespace PTAnalyzer
 {
-    /// <summary>The model every control is given: it creates and hands out the engine, the order manager, the
+    /// <summary>
+    /// The model every control is given: it creates and hands out the engine, the order manager, the
     /// instruments set, the symbol search provider and the price monitor, loads chains in the background
-    /// (LoadCompleted on the UI thread), and runs the graph and slice calculations through the engine.</summary>
+    /// (LoadCompleted on the UI thread), and runs the graph and slice calculations through the engine.
+    /// </summary>
     public class AnalyzerModel : IUnderlyingProbabilityProvider, IDisposable
     {
         public class LoadCompletedEventArgs : EventArgs
@@ -25,9 +27,13 @@ namespace PTAnalyzer
             }
 
             public string Symbol { get; private set; }
-            /// <summary>Null when loaded; "Disconnected!" when the feed has no data.</summary>
+            /// <summary>
+            /// Null when loaded; "Disconnected!" when the feed has no data.
+            /// </summary>
             public string Error { get; private set; }
-            /// <summary>A newer LoadChain started before this one finished.</summary>
+            /// <summary>
+            /// A newer LoadChain started before this one finished.
+            /// </summary>
             public bool Cancelled { get; set; }
         }
 
@@ -40,7 +46,9 @@ namespace PTAnalyzer
                 EndTime = endTime;
             }
 
-            /// <summary>Null when nothing could be computed (no underlying price).</summary>
+            /// <summary>
+            /// Null when nothing could be computed (no underlying price).
+            /// </summary>
             public GraphData Data { get; private set; }
             public double StartTime { get; private set; }
             public double EndTime { get; private set; }
@@ -60,18 +68,24 @@ namespace PTAnalyzer
         public OptionsEngine Engine { get; private set; }
         public OXOrderManager OrderManager { get; private set; }
         public IInstrumentsDataSet InstrumentsSet { get; private set; }
-        /// <summary>The symbol lookup's search provider.</summary>
+        /// <summary>
+        /// The symbol lookup's search provider.
+        /// </summary>
         public MarketDataProvider MarketDataProvider { get; private set; }
         public SymbolPriceMonitor PriceMonitor { get; private set; }
         public string PTAFolder { get; set; }
 
-        /// <summary>The account of equity and option orders, from the settings.</summary>
+        /// <summary>
+        /// The account of equity and option orders, from the settings.
+        /// </summary>
         public string CurrentEquitiesAccount
         {
             get { return _settings.Settings[0].OrderEntryAccount; }
         }
 
-        /// <summary>The account of futures orders, from the settings.</summary>
+        /// <summary>
+        /// The account of futures orders, from the settings.
+        /// </summary>
         public string CurrentFuturesAccount
         {
             get { return _settings.Settings[0].FuturesOrderEntryAccount; }
@@ -82,8 +96,10 @@ namespace PTAnalyzer
         public event GraphCompletedEventHandler GraphCompleted3D;
         public event SelectedSymbolChangedEventHandler SelectedSymbolChanged;
 
-        /// <summary>Creates the instruments set, the engine (with its quote feed), the order manager, the symbol
-        /// search provider and the price monitor; call on the UI thread.</summary>
+        /// <summary>
+        /// Creates the instruments set, the engine (with its quote feed), the order manager, the symbol
+        /// search provider and the price monitor; call on the UI thread.
+        /// </summary>
         public void Initialize(SettingsDataSet settings)
         {
             _settings = settings;
@@ -118,9 +134,11 @@ namespace PTAnalyzer
             get { return !string.IsNullOrEmpty(CurrentLoadedSymbol); }
         }
 
-        /// <summary>Loads the chain on a worker thread; LoadCompleted follows on the UI thread (Cancelled when a newer
+        /// <summary>
+        /// Loads the chain on a worker thread; LoadCompleted follows on the UI thread (Cancelled when a newer
         /// load started meanwhile). On success the symbol becomes CurrentLoadedSymbol and its first underlying the
-        /// SelectedSymbol.</summary>
+        /// SelectedSymbol.
+        /// </summary>
         public void LoadChain(string symbol)
         {
             int id = Interlocked.Increment(ref _loadId);
@@ -166,8 +184,10 @@ namespace PTAnalyzer
             return Engine.GetUnderlyings(symbol);
         }
 
-        /// <summary>The underlying chosen in the ticker: the price monitor follows it and the engine averages its
-        /// volatility.</summary>
+        /// <summary>
+        /// The underlying chosen in the ticker: the price monitor follows it and the engine averages its
+        /// volatility.
+        /// </summary>
         public string SelectedSymbol
         {
             get { return _selectedSymbol; }
@@ -186,7 +206,9 @@ namespace PTAnalyzer
 
         #region Calculators
 
-        /// <summary>Value positions at the mid price in every calculator the model created.</summary>
+        /// <summary>
+        /// Value positions at the mid price in every calculator the model created.
+        /// </summary>
         public bool UseMidPrice
         {
             get { return _useMidPrice; }
@@ -244,8 +266,10 @@ namespace PTAnalyzer
 
         #region Search
 
-        /// <summary>Feeds the search panel: the market outlooks as its categories, the engine's results for the
-        /// outlook picked (rerun on the panel's Search and when the ticker's symbol changes).</summary>
+        /// <summary>
+        /// Feeds the search panel: the market outlooks as its categories, the engine's results for the
+        /// outlook picked (rerun on the panel's Search and when the ticker's symbol changes).
+        /// </summary>
         public void InitSearch(ISearchControlDataModel dataModel, ISpreadBuilder spreadBuilder)
         {
             var search = Engine.Search;
@@ -265,8 +289,10 @@ namespace PTAnalyzer
 
         #region Graphs
 
-        /// <summary>From now to the latest expiration of the spreads' options and futures (30 days for stocks only);
-        /// false without legs.</summary>
+        /// <summary>
+        /// From now to the latest expiration of the spreads' options and futures (30 days for stocks only);
+        /// false without legs.
+        /// </summary>
         public bool GetCalculationTimeFrames(ISpread[] arr, ref double startTime, ref double endTime)
         {
             if (arr == null || !arr.Any(s => s.Legs.Any(l => l.DataRow != null)))
@@ -278,8 +304,10 @@ namespace PTAnalyzer
             return true;
         }
 
-        /// <summary>The plot dates of the settings: NumPlots (1 to 4) dates at PlotNDate / PlotsDateSliderSteps of
-        /// the way from start to end.</summary>
+        /// <summary>
+        /// The plot dates of the settings: NumPlots (1 to 4) dates at PlotNDate / PlotsDateSliderSteps of
+        /// the way from start to end.
+        /// </summary>
         private double[] PlotDates(double startTime, double endTime)
         {
             var row = _settings.Settings[0];
@@ -307,7 +335,9 @@ namespace PTAnalyzer
             return data != null;
         }
 
-        /// <summary>The graph's Y value at the price on each plot date, as text (results holds one per plot).</summary>
+        /// <summary>
+        /// The graph's Y value at the price on each plot date, as text (results holds one per plot).
+        /// </summary>
         public bool Calculate2DYValues(ISpread[] arr, double startTime, double endTime, double price, string[] results)
         {
             var dates = PlotDates(startTime, endTime);
@@ -322,7 +352,9 @@ namespace PTAnalyzer
             return dates.Length > 0;
         }
 
-        /// <summary>Value, P/L and greeks of the spreads at sd.uprice on dt; ne when a figure may not be reliable.</summary>
+        /// <summary>
+        /// Value, P/L and greeks of the spreads at sd.uprice on dt; ne when a figure may not be reliable.
+        /// </summary>
         public void CalculatePriceSlice(ISpread[] arr, SliceData sd, DateTime dt)
         {
             if (arr == null || arr.Length == 0)
@@ -346,7 +378,9 @@ namespace PTAnalyzer
                 .Select(l => CoreCalculator.ExpirationOf(l.DataRow));
         }
 
-        /// <summary>Earliest expiration of the spreads' options and futures (OLE Automation date), 0 without any.</summary>
+        /// <summary>
+        /// Earliest expiration of the spreads' options and futures (OLE Automation date), 0 without any.
+        /// </summary>
         public static double GetEarliestSettlement(ISpread[] arr)
         {
             var dates = Settlements(arr).ToList();

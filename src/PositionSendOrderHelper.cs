@@ -255,7 +255,7 @@ namespace PTAnalyzer
                 if( sugg?.Length > 0 && ! ShowOrderBar )
                 {
                     // displays the suggstion only when quick order is selected
-                    if( DialogResult.No == XtraMessageBox.Show(string.Format(Resources.Ordermayberejected1, sugg) + "\nWould you like to continue ?", Resources.Confirm, MessageBoxButtons.YesNo, MessageBoxIcon.Warning))
+                    if( DialogResult.No == XtraMessageBox.Show(string.Format(Resources.Ordermayberejected1, sugg) + "\nWouild you like to continue ?", Resources.Confirm, MessageBoxButtons.YesNo, MessageBoxIcon.Warning))
                     {
                         return;
                     }
@@ -1224,7 +1224,7 @@ namespace PTAnalyzer
         {
             try
             {
-                LogHelper.For(this).InfoFormat("User Requested to Create Opposite Order");
+                LogHelper.For(this).InfoFormat("User Requested to Create Duplicate Order");
                 // The spread is inverted in place before formatting, so the caller's spread is
                 // changed too.
                 SpreadHelper.Invert(e.Spread);
