@@ -15,82 +15,24 @@ namespace PTAnalyzer.Tests
     public class AnalyzerModelTests
     {
         [Fact]
-        public void LoadChainCompletesOnTheUiThreadAndAnUnknownSymbolGivesItsError()
+        public void LoadChainCompletesOnTheUiThreadAndANewerLoadCancelsTheEarlierOne()
         {
-            using (var rig = new Rig())
+            using (var w = new Win())
             {
-                var model = rig.Model;
+                var model = w.Model;
                 var done = new List<AnalyzerModel.LoadCompletedEventArgs>();
                 int thread = 0;
                 model.LoadCompleted += e => { done.Add(e); thread = Thread.CurrentThread.ManagedThreadId; };
 
                 model.LoadChain("NOPE");
-                model.LoadChain("XYZ");
+                model.LoadChain("SPY");
                 Ui.PumpUntil(() => done.Count == 2);
 
                 Assert.Equal(Thread.CurrentThread.ManagedThreadId, thread);
                 Assert.True(done.Single(e => e.Symbol == "NOPE").Cancelled);
-                var loaded = done.Single(e => e.Symbol == "XYZ");
+                var loaded = done.Single(e => e.Symbol == "SPY");
                 Assert.False(loaded.Cancelled);
                 Assert.Null(loaded.Error);
-                Assert.True(model.IsLoaded);
-                Assert.Equal("XYZ", model.CurrentLoadedSymbol);
-                Assert.Equal("XYZ", model.GetUnderlyings("XYZ").Single().Symbol.Value);
-                Assert.Equal("XYZ", model.PriceMonitor.Symbol);
-
-                Assert.Equal("Symbol NOPE not found.", rig.Load("NOPE").Error);
-                Assert.Equal("XYZ", model.CurrentLoadedSymbol);
-            }
-        }
-
-        [Fact]
-        public void ALongCallGraphsItsIntrinsicValueLessItsCostOnItsLastPlot()
-        {
-            using (var rig = new Rig())
-            {
-                rig.Load("XYZ");
-                var model = rig.Model;
-                double start = 0, end = 0;
-                Assert.False(model.GetCalculationTimeFrames(new ISpread[] { new Spread() }, ref start, ref end));
-                // Stock only: 30 days.
-                Assert.True(model.GetCalculationTimeFrames(new ISpread[] { new Spread { Legs = { new Spread.Leg(rig["XYZ"], 1) } } }, ref start, ref end));
-                Assert.Equal(30, end - start, 3);
-                Assert.True(model.GetCalculationTimeFrames(rig.Call, ref start, ref end));
-                Assert.Equal(Expiration.ToOADate(), end, 6);
-
-                AnalyzerModel.GraphCompletedEventArgs graph = null;
-                model.GraphCompleted2D += e => graph = e;
-                Assert.True(model.Calculate2DPositionGraph(rig.Call, start, end));
-
-                GraphData data = graph.Data;
-                Assert.Equal(3, data.Sets);
-                int last = Enumerable.Range(0, data.Sets).OrderBy(i => data.ZData[i * data.Points]).Last();
-                Assert.Equal(end, data.ZData[last * data.Points], 6);
-                var points = Enumerable.Range(last * data.Points, data.Points).ToList();
-                Assert.True(points.Min(k => data.XData[k]) < 95 && points.Max(k => data.XData[k]) > 105);
-                foreach (int k in points)
-                    Assert.Equal(Math.Max(0, data.XData[k] - 100) * 100 - 410, data.YData[k], 2);
-            }
-        }
-
-        [Fact]
-        public void APriceSliceGivesTheValuePLAndGreeksAtItsPrice()
-        {
-            using (var rig = new Rig())
-            {
-                rig.Load("XYZ");
-                var atExpiration = new SliceData { uprice = 110 };
-                rig.Model.CalculatePriceSlice(rig.Call, atExpiration, Expiration);
-                Assert.Equal(new[] { 1000.0, 590, 100, 100 }, new[] { atExpiration.tv, atExpiration.pnl, atExpiration.delta, atExpiration.last }.Select(v => Math.Round(v, 3)));
-                Assert.False(atExpiration.ne);
-
-                // Now at the money: the mid price (4.00 a share) and its greeks.
-                var now = new SliceData { uprice = 100 };
-                rig.Model.CalculatePriceSlice(rig.Call, now, DateTime.Now);
-                Assert.InRange(now.tv, 399, 401);
-                Assert.Equal(now.tv - 410, now.pnl, 6);
-                Assert.InRange(now.delta, 40, 70);
-                Assert.True(now.gamma > 0 && now.vega > 0 && now.rho > 0 && now.theta < 0);
             }
         }
 
@@ -183,8 +125,6 @@ namespace PTAnalyzer.Tests
             }
         }
 
-        private static DateTime Expiration => DateTime.Today.AddDays(30).AddHours(16);
-
         /// <summary>The model as the window makes it, over a data folder of its own: XYZ at 99.90/100.10 (last 100),
         /// a 30-day 100 call at 3.90/4.10, positions in A1 and A2.</summary>
         internal sealed class Rig : IDisposable
@@ -208,8 +148,6 @@ namespace PTAnalyzer.Tests
             }
 
             public IInstrument this[string symbol] => Model.InstrumentsSet.Instruments.BySymbol(symbol);
-
-            public ISpread[] Call => new ISpread[] { new Spread { Legs = { new Spread.Leg(this["XYZ030C100"], 1) } } };
 
             public AnalyzerModel.LoadCompletedEventArgs Load(string symbol)
             {

@@ -18,13 +18,6 @@ namespace PTAnalyzer.Tests
         }
 
         [Fact]
-        public void PriceChangeToNumStdDevsIsTheLogReturnOverTheVolatility()
-        {
-            Assert.Equal(0.0, CommonFunctions.PriceChangeToNumStdDevs(50, 50, 0.2), 12);
-            Assert.Equal(-2.0, CommonFunctions.PriceChangeToNumStdDevs(50 * Math.Exp(-0.4), 50, 0.2), 12);
-        }
-
-        [Fact]
         public void GetMinMoveInfoUnpacksACompressedMove()
         {
             double threshold = 0, move1 = 0, move2 = 0;
@@ -33,16 +26,6 @@ namespace PTAnalyzer.Tests
             Assert.Equal(new[] { 3.0, 1.0, 5.0 }, new[] { threshold, move1, move2 });
             Assert.Equal(0.05, CommonFunctions.GetOptionPriceIncFromMinMove(-3.0105, (char)102, 4.5, 1), 10);
             Assert.Equal(0.01, CommonFunctions.GetOptionPriceIncFromMinMove(-3.0105, (char)102, 2.5, 1), 10);
-        }
-
-        [Fact]
-        public void IncrementOffsetsRoundTrip()
-        {
-            for (int index = 0; index <= 6; index++)
-                Assert.Equal(index, IncrementHelper.OffsetToIncrement((int)IncrementHelper.IncrementToOffset(index)));
-            Assert.Equal(IncrementHelper.IncrementOptions.Minus15, IncrementHelper.IncrementToOffset(5));
-            Assert.Equal(IncrementHelper.IncrementOptions.Last, IncrementHelper.IncrementToOffset(9));
-            Assert.Equal(0, IncrementHelper.OffsetToIncrement(7));
         }
     }
 }

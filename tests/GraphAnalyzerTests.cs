@@ -181,8 +181,10 @@ namespace PTAnalyzer.Tests
                 var lookup = Ui.Field<SymbolLookup.SymbolLookupControl>(view, "symbolLookupControl1");
 
                 analyzer.OnSymbolContextChange("Blue", "AAPL");
-                for (int i = 0; i < 5; i++)
-                    Application.DoEvents();
+                // A call posted after the change runs once the change has been handled.
+                bool handled = false;
+                view.BeginInvoke(new Action(() => handled = true));
+                Ui.PumpUntil(() => handled);
                 Assert.Equal("SPY", lookup.Caption);
 
                 analyzer.OnSymbolContextChange("Red", "AAPL");
