@@ -1,4 +1,4 @@
-// Stand-in for the maker's colour helpers: blending two colours and shading one.
+// Stand-in for the maker's colour helpers: blending two colours.
 using System;
 using System.Drawing;
 
@@ -20,13 +20,6 @@ namespace AnalyzerInterface
         private static int Mix(int from, int to, float t)
         {
             return (int)Math.Round(from + (to - from) * t);
-        }
-
-        /// <summary>A slightly different shade: light colours darkened toward black, dark ones lightened toward white,
-        /// by the fraction amount.</summary>
-        public static Color Shade(Color color, float amount)
-        {
-            return Lerp(color, color.GetBrightness() >= 0.5f ? Color.Black : Color.White, amount);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the maker's plug-in interfaces: the analyzer window that the host drives, and a bar chart's data source.
+// Stand-in for the maker's plug-in interface: the analyzer window that the host drives.
 using System;
 
 namespace AnalyzerInterface
@@ -13,14 +13,5 @@ namespace AnalyzerInterface
         void SetGroups(string sGroups);
         /// <summary>A symbol sent to a link group.</summary>
         void OnSymbolContextChange(string sGroup, string sSymbol);
-    }
-
-    /// <summary>Price bars of one symbol for a bar chart.</summary>
-    public interface IBarChartProvider
-    {
-        /// <summary>Seconds per bar.</summary>
-        int ChartResolutionSeconds { get; set; }
-        void SubscribeBars(string symbol);
-        void UnSubscribeBars();
     }
 }

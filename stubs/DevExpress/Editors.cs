@@ -136,9 +136,7 @@ namespace DevExpress.XtraEditors
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            HorzAlignment h = Appearance.TextOptions.HAlignment;
             TextFormatFlags flags = TextFormatFlags.VerticalCenter
-                | (h == HorzAlignment.Center ? TextFormatFlags.HorizontalCenter : h == HorzAlignment.Far ? TextFormatFlags.Right : 0)
                 | (Appearance.TextOptions.WordWrap == WordWrap.Wrap ? TextFormatFlags.WordBreak : TextFormatFlags.SingleLine)
                 | (AutoEllipsis ? TextFormatFlags.EndEllipsis : 0) | (UseMnemonic ? 0 : TextFormatFlags.NoPrefix);
             TextRenderer.DrawText(e.Graphics, Text, Font, ClientRectangle, ForeColor, flags);
@@ -791,7 +789,7 @@ namespace DevExpress.XtraEditors
 
 namespace DevExpress.XtraEditors.Controls
 {
-    public enum BorderStyles { Default, NoBorder, Simple, Flat, Style3D }
+    public enum BorderStyles { Default, NoBorder, Flat, Style3D }
     public enum ButtonPredefines { Glyph, Close, Ellipsis, Combo, DropDown, Search, Clear }
     public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
     public enum EditValueChangedFiringMode { Default, Buffered }

@@ -63,12 +63,10 @@ namespace DevExpress.XtraLayout
         public LPadding Spacing { get; set; }
         public Size TextSize { get; set; }
         public bool TextVisible { get; set; } = true;
-        public Locations TextLocation { get; set; }
         public Size MaxSize { get; set; }
         public Size MinSize { get; set; }
         public SizeConstraintsType SizeConstraintsType { get; set; }
         public bool AllowHotTrack { get; set; }
-        public AppearanceObject AppearanceItemCaption { get; } = new AppearanceObject();
         public LayoutControlGroup Parent { get; internal set; }
         public LayoutVisibility Visibility { get => _visibility; set { _visibility = value; Owner?.PerformLayout(); } }
         public Point Location { get => Current.Location; set => _design.Location = value; }
@@ -138,7 +136,7 @@ namespace DevExpress.XtraLayout
         public Control Control { get; set; }
         public ContentAlignment ControlAlignment { get; set; }
 
-        private int TextWidth => TextVisible && !string.IsNullOrEmpty(Text) && (TextLocation == Locations.Default || TextLocation == Locations.Left) ? TextExtent.Width + 3 : 0;
+        private int TextWidth => TextVisible && !string.IsNullOrEmpty(Text) ? TextExtent.Width + 3 : 0;
 
         private Size TextExtent => TextSize.Width == 0 || Owner?.OptionsItemText.TextAlignMode == TextAlignMode.AutoSize ? TextRenderer.MeasureText(Text, Owner?.Font ?? Control.DefaultFont) : TextSize;
 
@@ -177,17 +175,8 @@ namespace DevExpress.XtraLayout
             if (TextVisible && !string.IsNullOrEmpty(Text))
             {
                 Size text = TextExtent;
-                if (TextLocation == Locations.Top || TextLocation == Locations.Bottom)
-                {
-                    bool top = TextLocation == Locations.Top;
-                    _textBounds = new Rectangle(r.X, top ? r.Y : r.Bottom - text.Height, r.Width, text.Height);
-                    r = new Rectangle(r.X, top ? r.Y + text.Height + 3 : r.Y, r.Width, Math.Max(0, r.Height - text.Height - 3));
-                }
-                else
-                {
-                    _textBounds = new Rectangle(r.X, r.Y, text.Width, r.Height);
-                    r = new Rectangle(r.X + text.Width + 3, r.Y, Math.Max(0, r.Width - text.Width - 3), r.Height);
-                }
+                _textBounds = new Rectangle(r.X, r.Y, text.Width, r.Height);
+                r = new Rectangle(r.X + text.Width + 3, r.Y, Math.Max(0, r.Width - text.Width - 3), r.Height);
             }
             if (Control != null)
             {
@@ -197,11 +186,9 @@ namespace DevExpress.XtraLayout
 
         internal override void Paint(Graphics g, Font font, Color fore)
         {
-            HorzAlignment h = AppearanceItemCaption.TextOptions.HAlignment;
             if (!_textBounds.IsEmpty)
             {
-                TextRenderer.DrawText(g, Text, font, _textBounds, fore, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis
-                    | (h == HorzAlignment.Center ? TextFormatFlags.HorizontalCenter : h == HorzAlignment.Far ? TextFormatFlags.Right : 0));
+                TextRenderer.DrawText(g, Text, font, _textBounds, fore, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
             }
         }
     }

@@ -12,9 +12,8 @@ using System.Windows.Forms;
 namespace DevExpress.Utils
 {
     public enum DefaultBoolean { Default, True, False }
-    public enum HorzAlignment { Default, Near, Center, Far }
     public enum WordWrap { Default, Wrap, NoWrap }
-    public enum Locations { Default, Left, Top, Right, Bottom }
+    public enum Locations { Right }
     public enum FormatType { None, Numeric, DateTime, Custom }
     public enum ToolTipIconType { None, Information, Warning, Error }
 
@@ -83,7 +82,6 @@ namespace DevExpress.Utils
     {
         private readonly AppearanceObject _owner;
         private WordWrap _wordWrap;
-        private HorzAlignment _hAlignment;
 
         internal TextOptions(AppearanceObject owner)
         {
@@ -91,7 +89,6 @@ namespace DevExpress.Utils
         }
 
         public WordWrap WordWrap { get => _wordWrap; set { _wordWrap = value; _owner.RaiseChanged(); } }
-        public HorzAlignment HAlignment { get => _hAlignment; set { _hAlignment = value; _owner.RaiseChanged(); } }
     }
 
     public class SerializableAppearanceObject : AppearanceObject
