@@ -32,7 +32,6 @@ namespace AnalyzerInterface
         Weekly,
         Monthly,
         Quarterly,
-        Leaps,
     }
 
     public enum Side

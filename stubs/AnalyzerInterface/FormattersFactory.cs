@@ -87,10 +87,5 @@ namespace AnalyzerInterface
             }
             return GetPriceFormatterCR(baseCode);
         }
-
-        public static PriceFormatterCR GetPriceFormatterCR(IInstrument instrument)
-        {
-            return GetPriceFormatterCR(instrument == null || instrument.BaseCode.Empty ? (short)0 : instrument.BaseCode.Value);
-        }
     }
 }

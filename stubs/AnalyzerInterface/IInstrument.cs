@@ -57,17 +57,11 @@ namespace AnalyzerInterface
     /// <summary>The loaded instruments.</summary>
     public interface IInstrumentsCache : IEnumerable<IInstrument>
     {
-        int Count { get; }
-
         /// <summary>The instrument with this symbol (case-insensitive), or null.</summary>
         IInstrument BySymbol(string symbol);
 
         /// <summary>Adds an instrument, or replaces the one with the same symbol.</summary>
         void Add(IInstrument instrument);
-
-        bool Remove(string symbol);
-
-        void Clear();
 
         /// <summary>The options on an underlying that pass the filter, grouped by expiration date, earliest first.</summary>
         IEnumerable<IGrouping<DateTime, IInstrument>> QueryOptionsInExpirationsGroups(string underlyingSymbol, OptionCategoryFilter filter);

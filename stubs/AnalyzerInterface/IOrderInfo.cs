@@ -63,8 +63,6 @@ namespace AnalyzerInterface
         bool PricePinned { get; set; }
         /// <summary>Value of one point of price (an option's contract size; 1 without option legs).</summary>
         double BigPoint { get; set; }
-        /// <summary>What the real position being closed cost (RealPositionSpread.TradeCost).</summary>
-        double RealPositionCost { get; set; }
         double MinMove { get; set; }
         int BaseCode { get; set; }
         double Last { get; set; }
@@ -276,10 +274,6 @@ namespace AnalyzerInterface
     /// (EquityOption for a stock and option account, Future for a futures account).</summary>
     public class AccountData
     {
-        public AccountData()
-        {
-        }
-
         public AccountData(string account, InstrumentType type)
         {
             Account = account;

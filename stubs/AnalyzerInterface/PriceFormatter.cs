@@ -133,21 +133,6 @@ namespace AnalyzerInterface
             return true;
         }
 
-        public double ParsePrice(string text)
-        {
-            double price;
-            if (!TryParsePrice(text, out price))
-                throw new FormatException("Not a price: " + text);
-            return price;
-        }
-
-        /// <summary>The price rounded to the nearest increment and kept within MinValue and MaxValue.</summary>
-        public double AdjustPrice(double price)
-        {
-            double rounded = MathHelper.AdjustPriceToIncrement(price, (double)Increment);
-            return Math.Max(MinValue, Math.Min(MaxValue, rounded));
-        }
-
         private static long Gcd(long a, long b)
         {
             while (b != 0)

@@ -6,7 +6,6 @@ namespace AnalyzerInterface
 {
     public interface ISpreadLeg
     {
-        int Id { get; set; }
         /// <summary>The leg's instrument.</summary>
         IInstrument DataRow { get; }
         /// <summary>Signed quantity: positive bought, negative sold.</summary>
@@ -90,15 +89,6 @@ namespace AnalyzerInterface
     /// <summary>A spread whose price the user set (it becomes the order's limit and stop price).</summary>
     public class UserPricedSpread : Spread
     {
-        public UserPricedSpread()
-        {
-        }
-
-        public UserPricedSpread(ISpread other, double userPrice) : base(other)
-        {
-            UserPrice = userPrice;
-        }
-
         public double UserPrice { get; set; }
     }
 
@@ -107,12 +97,6 @@ namespace AnalyzerInterface
     {
         public RealPositionLeg(IInstrument instrument, int quantity) : base(instrument, quantity)
         {
-        }
-
-        public int Quantity
-        {
-            get { return Ratio; }
-            set { Ratio = value; }
         }
 
         public override ISpreadLeg Clone()

@@ -6,12 +6,7 @@ namespace AnalyzerInterface
 {
     public interface ISynchronized<out T>
     {
-        /// <summary>The field's name (e.g. "Last").</summary>
-        string Name { get; }
         T Value { get; }
-        /// <summary>True while no value has been set.</summary>
-        bool Empty { get; }
-        event EventHandler Changed;
     }
 
     /// <summary>A field value; setting a different value (or the first value) raises Changed.</summary>
@@ -24,12 +19,6 @@ namespace AnalyzerInterface
         public Synchronized(string name)
         {
             Name = name;
-        }
-
-        public Synchronized(string name, T value) : this(name)
-        {
-            _value = value;
-            _empty = false;
         }
 
         public string Name { get; private set; }

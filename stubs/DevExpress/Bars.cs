@@ -16,9 +16,9 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraBars
 {
-    public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
+    public enum BarItemVisibility { Always, Never, OnlyInRuntime }
     public enum BarStaticItemSize { None, Content, Spring }
-    public enum BarItemLinkAlignment { Default, Left, Right }
+    public enum BarItemLinkAlignment { Right }
 
     public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
 
@@ -195,7 +195,6 @@ namespace DevExpress.XtraBars
         private readonly List<BaseEdit> _editors = new List<BaseEdit>();
         private object _editValue;
 
-        public event EventHandler EditValueChanged;
         public RepositoryItem Edit { get; set; }
         public int EditWidth { get; set; } = 100;
 
@@ -206,7 +205,6 @@ namespace DevExpress.XtraBars
             {
                 _editValue = value;
                 _editors.ForEach(e => e.EditValue = value);
-                EditValueChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -333,11 +331,11 @@ namespace DevExpress.XtraBars.Navigation
 
 namespace DevExpress.XtraBars.Ribbon
 {
-    public enum RibbonControlStyle { Default, Office2007, Office2010, Office2013 }
-    public enum RibbonQuickAccessToolbarLocation { Default, Above, Below, Hidden }
+    public enum RibbonControlStyle { Office2010 }
+    public enum RibbonQuickAccessToolbarLocation { Hidden }
     public enum ItemCheckMode { None, SingleCheck, SingleRadio, Multiple }
-    public enum GallerySizeMode { None, Vertical, Both }
-    public enum ShowScrollBar { Auto, Show, Hide }
+    public enum GallerySizeMode { Vertical, Both }
+    public enum ShowScrollBar { Show, Hide }
 
     public class RibbonForm : XtraForm
     {

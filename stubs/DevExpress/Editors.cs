@@ -15,7 +15,7 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors
 {
-    public enum ImageLocation { Default, TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight }
+    public enum ImageLocation { TopLeft, MiddleCenter }
 
     public static class XtraMessageBox
     {
@@ -495,12 +495,6 @@ namespace DevExpress.XtraEditors
             set => EditValue = value >= 0 && value < Properties.Items.Count ? ItemValue(Properties.Items[value]) : null;
         }
 
-        public object SelectedItem
-        {
-            get => SelectedIndex < 0 ? null : Properties.Items[SelectedIndex];
-            set => EditValue = ItemValue(value);
-        }
-
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemComboBox();
 
         internal static object ItemValue(object item) => item is ImageComboBoxItem i ? i.Value : item;
@@ -542,12 +536,6 @@ namespace DevExpress.XtraEditors
     {
 
         public new RepositoryItemDateEdit Properties => (RepositoryItemDateEdit)base.Properties;
-
-        public DateTime DateTime
-        {
-            get => EditValue is DateTime d ? d : DateTime.MinValue;
-            set => EditValue = value;
-        }
 
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemDateEdit();
 
@@ -591,8 +579,6 @@ namespace DevExpress.XtraEditors
 
         public new RepositoryItemSpinEdit Properties => (RepositoryItemSpinEdit)base.Properties;
 
-        public event EventHandler ValueChanged;
-
         public decimal Value
         {
             get => EditValue is decimal d ? d : 0m;
@@ -613,12 +599,6 @@ namespace DevExpress.XtraEditors
         }
 
         internal override object ParseText(string text) => decimal.TryParse(text, NumberStyles.Number, CultureInfo.CurrentCulture, out decimal d) ? d : EditValue;
-
-        protected override void OnEditValueChanged()
-        {
-            base.OnEditValueChanged();
-            ValueChanged?.Invoke(this, EventArgs.Empty);
-        }
 
         public void Spin(int direction) => Value += direction * Properties.Increment;
 
@@ -789,10 +769,10 @@ namespace DevExpress.XtraEditors
 
 namespace DevExpress.XtraEditors.Controls
 {
-    public enum BorderStyles { Default, NoBorder, Flat, Style3D }
-    public enum ButtonPredefines { Glyph, Close, Ellipsis, Combo, DropDown, Search, Clear }
+    public enum BorderStyles { Default, NoBorder }
+    public enum ButtonPredefines { Glyph, Ellipsis, Combo, DropDown }
     public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
-    public enum EditValueChangedFiringMode { Default, Buffered }
+    public enum EditValueChangedFiringMode { Default }
 
     public delegate void ButtonPressedEventHandler(object sender, ButtonPressedEventArgs e);
 

@@ -39,8 +39,8 @@ namespace DevExpress.XtraLayout.Utils
 
 namespace DevExpress.XtraLayout
 {
-    public enum SizeConstraintsType { Default, SupportHorzAlignment, Custom }
-    public enum TextAlignMode { AlignInLayoutControl, AlignInGroups, AlignInGroupsRecursive, CustomSize, AutoSize }
+    public enum SizeConstraintsType { Custom }
+    public enum TextAlignMode { AlignInLayoutControl, AutoSize }
 
     public class LayoutControlOptions
     {
@@ -71,7 +71,6 @@ namespace DevExpress.XtraLayout
         public LayoutVisibility Visibility { get => _visibility; set { _visibility = value; Owner?.PerformLayout(); } }
         public Point Location { get => Current.Location; set => _design.Location = value; }
         public Size Size { get => Current.Size; set => _design.Size = value; }
-        public int Y { get => Current.Y; set => _design.Y = value; }
         public int Width { get => Current.Width; set => _design.Width = value; }
         public int Height { get => Current.Height; set => _design.Height = value; }
 

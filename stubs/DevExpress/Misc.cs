@@ -79,20 +79,10 @@ namespace DevExpress.XtraWaitForm
             SetStyle(ControlStyles.ResizeRedraw, true);
         }
 
-        public virtual void SetCaption(string caption)
-        {
-            _caption = caption;
-            Invalidate();
-        }
-
         public virtual void SetDescription(string description)
         {
             _description = description;
             Invalidate();
-        }
-
-        public virtual void ProcessCommand(Enum cmd, object arg)
-        {
         }
 
         protected override void OnPaint(PaintEventArgs e)

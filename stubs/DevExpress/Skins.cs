@@ -88,7 +88,7 @@ namespace DevExpress.Skins
         }
     }
 
-    public enum SkinImageStretch { NoResize, Tile, Stretch }
+    public enum SkinImageStretch { Stretch }
 
     public class SkinElement
     {
@@ -122,7 +122,6 @@ namespace DevExpress.Skins
     {
         private readonly List<SkinContainer> _list = new List<SkinContainer>();
 
-        public int Count => _list.Count;
         public SkinContainer this[string name] => _list.Find(s => s.SkinName == name);
 
         internal void Add(SkinContainer skin)

@@ -14,8 +14,8 @@ namespace DevExpress.Utils
     public enum DefaultBoolean { Default, True, False }
     public enum WordWrap { Default, Wrap, NoWrap }
     public enum Locations { Right }
-    public enum FormatType { None, Numeric, DateTime, Custom }
-    public enum ToolTipIconType { None, Information, Warning, Error }
+    public enum FormatType { None, Numeric }
+    public enum ToolTipIconType { None, Warning }
 
     public class AppearanceObject
     {
@@ -204,7 +204,7 @@ namespace DevExpress.Utils
 
 namespace DevExpress.Utils.Drawing
 {
-    public enum ImageLayoutMode { Default, Stretch, ZoomInside, ForceScaledAndCrop, MiddleCenter }
+    public enum ImageLayoutMode { ForceScaledAndCrop }
 }
 
 namespace DevExpress.Utils.Frames

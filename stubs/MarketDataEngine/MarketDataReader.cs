@@ -23,18 +23,10 @@ namespace MarketDataEngine
 
         public event DataTickEventHandler DataTick;
 
-        public IList<string> Fields { get { return _fields.AsReadOnly(); } }
-        public IList<string> Symbols { get { lock (_symbols) return _symbols.ToList(); } }
-
         public void AddField(string fieldName)
         {
             if (!_fields.Contains(fieldName))
                 _fields.Add(fieldName);
-        }
-
-        public void RemoveField(string fieldName)
-        {
-            _fields.Remove(fieldName);
         }
 
         public void AddSymbol(string symbol)
@@ -49,12 +41,6 @@ namespace MarketDataEngine
             IInstrument inst = _cache.BySymbol(symbol);
             if (inst != null)
                 Raise(inst);
-        }
-
-        public void RemoveSymbol(string symbol)
-        {
-            lock (_symbols)
-                _symbols.Remove(symbol ?? "");
         }
 
         public void RemoveAllSymbols()

@@ -10,7 +10,7 @@ namespace MarketDataEngine
     /// <summary>A set of spreads and a list of indicator handlers. Refresh (and, when live and subscribed, every quote
     /// change of a leg or its underlying, and the engine's pricing changes) computes each handler for each spread and
     /// raises SpreadTick with the spread, its values (named by the handlers' FieldName) and its SpreadID as Tag. The
-    /// column choice (the handlers' field names) is kept in FilePath.</summary>
+    /// column choice (the handlers' field names) is read from FilePath.</summary>
     public class MarketDataSpreadCalculator : IDisposable
     {
         private readonly List<ISpread> _spreads = new List<ISpread>();
@@ -24,7 +24,7 @@ namespace MarketDataEngine
         }
 
         /// <param name="live">Follow the legs' quotes (else values change only on Refresh).</param>
-        /// <param name="filePath">Where the column choice is kept (null: not kept).</param>
+        /// <param name="filePath">Where the column choice is read from (null: none).</param>
         public MarketDataSpreadCalculator(bool live, string filePath)
         {
             Live = live;
@@ -42,8 +42,6 @@ namespace MarketDataEngine
         public List<HandlerBase> Handlers { get; private set; }
         /// <summary>The handlers that may be chosen as columns.</summary>
         public List<HandlerBase> AvailableHandlers { get; private set; }
-        public IList<ISpread> Spreads { get { return _spreads.AsReadOnly(); } }
-        public bool Subscribed { get { return _subscribed; } }
 
         public event DataTickEventHandler SpreadTick;
 
@@ -76,35 +74,6 @@ namespace MarketDataEngine
                 Refresh(false);
         }
 
-        public bool RemoveHandler(HandlerBase handler)
-        {
-            return Handlers.Remove(handler);
-        }
-
-        public bool RemoveHandler(string fieldName)
-        {
-            return Handlers.RemoveAll(h => h.FieldName == fieldName) > 0;
-        }
-
-        public HandlerBase GetHandler(string fieldName)
-        {
-            return Handlers.FirstOrDefault(h => h.FieldName == fieldName);
-        }
-
-        /// <summary>Shows these available handlers, in this order, saves the choice and recomputes.</summary>
-        public void SetHandlers(IEnumerable<string> fieldNames)
-        {
-            Handlers.Clear();
-            foreach (string name in fieldNames)
-            {
-                var h = AvailableHandlers.FirstOrDefault(a => a.FieldName == name);
-                if (h != null && !Handlers.Contains(h))
-                    Handlers.Add(h);
-            }
-            SaveHandlers();
-            Refresh(false);
-        }
-
         /// <summary>Offers the available handlers and shows the ones saved in FilePath, else the defaults.</summary>
         public void InitHandlers(IEnumerable<HandlerBase> available, IEnumerable<string> defaults)
         {
@@ -129,17 +98,6 @@ namespace MarketDataEngine
                 if (h != null && !Handlers.Contains(h))
                     Handlers.Add(h);
             }
-        }
-
-        /// <summary>Writes the shown handlers' field names to FilePath, one a line.</summary>
-        public void SaveHandlers()
-        {
-            if (string.IsNullOrEmpty(FilePath))
-                return;
-            string dir = Path.GetDirectoryName(FilePath);
-            if (!string.IsNullOrEmpty(dir))
-                Directory.CreateDirectory(dir);
-            File.WriteAllLines(FilePath, Handlers.Select(h => h.FieldName));
         }
 
         #endregion

@@ -104,16 +104,5 @@ namespace MarketDataEngine
             }
             return (lo + hi) / 2;
         }
-
-        /// <summary>Probability that a log-normal price ends below target after the given days.</summary>
-        public static double ProbabilityBelow(double price, double target, double volatility, double days)
-        {
-            if (price <= 0 || target <= 0)
-                return target <= 0 ? 0 : 1;
-            double sd = volatility * Math.Sqrt(Math.Max(0, days) / DaysPerYear);
-            if (sd <= 0)
-                return target >= price ? 1 : 0;
-            return OCClass2010.CND_BL(Math.Log(target / price) / sd);
-        }
     }
 }

@@ -100,11 +100,6 @@ namespace MarketDataEngine
             get { return Strategies.Keys.ToList(); }
         }
 
-        public IList<string> GetStrategies(MarketOutlook outlook)
-        {
-            return Strategies[outlook].Select(s => s.Key).ToList();
-        }
-
         /// <summary>The outlook's strategies for each of the first expirations of the underlying's options.</summary>
         public List<KeyValuePair<string, ISpread>> BuildSpreads(MarketOutlook outlook, IInstrument underlying, IEnumerable<IInstrument> options, double price, int expirations)
         {
@@ -244,18 +239,6 @@ namespace MarketDataEngine
             foreach (var root in rows.Where(r => r.Type == InstrumentType.Future && r.Underlying.Length > 0)
                 .Select(r => InstrumentHelper.MakeInternalFutureRoot(r.Underlying)).Distinct())
                 yield return new SymbolInfo { Symbol = root, Description = "Futures " + InstrumentHelper.GetFutureRootFromInternal(root), Type = InstrumentType.FutureRoot };
-        }
-
-        /// <summary>Underlyings (stocks, indexes, futures, future roots as "@ROOT") whose symbol starts with the text,
-        /// then those whose description holds it, at most max.</summary>
-        public IList<SymbolInfo> Search(string text, int max)
-        {
-            text = (text ?? "").Trim();
-            var all = All().ToList();
-            return all.Where(s => s.Symbol.StartsWith(text, StringComparison.OrdinalIgnoreCase))
-                .Concat(all.Where(s => !s.Symbol.StartsWith(text, StringComparison.OrdinalIgnoreCase)
-                    && (s.Description ?? "").IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0))
-                .Take(Math.Max(0, max)).ToList();
         }
 
         /// <summary>The symbol (options too), or null when the feed does not know it.</summary>

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq;
 using AnalyzerInterface;
 
 namespace MarketDataEngine
@@ -62,18 +61,12 @@ namespace MarketDataEngine
 
         /// <summary>The instrument that ticked (reader ticks), null for spread ticks.</summary>
         public IInstrument Instrument { get; private set; }
-        public string Symbol { get { return Instrument != null ? Instrument.Symbol.Value : null; } }
         /// <summary>The spread whose values were computed (calculator ticks).</summary>
         public ISpread Spread { get; private set; }
         /// <summary>One NVP per field (reader) or per handler, named by the handler's FieldName (calculator).</summary>
         public List<NVP> Values { get; private set; }
         /// <summary>For calculator ticks the spread's SpreadID (an int).</summary>
         public object Tag { get; private set; }
-
-        public NVP this[string field]
-        {
-            get { return Values.FirstOrDefault(v => v.Field == field); }
-        }
     }
 
     public delegate void DataTickEventHandler(DataTickEventArgs e);
@@ -99,7 +92,6 @@ namespace MarketDataEngine
         public string Symbol { get; private set; }
         public string Error { get; private set; }
         public object UserData { get; private set; }
-        public bool Cancelled { get; set; }
     }
 
     /// <summary>Loads option chains.</summary>
@@ -152,8 +144,6 @@ namespace MarketDataEngine
     public interface ISpreadWithValues
     {
         ISpread Spread { get; }
-        List<NVP> Values { get; }
-        object Tag { get; }
     }
 
     public class SpreadWithValues : ISpreadWithValues

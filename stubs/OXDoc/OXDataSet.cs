@@ -71,16 +71,6 @@ namespace OXDoc
             return column;
         }
 
-        public TRow this[int index]
-        {
-            get { return (TRow)Rows[index]; }
-        }
-
-        public int Count
-        {
-            get { return Rows.Count; }
-        }
-
         public new TRow NewRow()
         {
             return (TRow)base.NewRow();
@@ -165,9 +155,6 @@ namespace OXDoc
                 AddColumn("AC_ShowAlias", typeof(bool), false);
             }
 
-            public DataColumn AC_AccountColumn { get { return Columns["AC_Account"]; } }
-            public DataColumn AC_TypeColumn { get { return Columns["AC_Type"]; } }
-            public DataColumn AC_UserColumn { get { return Columns["AC_User"]; } }
             public DataColumn AC_AliasColumn { get { return Columns["AC_Alias"]; } }
             public DataColumn AC_ShowAliasColumn { get { return Columns["AC_ShowAlias"]; } }
 
@@ -209,14 +196,7 @@ namespace OXDoc
                 AddColumn("RP_OpenTime", typeof(DateTime));
             }
 
-            public DataColumn RP_AccountColumn { get { return Columns["RP_Account"]; } }
-            public DataColumn RP_SymbolColumn { get { return Columns["RP_Symbol"]; } }
-            public DataColumn RP_UnderlyingColumn { get { return Columns["RP_Underlying"]; } }
-            public DataColumn RP_TypeColumn { get { return Columns["RP_Type"]; } }
             public DataColumn RP_QuantityColumn { get { return Columns["RP_Quantity"]; } }
-            public DataColumn RP_AvgPriceColumn { get { return Columns["RP_AvgPrice"]; } }
-            public DataColumn RP_CNTRSIZEColumn { get { return Columns["RP_CNTRSIZE"]; } }
-            public DataColumn RP_OpenTimeColumn { get { return Columns["RP_OpenTime"]; } }
 
             public RealPositionsRow FindByAccountSymbol(string account, string symbol)
             {
@@ -281,8 +261,6 @@ namespace OXDoc
             }
 
             public DataColumn OR_OrderIdColumn { get { return Columns["OR_OrderId"]; } }
-            public DataColumn OR_StatusColumn { get { return Columns["OR_Status"]; } }
-            public DataColumn OR_IsOpenColumn { get { return Columns["OR_IsOpen"]; } }
 
             public OrdersRow FindByOR_OrderId(string orderId)
             {

@@ -37,9 +37,6 @@ namespace OXDoc
         /// <summary>The positions in a symbol, one per account that holds it.</summary>
         IList<PositionInfo> GetPositions(string symbol);
 
-        /// <summary>The account's position in a symbol, null when none.</summary>
-        PositionInfo GetPosition(string symbol, string account);
-
         /// <summary>Net signed quantity held in a symbol by the account, or by all accounts when account is null.</summary>
         int GetQuantity(string symbol, string account = null);
 
@@ -81,12 +78,6 @@ namespace OXDoc
         public IList<PositionInfo> GetPositions(string symbol)
         {
             return CurrentRows.Where(r => Same(r.RP_Symbol, symbol) && r.RP_Quantity != 0).Select(ToInfo).ToList();
-        }
-
-        public PositionInfo GetPosition(string symbol, string account)
-        {
-            return CurrentRows.Where(r => Same(r.RP_Symbol, symbol) && r.RP_Account == account && r.RP_Quantity != 0)
-                .Select(ToInfo).FirstOrDefault();
         }
 
         public int GetQuantity(string symbol, string account = null)

@@ -13,17 +13,6 @@ namespace OptionsCache
         private readonly Dictionary<string, IInstrument> _bySymbol = new Dictionary<string, IInstrument>(StringComparer.OrdinalIgnoreCase);
         private readonly List<IInstrument> _list = new List<IInstrument>();
 
-        public int Count
-        {
-            get
-            {
-                lock (_lock)
-                {
-                    return _list.Count;
-                }
-            }
-        }
-
         public IInstrument BySymbol(string symbol)
         {
             if (string.IsNullOrEmpty(symbol))
@@ -80,31 +69,6 @@ namespace OptionsCache
                     if (InstrumentHelper.IsOption(o) && string.Equals(o.UnderlyingSymbol.Value, symbol, StringComparison.OrdinalIgnoreCase))
                         o.Underlying = instrument;
                 }
-            }
-        }
-
-        public bool Remove(string symbol)
-        {
-            IInstrument instrument = BySymbol(symbol);
-            if (instrument == null)
-                return false;
-            lock (_lock)
-            {
-                instrument.FieldChanged -= Instrument_FieldChanged;
-                _bySymbol.Remove(instrument.Symbol.Value);
-                _list.Remove(instrument);
-            }
-            return true;
-        }
-
-        public void Clear()
-        {
-            lock (_lock)
-            {
-                foreach (var instrument in _list)
-                    instrument.FieldChanged -= Instrument_FieldChanged;
-                _list.Clear();
-                _bySymbol.Clear();
             }
         }
 

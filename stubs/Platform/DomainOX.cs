@@ -50,13 +50,6 @@ namespace TradeStation.Domain.OX.Managed
             }
         }
 
-        public void Clear()
-        {
-            _value = default(T);
-            _hasValue = false;
-            OnPropertyChanged("Value");
-        }
-
         public override string ToString()
         {
             return _hasValue && _value != null ? _value.ToString() : "";

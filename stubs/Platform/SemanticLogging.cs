@@ -1,6 +1,5 @@
-// Stand-in for the platform's semantic-logging event source: window events written to the log and kept in memory.
+// Stand-in for the platform's semantic-logging event source: window events written to the log.
 using System;
-using System.Collections.Generic;
 using AnalyzerInterface;
 
 namespace TradeStation.SemanticLogging
@@ -25,37 +24,13 @@ namespace TradeStation.SemanticLogging
         }
     }
 
-    /// <summary>Base of the event sources: each event goes to the log and to the Events list.</summary>
+    /// <summary>Base of the event sources: each event goes to the log.</summary>
     public abstract class EventSourceBase
     {
-        private readonly List<EventEntry> _events = new List<EventEntry>();
-
-        public IList<EventEntry> Events
-        {
-            get
-            {
-                lock (_events)
-                {
-                    return _events.ToArray();
-                }
-            }
-        }
-
-        public event EventHandler<EventEntry> EventWritten;
-
         protected void WriteEvent(string eventName, params object[] payload)
         {
             var entry = new EventEntry(eventName, payload);
-            lock (_events)
-            {
-                _events.Add(entry);
-            }
             LogHelper.GetLogger("SemanticLogging").Info(entry.ToString());
-            EventHandler<EventEntry> handler = EventWritten;
-            if (handler != null)
-            {
-                handler(this, entry);
-            }
         }
     }
 }

@@ -49,11 +49,6 @@ namespace TradeStation.WinForms.Controls
             get { return Controls; }
         }
 
-        public Form Owner
-        {
-            get { return _owner; }
-        }
-
         private void PlaceAtCorner()
         {
             Location = new Point(System.Math.Max(0, _owner.ClientSize.Width - Width - 2), 2);

@@ -7,7 +7,6 @@ namespace Gigasoft.ProEssentials.Enums
         hsTableAnnotation,
         hsGraphAnnotation,
         hsXAxis,
-        hsYAxis,
         hsGraphInfo,
         hsLegendInfo,
         hsGraphBackground
@@ -31,35 +30,35 @@ namespace Gigasoft.ProEssentials.Enums
     public enum AnnotationHotSpot { None, AnnotationLine, AnnotationY, LowerLeft }
     public enum LegendAnnotationType { None, lsLineSample, asHotSpotArrow, LargeCross }
     public enum TAJustification { TAJustificationLeft, TAJustificationCenter, TAJustificationRight }
-    public enum SGraphTALocation { TALocationTopLeftMax, TALocationTopRight, TALocationBottomLeft }
-    public enum TAMoveable { TAMoveableNone, TAMoveableColumns }
+    public enum SGraphTALocation { TALocationTopLeftMax }
+    public enum TAMoveable { TAMoveableColumns }
     public enum LineAnnotationType { ThinSolid, Dot, Dash, AtMaximum }
     public enum AnnotationInFront { ShowLineInFrontOfGraph, Behind }
     public enum LineType { ThinSolid, MediumSolid, ExtraThickSolid, Dots_Small }
-    public enum MenuControl { Show, Hide }
+    public enum MenuControl { Hide }
     public enum CustomMenuState { Normal, Checked, Grayed }
-    public enum PlotGradientStyle { NoGradient, BackwardDiagonal }
-    public enum BevelStyle { None, Raised }
-    public enum SplineBevelStyle { None, Raised }
-    public enum DataShadows { None, Shadows }
-    public enum SGraphPlottingMethod { Line, Point, Area, Spline }
-    public enum ThreeDGraphPlottingMethod { Surface, BarGraphXY }
-    public enum GridLineControl { Both, YAxis, XAxis, NoGrid }
+    public enum PlotGradientStyle { BackwardDiagonal }
+    public enum BevelStyle { Raised }
+    public enum SplineBevelStyle { Raised }
+    public enum DataShadows { Shadows }
+    public enum SGraphPlottingMethod { Line }
+    public enum ThreeDGraphPlottingMethod { BarGraphXY }
+    public enum GridLineControl { Both, YAxis, XAxis }
     public enum GridStyle { Thin, Dot }
-    public enum AllowZooming { None, Horizontal }
-    public enum LegendStyle { TwoLine, OneLineInsideAxis }
-    public enum QuickStyle { LightInset, MediumInset, DarkNoBorder }
-    public enum TextShadows { NoShadows, ShadowedText }
-    public enum FontSize { Small, Medium, Large }
-    public enum DataPrecision { NoDecimals, OneDecimal, TwoDecimals }
-    public enum RenderEngine { Gdi, GdiPlus }
-    public enum ShadingStyle { White, DataColor }
-    public enum ShowBoundingBox { Never, DefaultOnReset }
-    public enum RotationDetail { WireFrame, Solid }
-    public enum RotationIncrement { Default, Fast }
-    public enum AllowUserInterface { All, Customize, None }
-    public enum ExportSizeDef { UseDialog, UseSimpleDialog }
-    public enum ManualScaleControl { None, Min, Max, Both }
-    public enum MultiAxisStyle { GroupAllAxes, SeparateAxes }
-    public enum MultiAxesSeparators { None, Thin }
+    public enum AllowZooming { None }
+    public enum LegendStyle { OneLineInsideAxis }
+    public enum QuickStyle { MediumInset, DarkNoBorder }
+    public enum TextShadows { ShadowedText }
+    public enum FontSize { Medium, Large }
+    public enum DataPrecision { TwoDecimals }
+    public enum RenderEngine { GdiPlus }
+    public enum ShadingStyle { DataColor }
+    public enum ShowBoundingBox { DefaultOnReset }
+    public enum RotationDetail { Solid }
+    public enum RotationIncrement { Default }
+    public enum AllowUserInterface { Customize }
+    public enum ExportSizeDef { UseSimpleDialog }
+    public enum ManualScaleControl { Both }
+    public enum MultiAxisStyle { SeparateAxes }
+    public enum MultiAxesSeparators { Thin }
 }

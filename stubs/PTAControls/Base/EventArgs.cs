@@ -62,10 +62,6 @@ namespace PTAControls
     /// <summary>Cancel one order (OrderId set) or all orders, for one symbol when Symbol is set.</summary>
     public class CancelOrderEventArg : EventArgs
     {
-        public CancelOrderEventArg()
-        {
-        }
-
         public CancelOrderEventArg(string orderId, string symbol = null, bool includeGTC = false)
         {
             OrderId = orderId;
@@ -83,10 +79,6 @@ namespace PTAControls
     /// <summary>A working order to replace, duplicate or reverse: its spread and its order fields.</summary>
     public class CancelReplaceEventArg : EventArgs
     {
-        public CancelReplaceEventArg()
-        {
-        }
-
         public CancelReplaceEventArg(string orderId, ISpread spread)
         {
             OrderId = orderId;

@@ -177,12 +177,6 @@ namespace PTAControls.ChainsFilter
 
         public event FilterChangedEventHandler FilterChanged;
 
-        /// <summary>The popup's filter control.</summary>
-        public PopupFilterControl FilterControl
-        {
-            get { return _filterControl; }
-        }
-
         public override void ShowPopup()
         {
             if (EditValue is FilterResult)

@@ -188,11 +188,6 @@ namespace PTAControls
             _grid.Invalidate();
         }
 
-        public string EmptyText
-        {
-            get { return _emptyText; }
-        }
-
         private void DetachSpreads()
         {
             if (_calculator != null)

@@ -30,21 +30,15 @@ namespace PTAControls
     /// hands a chosen result out with CopyToTheoretical.</summary>
     public interface ISearchControlDataModel
     {
-        string Symbol { get; }
         IList<SpreadSearchResult> Results { get; }
-        IList<string> Categories { get; }
         /// <summary>The category searched; setting another raises CategoryChanged.</summary>
         string SelectedCategory { get; set; }
         void SetCategories(IEnumerable<string> categories, string selected);
         void SetResults(string symbol, IEnumerable<SpreadSearchResult> results);
-        void SetResults(string symbol, IEnumerable<ISpread> spreads);
-        void Clear();
         /// <summary>Raises CopyToTheoretical with the spread.</summary>
         void CopyToTheoreticalPositions(ISpread spread);
         /// <summary>Asks for a new search (the panel's Search button), with the symbol shown.</summary>
         void RequestSearch();
-        event EventHandler ResultsChanged;
-        event EventHandler CategoriesChanged;
         event EventHandler CategoryChanged;
         event EventHandler SearchRequested;
         event CopyToTheoreticalDelegate CopyToTheoretical;
@@ -96,16 +90,6 @@ namespace PTAControls
             if (results != null)
                 _results.AddRange(results.Where(r => r != null && r.Spread != null));
             Raise(ResultsChanged);
-        }
-
-        public void SetResults(string symbol, IEnumerable<ISpread> spreads)
-        {
-            SetResults(symbol, spreads == null ? null : spreads.Select(s => new SpreadSearchResult(s)));
-        }
-
-        public void Clear()
-        {
-            SetResults(Symbol, (IEnumerable<SpreadSearchResult>)null);
         }
 
         public void CopyToTheoreticalPositions(ISpread spread)

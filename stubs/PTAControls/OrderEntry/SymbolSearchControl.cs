@@ -158,12 +158,6 @@ namespace PTAControls.Controls.SymbolSearchControl
 
         public event SymbolSelectedEventHandler SymbolSelected;
 
-        /// <summary>The matching symbols of the last search.</summary>
-        public IList<string> Results
-        {
-            get { return _results.Items.Cast<object>().Select(o => o.ToString()).ToList(); }
-        }
-
         /// <summary>Lists the instruments that match the text and pass the options filter.</summary>
         public void Search(string text)
         {
