@@ -114,11 +114,6 @@ namespace AnalyzerInterface
             return spread.Legs.Any(l => InstrumentHelper.IsIndex(l.DataRow));
         }
 
-        public static bool HasFutureLeg(ISpread spread)
-        {
-            return spread.Legs.Any(l => InstrumentHelper.IsFuture(l.DataRow));
-        }
-
         public static bool IsSingleStock(ISpread spread)
         {
             return spread.Legs.Count == 1 && InstrumentHelper.IsStock(spread.Legs[0].DataRow);

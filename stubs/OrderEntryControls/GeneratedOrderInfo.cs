@@ -57,12 +57,6 @@ namespace OrderEntryControls.ViewModel
         public object MaxReward { get; private set; }
         public object MaxRisk { get; private set; }
 
-        /// <summary>Whether quotes still move the limit price.</summary>
-        public bool FollowsQuotes
-        {
-            get { return _followQuotes; }
-        }
-
         /// <summary>From now on quotes no longer replace the prices on the bar (they are still shown).</summary>
         public void StopDataUpdate()
         {

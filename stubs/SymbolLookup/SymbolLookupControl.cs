@@ -132,12 +132,6 @@ namespace SymbolLookup
         public string Password { get; set; }
         public string UserId { get; set; }
 
-        /// <summary>The recent symbols, newest first.</summary>
-        public IList<string> MruSymbols
-        {
-            get { return _mru.Symbols.AsReadOnly(); }
-        }
-
         /// <summary>The other lookup shares this one's recent symbols, symbols file and market data.</summary>
         public void BindData(SymbolLookupControl other)
         {

@@ -123,11 +123,6 @@ namespace PTAControls.Controls.SettingsControl
 
         public SettingsDataTable Settings { get; }
 
-        public static SettingInfo GetInfo(string name)
-        {
-            return Infos.FirstOrDefault(i => i.Name == name);
-        }
-
         public class SettingsDataTable : DataTable
         {
             public SettingsDataTable() : base("Settings")
@@ -152,9 +147,6 @@ namespace PTAControls.Controls.SettingsControl
             protected override Type GetRowType() => typeof(SettingsRow);
             protected override DataRow NewRowFromBuilder(DataRowBuilder builder) => new SettingsRow(builder);
 
-            public DataColumn WorkspaceSaveOnExitColumn => Columns["WorkspaceSaveOnExit"];
-            public DataColumn ShowDelayedDataWarningColumn => Columns["ShowDelayedDataWarning"];
-            public DataColumn LongTipsColumn => Columns["LongTips"];
             public DataColumn SymbolSelectorMruSizeColumn => Columns["SymbolSelectorMruSize"];
             public DataColumn FractionsAsDecimalsColumn => Columns["FractionsAsDecimals"];
             public DataColumn GreeksDecimalsColumn => Columns["GreeksDecimals"];
@@ -176,42 +168,19 @@ namespace PTAControls.Controls.SettingsControl
             public DataColumn PricingModelColumn => Columns["PricingModel"];
             public DataColumn InterestRateTypeColumn => Columns["InterestRateType"];
             public DataColumn InterestRateFixedValueColumn => Columns["InterestRateFixedValue"];
-            public DataColumn InterestRateAutoValueColumn => Columns["InterestRateAutoValue"];
             public DataColumn InterestRateAllowTrimColumn => Columns["InterestRateAllowTrim"];
             public DataColumn InterestRateSliderPosColumn => Columns["InterestRateSliderPos"];
             public DataColumn InterestRateTrimValueColumn => Columns["InterestRateTrimValue"];
             public DataColumn InterestRateFromColumn => Columns["InterestRateFrom"];
             public DataColumn InterestRateToColumn => Columns["InterestRateTo"];
             public DataColumn StockVolatilityAdjustmentColumn => Columns["StockVolatilityAdjustment"];
-            public DataColumn ExcludeOptionsWithZeroBidPricesColumn => Columns["ExcludeOptionsWithZeroBidPrices"];
-            public DataColumn ExcludeOptionsWithZeroOpenInterestColumn => Columns["ExcludeOptionsWithZeroOpenInterest"];
-            public DataColumn ExcludeOptionsOutsideOfStrikeProximityColumn => Columns["ExcludeOptionsOutsideOfStrikeProximity"];
             public DataColumn GraphTypeColumn => Columns["GraphType"];
             public DataColumn NumPlotsColumn => Columns["NumPlots"];
-            public DataColumn Plot1DateColumn => Columns["Plot1Date"];
-            public DataColumn Plot2DateColumn => Columns["Plot2Date"];
-            public DataColumn Plot3DateColumn => Columns["Plot3Date"];
-            public DataColumn Plot4DateColumn => Columns["Plot4Date"];
             public DataColumn Plot1ColorColumn => Columns["Plot1Color"];
             public DataColumn Plot2ColorColumn => Columns["Plot2Color"];
             public DataColumn Plot3ColorColumn => Columns["Plot3Color"];
             public DataColumn Plot4ColorColumn => Columns["Plot4Color"];
-            public DataColumn PlotsDateSliderStepsColumn => Columns["PlotsDateSliderSteps"];
-            public DataColumn DateRangeTypeColumn => Columns["DateRangeType"];
             public DataColumn ShowProbabilityConeColumn => Columns["ShowProbabilityCone"];
-            public DataColumn StandardDeviationsColumn => Columns["StandardDeviations"];
-            public DataColumn GraphProbabilityTypeColumn => Columns["GraphProbabilityType"];
-            public DataColumn CurrentSpreadTypeColumn => Columns["CurrentSpreadType"];
-            public DataColumn SpreadWidthColumn => Columns["SpreadWidth"];
-            public DataColumn ExpirationWidthColumn => Columns["ExpirationWidth"];
-            public DataColumn BetaWeightedColumn => Columns["BetaWeighted"];
-            public DataColumn BetaSymbolColumn => Columns["BetaSymbol"];
-            public DataColumn LastLoadedSymbolColumn => Columns["LastLoadedSymbol"];
-            public DataColumn WindowPositionColumn => Columns["WindowPosition"];
-            public DataColumn SymbolSelectorStateColumn => Columns["SymbolSelectorState"];
-            public DataColumn SkinColumn => Columns["Skin"];
-            public DataColumn FontColumn => Columns["Font"];
-            public DataColumn OptionSearchFilterColumn => Columns["OptionSearchFilter"];
         }
 
         /// <summary>The settings row; a value left unset reads as the type's default (null for text).</summary>
@@ -288,11 +257,6 @@ namespace PTAControls.Controls.SettingsControl
             public int InterestRateType { get => Get<int>("InterestRateType"); set => Set("InterestRateType", value); }
             public double InterestRateFixedValue { get => Get<double>("InterestRateFixedValue"); set => Set("InterestRateFixedValue", value); }
             public string InterestRateAutoValue { get => Get<string>("InterestRateAutoValue"); set => Set("InterestRateAutoValue", value); }
-            public bool InterestRateAllowTrim { get => Get<bool>("InterestRateAllowTrim"); set => Set("InterestRateAllowTrim", value); }
-            public int InterestRateSliderPos { get => Get<int>("InterestRateSliderPos"); set => Set("InterestRateSliderPos", value); }
-            public double InterestRateTrimValue { get => Get<double>("InterestRateTrimValue"); set => Set("InterestRateTrimValue", value); }
-            public double InterestRateFrom { get => Get<double>("InterestRateFrom"); set => Set("InterestRateFrom", value); }
-            public double InterestRateTo { get => Get<double>("InterestRateTo"); set => Set("InterestRateTo", value); }
             public double StockVolatilityAdjustment { get => Get<double>("StockVolatilityAdjustment"); set => Set("StockVolatilityAdjustment", value); }
             public bool ExcludeOptionsWithZeroBidPrices { get => Get<bool>("ExcludeOptionsWithZeroBidPrices"); set => Set("ExcludeOptionsWithZeroBidPrices", value); }
             public bool ExcludeOptionsWithZeroOpenInterest { get => Get<bool>("ExcludeOptionsWithZeroOpenInterest"); set => Set("ExcludeOptionsWithZeroOpenInterest", value); }
@@ -326,13 +290,10 @@ namespace PTAControls.Controls.SettingsControl
 
             public bool IsGraphTypeNull() => IsNull("GraphType");
             public bool IsSymbolSelectorStateNull() => IsNull("SymbolSelectorState");
-            public void SetSymbolSelectorStateNull() => this["SymbolSelectorState"] = DBNull.Value;
             public bool IsSkinNull() => IsNull("Skin");
-            public void SetSkinNull() => this["Skin"] = DBNull.Value;
             public bool IsFontNull() => IsNull("Font");
             public void SetFontNull() => this["Font"] = DBNull.Value;
             public bool IsOptionSearchFilterNull() => IsNull("OptionSearchFilter");
-            public void SetOptionSearchFilterNull() => this["OptionSearchFilter"] = DBNull.Value;
         }
     }
 }

@@ -169,12 +169,6 @@ namespace PTAControls.Controls
         /// such positions wait until their instruments are loaded).</summary>
         public Func<string, IInstrument> InstrumentResolver { get; set; }
 
-        /// <summary>The rows' state: Id, Underlying, Description, Quantity, Visible, Selected.</summary>
-        public DataTable Positions
-        {
-            get { return _table; }
-        }
-
         /// <summary>All the spreads or only those on the underlier (SetUnderlier).</summary>
         public ShowPositionsType ShowPositions
         {
@@ -188,17 +182,7 @@ namespace PTAControls.Controls
             }
         }
 
-        public string Underlier
-        {
-            get { return _underlier; }
-        }
-
         public bool UseMidPrice { get; private set; }
-
-        public bool IsConnected
-        {
-            get { return _connected; }
-        }
 
         #endregion
 
@@ -277,18 +261,6 @@ namespace PTAControls.Controls
         public ISpread[] GetSpreads()
         {
             return _entries.Where(e => e.Spread != null).Select(e => e.Spread).ToArray();
-        }
-
-        public void SetSelected(IEnumerable<ISpread> spreads)
-        {
-            var set = new HashSet<ISpread>(spreads);
-            SetRows(_entries.Where(e => e.Row != null), "Selected", e => set.Contains(e.Spread));
-            Rebuild();
-        }
-
-        public void SetVisible(ISpread spread, bool visible)
-        {
-            SetVisible(_entries.Where(e => e.Spread == spread), visible);
         }
 
         /// <summary>Sets the number of units of the spread (its unit ratios times quantity).</summary>
