@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using Xunit;
 using static PTAnalyzer.Tests.AnalyzerModelTests;
@@ -17,6 +18,9 @@ namespace PTAnalyzer.Tests
                 Ui.PumpUntil(() => list.Groups.Any(g => g.Spread.Legs.Count > 0));
                 Assert.Equal(new[] { "SIM1001 AAPL: AAPL035C190 AAPL035C200", "SIM1002 AAPL: AAPL", "SIM1001 SPY: SPY SPY035C510 SPY063P480", "SIM1002 SPY: SPY007P495" },
                     list.Groups.Select(g => g.Account + " " + g.Underlying + ": " + string.Join(" ", g.Legs.Select(l => l.Symbol))));
+                // Stock and options together are priced per share: last 500.00 - 5.85 + 2 x 4.09.
+                Ui.PumpUntil(() => Find<DataGridView>(list).Rows.Cast<DataGridViewRow>().Any(r => r.Tag == list.Groups[2]
+                    && r.Cells.Cast<DataGridViewCell>().Any(c => "502.33".Equals(c.Value))));
 
                 // The user opens the Manage panel, checks Beta and types a symbol.
                 w.F<DevExpress.XtraBars.Docking.DockManager>("dockManager1").ActivePanel = w.F<DevExpress.XtraBars.Docking.DockPanel>("panelManage");

@@ -94,17 +94,20 @@ namespace MarketDataEngine
             return new NVP(FieldName, v, FormattersFactory.GetPriceFormatterCR(sw.Spread).FormatPrice(v));
         }
 
+        /// <summary>The legs' field in shares (ratio x contract size), per share of the largest contract.</summary>
         protected static double? Sum(ISpread spread, Func<IInstrument, Synchronized<double>> field)
         {
             double sum = 0;
+            int size = 1;
             foreach (var leg in spread.Legs)
             {
                 var f = field(leg.DataRow);
                 if (f.Empty)
                     return null;
-                sum += leg.Ratio * f.Value;
+                size = Math.Max(size, leg.DataRow.ContractSize.Value);
+                sum += leg.Ratio * Math.Max(1, leg.DataRow.ContractSize.Value) * f.Value;
             }
-            return sum;
+            return sum / size;
         }
     }
 
