@@ -550,6 +550,7 @@ namespace PTAnalyzer
                         _iIncrement = incr + 1;
                 }
                 _bFromStream = false;
+                SlicesReset();
             }
             catch (Exception ex)
             {

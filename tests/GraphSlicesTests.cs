@@ -91,6 +91,8 @@ namespace PTAnalyzer.Tests
 
         public string Cell(int row, int col) { return P.PeAnnotation.Table.Text[row, col]; }
 
+        public Control GraphLegend { get { return Ui.Field<CustomLegend.GraphLegend>(Ui.Field<CustomLegend.LegendHandler>(View._ctlGraphs, "graphLegend"), "topLegend"); } }
+
         public static double Num(string text)
         {
             return double.Parse(text.Replace("%", "").Replace("*", "").Trim(), NumberStyles.Number | NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture);
@@ -125,8 +127,7 @@ namespace PTAnalyzer.Tests
                 Assert.Equal(new[] { 475.0, 500, 525, 450, 550, 425, 575 }, w.Prices);
                 Assert.False(w.P.PeAnnotation.Table.HotSpot[0, Add]);
                 // The graph legend moves down with the plot area, off the table's lower rows.
-                var legend = Ui.Field<CustomLegend.GraphLegend>(Ui.Field<CustomLegend.LegendHandler>(w.View._ctlGraphs, "graphLegend"), "topLegend");
-                Assert.True(legend.Top > w.P.PeFunction.GetRectGraph().Top);
+                Assert.True(w.GraphLegend.Top > w.P.PeFunction.GetRectGraph().Top);
 
                 w.ClickCell(2, Remove);
 
@@ -252,6 +253,8 @@ namespace PTAnalyzer.Tests
                     w.View.OnSymbolContextChange("SPY");
                     Ui.PumpUntil(() => w.View.m_GAModel.CurrentLoadedSymbol == "SPY" && w.Gsh.NumSlices == 4);
                     Assert.Equal(-10.0, w.Gsh.GetPriceHandler(3).Offset);
+                    // The legends follow the restored table too.
+                    Assert.True(w.GraphLegend.Top > w.P.PeFunction.GetRectGraph().Top);
                 }
 
                 // A file holding anything but the map is refused: SPY starts with the default preset.
