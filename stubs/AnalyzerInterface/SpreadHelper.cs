@@ -157,26 +157,34 @@ namespace AnalyzerInterface
             return (bid.Value + ask.Value) / 2;
         }
 
-        /// <summary>Each leg counts in shares (ratio x contract size), so that a stock leg of 100 shares and an option leg
-        /// of one contract add up; the sum is per share of the largest contract.</summary>
         private static double? NetPrice(ISpread spread, bool buying)
         {
             if (spread == null || spread.Legs.Count == 0)
                 return null;
-            double sum = 0;
-            int size = 1;
-            foreach (var leg in spread.Legs)
+            return PerShare(spread, leg =>
             {
                 if (leg.DataRow == null)
                     return null;
                 bool useAsk = (leg.Ratio > 0) == buying;
                 var quote = useAsk ? leg.DataRow.Ask : leg.DataRow.Bid;
-                if (quote.Empty || double.IsNaN(quote.Value))
+                return quote.Empty || double.IsNaN(quote.Value) ? (double?)null : quote.Value;
+            });
+        }
+
+        /// <summary>The legs' prices counted in shares (ratio x contract size), so that a stock leg of 100 shares and an
+        /// option leg of one contract add up, and given per share of the largest contract; null when a leg has no price
+        /// (a leg without an instrument must have none).</summary>
+        internal static double? PerShare(ISpread spread, Func<ISpreadLeg, double?> price)
+        {
+            double sum = 0;
+            foreach (var leg in spread.Legs)
+            {
+                double? p = price(leg);
+                if (p == null)
                     return null;
-                size = Math.Max(size, ContractSizeOf(leg.DataRow));
-                sum += leg.Ratio * ContractSizeOf(leg.DataRow) * quote.Value;
+                sum += leg.Ratio * ContractSizeOf(leg.DataRow) * p.Value;
             }
-            return sum / size;
+            return sum / spread.Legs.Max(l => ContractSizeOf(l.DataRow));
         }
 
         /// <summary>What the position is worth when closed now, in the units and sign of RealPositionSpread.TradeCost
@@ -209,7 +217,7 @@ namespace AnalyzerInterface
             return sum;
         }
 
-        private static int ContractSizeOf(IInstrument inst)
+        internal static int ContractSizeOf(IInstrument inst)
         {
             return inst.ContractSize.Empty || inst.ContractSize.Value <= 0 ? 1 : inst.ContractSize.Value;
         }

@@ -105,11 +105,6 @@ namespace MarketDataEngine
             return p ?? Q(inst.Last) ?? Q(inst.Close) ?? double.NaN;
         }
 
-        private static int Size(IInstrument inst)
-        {
-            return inst.ContractSize.Empty || inst.ContractSize.Value <= 0 ? 1 : inst.ContractSize.Value;
-        }
-
         /// <summary>What the spread cost (in money): a real position's trade cost, a user-priced spread's price, else the
         /// legs bought at the ask and sold at the bid (all at the mid with mid), times ratio and contract size.</summary>
         public double SpreadCost(ISpread spread, bool mid)
@@ -119,13 +114,13 @@ namespace MarketDataEngine
                 return real.TradeCost;
             var user = spread as UserPricedSpread;
             if (user != null && spread.Legs.Count > 0)
-                return user.UserPrice * Math.Max(1, SpreadHelper.Qty(spread)) * spread.Legs.Max(l => l.DataRow == null ? 1 : Size(l.DataRow));
+                return user.UserPrice * Math.Max(1, SpreadHelper.Qty(spread)) * spread.Legs.Max(l => l.DataRow == null ? 1 : SpreadHelper.ContractSizeOf(l.DataRow));
             double sum = 0;
             foreach (var leg in spread.Legs)
             {
                 if (leg.DataRow == null)
                     return double.NaN;
-                sum += leg.Ratio * Size(leg.DataRow) * MarketPrice(leg.DataRow, leg.Ratio, mid);
+                sum += leg.Ratio * SpreadHelper.ContractSizeOf(leg.DataRow) * MarketPrice(leg.DataRow, leg.Ratio, mid);
             }
             return sum;
         }
@@ -233,7 +228,7 @@ namespace MarketDataEngine
                     continue;
                 }
                 bool legExact;
-                total = total + LegGreeks(leg.DataRow, s, at, out legExact) * (leg.Ratio * Size(leg.DataRow));
+                total = total + LegGreeks(leg.DataRow, s, at, out legExact) * (leg.Ratio * SpreadHelper.ContractSizeOf(leg.DataRow));
                 exact &= legExact;
             }
             return total;
@@ -276,7 +271,7 @@ namespace MarketDataEngine
             }
             // Above every strike calls, stocks and futures move one for one with the underlying.
             double slope = spread.Legs.Where(l => !InstrumentHelper.IsOption(l.DataRow) || l.DataRow.OptType.Value == OptionType.Call)
-                .Sum(l => (double)l.Ratio * Size(l.DataRow));
+                .Sum(l => (double)l.Ratio * SpreadHelper.ContractSizeOf(l.DataRow));
             gain = slope > 0 ? double.PositiveInfinity : max - cost;
             loss = slope < 0 ? double.NegativeInfinity : min - cost;
             return true;

@@ -94,20 +94,13 @@ namespace MarketDataEngine
             return new NVP(FieldName, v, FormattersFactory.GetPriceFormatterCR(sw.Spread).FormatPrice(v));
         }
 
-        /// <summary>The legs' field in shares (ratio x contract size), per share of the largest contract.</summary>
         protected static double? Sum(ISpread spread, Func<IInstrument, Synchronized<double>> field)
         {
-            double sum = 0;
-            int size = 1;
-            foreach (var leg in spread.Legs)
+            return SpreadHelper.PerShare(spread, leg =>
             {
                 var f = field(leg.DataRow);
-                if (f.Empty)
-                    return null;
-                size = Math.Max(size, leg.DataRow.ContractSize.Value);
-                sum += leg.Ratio * Math.Max(1, leg.DataRow.ContractSize.Value) * f.Value;
-            }
-            return sum / size;
+                return f.Empty ? (double?)null : f.Value;
+            });
         }
     }
 
@@ -211,17 +204,15 @@ namespace MarketDataEngine
             if (!Complete(sw.Spread))
                 return new NVP(FieldName, null);
             bool exact;
-            double value = 0;
             IInstrument main = sw.Spread.GetUnderlying();
-            foreach (var leg in sw.Spread.Legs)
+            double? perShare = SpreadHelper.PerShare(sw.Spread, leg =>
             {
                 double s = Core.LegUnderlyingPrice(leg.DataRow, main, null);
-                if (double.IsNaN(s))
-                    return new NVP(FieldName, null);
-                value += leg.Ratio * Math.Max(1, leg.DataRow.ContractSize.Value) * Core.LegGreeks(leg.DataRow, s, Core.Clock(), out exact).Value;
-            }
-            // Per share of the largest contract, as the spread's prices are.
-            value /= Units(sw.Spread) * (double)sw.Spread.Legs.Max(l => Math.Max(1, l.DataRow.ContractSize.Value));
+                return double.IsNaN(s) ? (double?)null : Core.LegGreeks(leg.DataRow, s, Core.Clock(), out exact).Value;
+            });
+            if (perShare == null)
+                return new NVP(FieldName, null);
+            double value = perShare.Value / Units(sw.Spread);
             return new NVP(FieldName, value, FormattersFactory.GetPriceFormatterCR(sw.Spread).FormatPrice(value));
         }
     }
@@ -250,7 +241,7 @@ namespace MarketDataEngine
             double v = Pick(g) * Weight(sw.Spread);
             if (PerUnit)
             {
-                int size = sw.Spread.Legs.Max(l => l.DataRow.ContractSize.Value > 0 ? l.DataRow.ContractSize.Value : 1);
+                int size = sw.Spread.Legs.Max(l => SpreadHelper.ContractSizeOf(l.DataRow));
                 v /= Units(sw.Spread) * (double)size;
             }
             return FormatValue(v);
