@@ -204,6 +204,8 @@ namespace MarketDataEngine
             get { return CoreCalculator.Model; }
             set
             {
+                if (CoreCalculator.Model == value)
+                    return;
                 CoreCalculator.Model = value;
                 RaisePricingChanged();
             }
@@ -215,13 +217,15 @@ namespace MarketDataEngine
             get { return CoreCalculator.InterestRate; }
             set
             {
+                if (CoreCalculator.InterestRate == value)
+                    return;
                 CoreCalculator.InterestRate = value;
                 RaisePricingChanged();
             }
         }
 
-        /// <summary>Raised when an engine's pricing model, rate or volatility adjustment is set: the spread calculators that
-        /// follow quotes recompute at once, as on a quote.</summary>
+        /// <summary>Raised when an engine's pricing model, rate or volatility adjustment changes: the spread calculators
+        /// that follow quotes recompute at once, as on a quote.</summary>
         public static event EventHandler PricingChanged;
 
         private void RaisePricingChanged()
