@@ -104,6 +104,7 @@ namespace PTAnalyzer.Tests
                 var order = w.Bar.OrderInfo;
                 Assert.Equal(PositionActionType.Open, order.PositionAction);
                 Assert.Equal("Sell -1 SPY007P480 Open, Buy 1 SPY007C485 Open", Legs(order));
+                Assert.Matches("480 Put, .* 485 Call$", order.SpreadDescription);
             }
         }
 

@@ -63,7 +63,8 @@ namespace OrderEntryControls.ViewModel
             _followQuotes = false;
         }
 
-        /// <summary>The order's legs as a spread (ratio = leg quantity) on the loaded instruments; null without an order.</summary>
+        /// <summary>The order's legs as a spread (ratio = leg quantity) on the loaded instruments, without the order's
+        /// description (a spread made from it is described from its own legs); null without an order.</summary>
         public ISpread Spread
         {
             get
@@ -71,7 +72,7 @@ namespace OrderEntryControls.ViewModel
                 var oi = _order;
                 if (oi == null)
                     return null;
-                var spread = new Spread { Name = oi.SpreadName, Side = oi.SpreadSide, Description = oi.SpreadDescription };
+                var spread = new Spread { Name = oi.SpreadName, Side = oi.SpreadSide };
                 foreach (var leg in oi.Legs)
                 {
                     IInstrument inst = InstrumentProvider == null || string.IsNullOrEmpty(leg.Symbol) ? null : InstrumentProvider.GetInstrument(leg.Symbol);
