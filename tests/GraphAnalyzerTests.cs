@@ -122,6 +122,11 @@ namespace PTAnalyzer.Tests
                 panel.Rows.Cast<DataGridViewRow>().Single(r => (r.Tag as SettingInfo)?.Name == "StockVolatilityAdjustment").Cells[1].Value = "10";
                 Assert.Equal(0.10, engine.CoreCalculator.VolatilityShift, 10);
                 Ui.PumpUntil(() => matrix.GetRowTexts()[1] != row);
+
+                // So do the greeks' decimals, with no new quote.
+                var delta = matrix.Grid.Rows[1].Cells["L:Delta"];
+                settings.GreeksDecimals = 4;
+                Ui.PumpUntil(() => System.Text.RegularExpressions.Regex.IsMatch((string)delta.Value, @"\.\d{4}$"));
             });
         }
 

@@ -17,8 +17,20 @@ namespace AnalyzerInterface
         public int Places
         {
             get { return _places; }
-            set { _places = Math.Max(0, Math.Min(10, value)); }
+            set
+            {
+                int places = Math.Max(0, Math.Min(10, value));
+                if (places == _places)
+                    return;
+                _places = places;
+                var handler = PlacesChanged;
+                if (handler != null)
+                    handler(this, EventArgs.Empty);
+            }
         }
+
+        /// <summary>Raised when Places takes another value: texts made with the format before are stale.</summary>
+        public event EventHandler PlacesChanged;
 
         public string Format
         {

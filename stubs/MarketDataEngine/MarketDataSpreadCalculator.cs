@@ -8,9 +8,9 @@ using AnalyzerInterface;
 namespace MarketDataEngine
 {
     /// <summary>A set of spreads and a list of indicator handlers. Refresh (and, when live and subscribed, every quote
-    /// change of a leg or its underlying, and the engine's pricing changes) computes each handler for each spread and
-    /// raises SpreadTick with the spread, its values (named by the handlers' FieldName) and its SpreadID as Tag. The
-    /// column choice (the handlers' field names) is read from FilePath.</summary>
+    /// change of a leg or its underlying, the engine's pricing changes and a change of the greeks' decimals) computes
+    /// each handler for each spread and raises SpreadTick with the spread, its values (named by the handlers'
+    /// FieldName) and its SpreadID as Tag. The column choice (the handlers' field names) is read from FilePath.</summary>
     public class MarketDataSpreadCalculator : IDisposable
     {
         private readonly List<ISpread> _spreads = new List<ISpread>();
@@ -34,6 +34,7 @@ namespace MarketDataEngine
             _subscribed = live;
             QuoteBatch.Completed += QuoteBatch_Completed;
             OptionsEngine.PricingChanged += OptionsEngine_PricingChanged;
+            FormattersFactory.GreeksFormatProvider.PlacesChanged += OptionsEngine_PricingChanged;
         }
 
         public bool Live { get; private set; }
@@ -252,6 +253,7 @@ namespace MarketDataEngine
             UnsubscribeSymbols();
             QuoteBatch.Completed -= QuoteBatch_Completed;
             OptionsEngine.PricingChanged -= OptionsEngine_PricingChanged;
+            FormattersFactory.GreeksFormatProvider.PlacesChanged -= OptionsEngine_PricingChanged;
         }
     }
 }
