@@ -123,10 +123,14 @@ namespace PTAnalyzer.Tests
                 Assert.Equal(0.10, engine.CoreCalculator.VolatilityShift, 10);
                 Ui.PumpUntil(() => matrix.GetRowTexts()[1] != row);
 
-                // So do the greeks' decimals, with no new quote.
+                // So do the greeks' decimals and the title rows' average, with no new quote.
                 var delta = matrix.Grid.Rows[1].Cells["L:Delta"];
                 settings.GreeksDecimals = 4;
                 Ui.PumpUntil(() => System.Text.RegularExpressions.Regex.IsMatch((string)delta.Value, @"\.\d{4}$"));
+                string title = matrix.GetRowTexts()[0];
+                settings.ExcludeOptionsOutsideOfStrikeProximity = true;
+                settings.ProximityOnStrikesBelow = settings.ProximityOnStrikesAbove = 1;
+                Assert.NotEqual(title, matrix.GetRowTexts()[0]);
             });
         }
 

@@ -6,19 +6,29 @@ using AnalyzerInterface;
 
 namespace MarketDataEngine
 {
-    /// <summary>Which options the average implied volatility takes.</summary>
+    /// <summary>Which options the average implied volatility takes; Changed is raised when one takes another value.</summary>
     public class VolatilityAverageParameters
     {
-        public VolatilityAverageParameters()
-        {
-            StrikeProximity = 500;
-        }
+        private bool _excludeZeroBids, _excludeZeroOpenInterest, _excludeOutsideStrikeProximity;
+        private int _strikeProximity = 500;
 
-        public bool ExcludeZeroBids { get; set; }
-        public bool ExcludeZeroOpenInterest { get; set; }
+        public event EventHandler Changed;
+
+        public bool ExcludeZeroBids { get { return _excludeZeroBids; } set { Set(ref _excludeZeroBids, value); } }
+        public bool ExcludeZeroOpenInterest { get { return _excludeZeroOpenInterest; } set { Set(ref _excludeZeroOpenInterest, value); } }
         /// <summary>Leave out strikes more than StrikeProximity strikes away from the at-the-money strike.</summary>
-        public bool ExcludeOutsideStrikeProximity { get; set; }
-        public int StrikeProximity { get; set; }
+        public bool ExcludeOutsideStrikeProximity { get { return _excludeOutsideStrikeProximity; } set { Set(ref _excludeOutsideStrikeProximity, value); } }
+        public int StrikeProximity { get { return _strikeProximity; } set { Set(ref _strikeProximity, value); } }
+
+        private void Set<T>(ref T field, T value)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return;
+            field = value;
+            var handler = Changed;
+            if (handler != null)
+                handler(this, EventArgs.Empty);
+        }
     }
 
     /// <summary>The pricing core: each option's implied volatility from its mid price, values and greeks by the chosen
@@ -27,7 +37,7 @@ namespace MarketDataEngine
     {
         private static CoreCalculator _default;
         private readonly Dictionary<IInstrument, KeyValuePair<string, double>> _ivCache = new Dictionary<IInstrument, KeyValuePair<string, double>>();
-        private VolatilityAverageParameters _averageParameters = new VolatilityAverageParameters();
+        private readonly VolatilityAverageParameters _averageParameters = new VolatilityAverageParameters();
 
         public CoreCalculator(IInstrumentsCache instruments)
         {
@@ -55,10 +65,19 @@ namespace MarketDataEngine
         /// <summary>The current time (tests may fix it).</summary>
         public Func<DateTime> Clock { get; set; }
 
+        /// <summary>The parameters in force; setting copies the values into them (one object, so that its Changed
+        /// follows every change).</summary>
         public VolatilityAverageParameters AverageParameters
         {
             get { return _averageParameters; }
-            set { _averageParameters = value ?? new VolatilityAverageParameters(); }
+            set
+            {
+                var p = value ?? new VolatilityAverageParameters();
+                _averageParameters.ExcludeZeroBids = p.ExcludeZeroBids;
+                _averageParameters.ExcludeZeroOpenInterest = p.ExcludeZeroOpenInterest;
+                _averageParameters.ExcludeOutsideStrikeProximity = p.ExcludeOutsideStrikeProximity;
+                _averageParameters.StrikeProximity = p.StrikeProximity;
+            }
         }
 
         /// <summary>Forgets the cached implied volatilities.</summary>

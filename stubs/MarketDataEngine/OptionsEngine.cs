@@ -154,6 +154,7 @@ namespace MarketDataEngine
             Feed = new MarketDataFeed(instruments.Instruments) { Context = SynchronizationContext.Current };
             CoreCalculator = new CoreCalculator(instruments.Instruments);
             CoreCalculator.Default = CoreCalculator;
+            CoreCalculator.AverageParameters.Changed += (s, e) => RaisePricingChanged();
             GraphCalculator = new GraphCalculator(CoreCalculator);
             RateCalculator = new RateCalculator(Feed);
             VolatilityStrategy = new VolatilityStrategy();
@@ -224,8 +225,9 @@ namespace MarketDataEngine
             }
         }
 
-        /// <summary>Raised when an engine's pricing model, rate or volatility adjustment changes: the spread calculators
-        /// that follow quotes recompute at once, as on a quote.</summary>
+        /// <summary>Raised when an engine's pricing model, rate, volatility adjustment or average volatility parameters
+        /// change: the spread calculators that follow quotes recompute at once, as on a quote, and the chain's title rows
+        /// show the new average.</summary>
         public static event EventHandler PricingChanged;
 
         private void RaisePricingChanged()

@@ -77,6 +77,7 @@ namespace PTAControls
             _grid.Paint += Grid_Paint;
             _grid.ColumnWidthChanged += (s, e) => KeepLayout(e.Column);
             Controls.Add(_grid);
+            OptionsEngine.PricingChanged += OptionsEngine_PricingChanged;
         }
 
         public event SpreadClickEventHandler SpreadClick;
@@ -133,6 +134,10 @@ namespace PTAControls
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                OptionsEngine.PricingChanged -= OptionsEngine_PricingChanged;
+            }
             if (disposing && _calculator != null)
             {
                 _calculator.SpreadTick -= Calculator_SpreadTick;
@@ -476,6 +481,12 @@ namespace PTAControls
                 return 0;
             }
             return u.Last.Value > 0 ? u.Last.Value : (u.Bid.Value > 0 && u.Ask.Value > 0 ? (u.Bid.Value + u.Ask.Value) / 2 : u.Close.Value);
+        }
+
+        /// <summary>A pricing change (the average's parameters among them) changes the titles' average at once.</summary>
+        private void OptionsEngine_PricingChanged(object sender, EventArgs e)
+        {
+            RunOnUi(UpdateTitles);
         }
 
         private void UpdateTitles()
