@@ -4,8 +4,9 @@ using System.Globalization;
 
 namespace AnalyzerInterface
 {
-    /// <summary>A fixed number of decimals, as a .NET format string ("0.00" for 2 places).</summary>
-    public class DecimalFormatProvider : IFormatProvider, ICustomFormatter
+    /// <summary>A fixed number of decimals, as a .NET format string ("0.00" for 2 places); PropertyChanged is raised
+    /// when Places takes another value (texts made with the format before are stale).</summary>
+    public class DecimalFormatProvider : NotifyingObject, IFormatProvider, ICustomFormatter
     {
         private int _places;
 
@@ -17,20 +18,8 @@ namespace AnalyzerInterface
         public int Places
         {
             get { return _places; }
-            set
-            {
-                int places = Math.Max(0, Math.Min(10, value));
-                if (places == _places)
-                    return;
-                _places = places;
-                var handler = PlacesChanged;
-                if (handler != null)
-                    handler(this, EventArgs.Empty);
-            }
+            set { Set(ref _places, Math.Max(0, Math.Min(10, value))); }
         }
-
-        /// <summary>Raised when Places takes another value: texts made with the format before are stale.</summary>
-        public event EventHandler PlacesChanged;
 
         public string Format
         {

@@ -6,29 +6,18 @@ using AnalyzerInterface;
 
 namespace MarketDataEngine
 {
-    /// <summary>Which options the average implied volatility takes; Changed is raised when one takes another value.</summary>
-    public class VolatilityAverageParameters
+    /// <summary>Which options the average implied volatility takes; PropertyChanged is raised when one takes another
+    /// value.</summary>
+    public class VolatilityAverageParameters : NotifyingObject
     {
         private bool _excludeZeroBids, _excludeZeroOpenInterest, _excludeOutsideStrikeProximity;
         private int _strikeProximity = 500;
-
-        public event EventHandler Changed;
 
         public bool ExcludeZeroBids { get { return _excludeZeroBids; } set { Set(ref _excludeZeroBids, value); } }
         public bool ExcludeZeroOpenInterest { get { return _excludeZeroOpenInterest; } set { Set(ref _excludeZeroOpenInterest, value); } }
         /// <summary>Leave out strikes more than StrikeProximity strikes away from the at-the-money strike.</summary>
         public bool ExcludeOutsideStrikeProximity { get { return _excludeOutsideStrikeProximity; } set { Set(ref _excludeOutsideStrikeProximity, value); } }
         public int StrikeProximity { get { return _strikeProximity; } set { Set(ref _strikeProximity, value); } }
-
-        private void Set<T>(ref T field, T value)
-        {
-            if (EqualityComparer<T>.Default.Equals(field, value))
-                return;
-            field = value;
-            var handler = Changed;
-            if (handler != null)
-                handler(this, EventArgs.Empty);
-        }
     }
 
     /// <summary>The pricing core: each option's implied volatility from its mid price, values and greeks by the chosen
@@ -65,7 +54,7 @@ namespace MarketDataEngine
         /// <summary>The current time (tests may fix it).</summary>
         public Func<DateTime> Clock { get; set; }
 
-        /// <summary>The parameters in force; setting copies the values into them (one object, so that its Changed
+        /// <summary>The parameters in force; setting copies the values into them (one object, so that its PropertyChanged
         /// follows every change).</summary>
         public VolatilityAverageParameters AverageParameters
         {

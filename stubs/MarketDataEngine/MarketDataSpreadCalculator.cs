@@ -34,7 +34,7 @@ namespace MarketDataEngine
             _subscribed = live;
             QuoteBatch.Completed += QuoteBatch_Completed;
             OptionsEngine.PricingChanged += OptionsEngine_PricingChanged;
-            FormattersFactory.GreeksFormatProvider.PlacesChanged += OptionsEngine_PricingChanged;
+            FormattersFactory.GreeksFormatProvider.PropertyChanged += OptionsEngine_PricingChanged;
         }
 
         public bool Live { get; private set; }
@@ -253,7 +253,7 @@ namespace MarketDataEngine
             UnsubscribeSymbols();
             QuoteBatch.Completed -= QuoteBatch_Completed;
             OptionsEngine.PricingChanged -= OptionsEngine_PricingChanged;
-            FormattersFactory.GreeksFormatProvider.PlacesChanged -= OptionsEngine_PricingChanged;
+            FormattersFactory.GreeksFormatProvider.PropertyChanged -= OptionsEngine_PricingChanged;
         }
     }
 }

@@ -154,7 +154,7 @@ namespace MarketDataEngine
             Feed = new MarketDataFeed(instruments.Instruments) { Context = SynchronizationContext.Current };
             CoreCalculator = new CoreCalculator(instruments.Instruments);
             CoreCalculator.Default = CoreCalculator;
-            CoreCalculator.AverageParameters.Changed += (s, e) => RaisePricingChanged();
+            CoreCalculator.AverageParameters.PropertyChanged += (s, e) => RaisePricingChanged();
             GraphCalculator = new GraphCalculator(CoreCalculator);
             RateCalculator = new RateCalculator(Feed);
             VolatilityStrategy = new VolatilityStrategy();
