@@ -137,10 +137,10 @@ namespace PTAControls
             if (disposing)
             {
                 OptionsEngine.PricingChanged -= OptionsEngine_PricingChanged;
-            }
-            if (disposing && _calculator != null)
-            {
-                _calculator.SpreadTick -= Calculator_SpreadTick;
+                if (_calculator != null)
+                {
+                    _calculator.SpreadTick -= Calculator_SpreadTick;
+                }
             }
             base.Dispose(disposing);
         }
