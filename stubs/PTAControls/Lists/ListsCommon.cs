@@ -250,6 +250,14 @@ namespace PTAControls.Controls
                 _calc.Refresh(false);
         }
 
+        /// <summary>Values the positions at the mid price (or not) and recomputes them.</summary>
+        public void SetUseMidPoint(bool useMid)
+        {
+            if (_calc != null)
+                _calc.UseMidPoint = useMid;
+            Refresh();
+        }
+
         public NVP Get(ISpread spread, string field)
         {
             Dictionary<string, NVP> values;

@@ -214,12 +214,8 @@ namespace PTAControls.Controls
         public void SetUseMidPrice(bool useMid)
         {
             UseMidPrice = useMid;
-            foreach (var values in new[] { _spreadValues, _legValues })
-            {
-                if (values.Calculator != null)
-                    values.Calculator.UseMidPoint = useMid;
-                values.Refresh();
-            }
+            _spreadValues.SetUseMidPoint(useMid);
+            _legValues.SetUseMidPoint(useMid);
         }
 
         public void SetConnected(bool connected, string user, bool isMock)

@@ -259,12 +259,8 @@ namespace PTAControls.Controls.RealPositionsControl
         public void SetUseMidPrice(bool useMid)
         {
             UseMidPrice = useMid;
-            foreach (var values in new[] { _groupValues, _legValues })
-            {
-                if (values.Calculator != null)
-                    values.Calculator.UseMidPoint = useMid;
-                values.Refresh();
-            }
+            _groupValues.SetUseMidPoint(useMid);
+            _legValues.SetUseMidPoint(useMid);
         }
 
         public void SetConnected(bool connected, string user, bool isMock)
