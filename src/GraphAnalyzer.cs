@@ -107,7 +107,7 @@ namespace PTAnalyzer
                 // EndLoadData runs even after a failed read so the table leaves load mode.
                 dataset.Settings.EndLoadData();
             }
-            if (dataset.Settings[0].IsFontNull() || String.IsNullOrEmpty(dataset.Settings[0].Font)) 
+            if (dataset.Settings.Count == 0 || dataset.Settings[0].IsFontNull() || String.IsNullOrEmpty(dataset.Settings[0].Font)) 
                 return;
             var font = FontsHelper.FontFromString(dataset.Settings[0].Font);
             if (font == null)

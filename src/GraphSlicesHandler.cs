@@ -144,7 +144,7 @@ namespace PTAnalyzer
                 _foreColor = value;
                 // Colours are pushed to the table only after Attach has created it. Before that,
                 // they only take effect when CreateAnnotationTable runs.
-                if(Pesgo1.PeAnnotation.Table != null)
+                if(Pesgo1 != null && Pesgo1.PeAnnotation.Table != null)
                     SetForeColor(value);
             }
         }
@@ -155,7 +155,7 @@ namespace PTAnalyzer
             set
             {
                 _backColor = value;
-                if(Pesgo1.PeAnnotation.Table != null)
+                if(Pesgo1 != null && Pesgo1.PeAnnotation.Table != null)
                     SetBackColor(value);
             }
         }

@@ -36,8 +36,8 @@ namespace PTAnalyzer
             _calc.AddHandler(new AskHandler("Ask"));
             _calc.AddHandler(new MIdHandler("Mid"));
             _calc.AddHandler(new LastHandler("Last"));
-            _calc.AddHandler(new MaxGainHandler("Max Reward"));
-            _calc.AddHandler(new MaxLossHandler("Max Risk"));
+            _calc.AddHandler(new MaxGainHandler("MaxReward", "Max Reward"));
+            _calc.AddHandler(new MaxLossHandler("MaxRisk", "Max Risk"));
             
         }
         public void Subscribe(IOrderInfo oi)

@@ -184,9 +184,9 @@ namespace PTAnalyzer
                 if (inst != null)
                     spread.Legs.Add(new RealPositionLeg(inst, rp.RP_Quantity));
             }
-            // Each row adds price times contract size times quantity. For example, 2.50 × 100 × 3
-            // = 750, and a short quantity makes the term negative.
-            spread.TradeCost = rows.Sum(rpr => rpr.RP_AvgPrice * rpr.RP_CNTRSIZE * rpr.RP_Quantity);
+            // Each row with a leg adds price times contract size times quantity. For example,
+            // 2.50 × 100 × 3 = 750, and a short quantity makes the term negative.
+            spread.TradeCost = rows.Where(rpr => this._instrumentsCache.BySymbol(rpr.RP_Symbol) != null).Sum(rpr => rpr.RP_AvgPrice * rpr.RP_CNTRSIZE * rpr.RP_Quantity);
 
             // clean out any spreads that haven't been unsubscribed.
             _calc.RemoveAllSpreads();

@@ -1012,8 +1012,8 @@ namespace PTAnalyzer
             try
             {
                 m_GAModel.OrderManager.InitOrder(oi);
-                // If the user answers No to carrying the order into the next session, validation
-                // stops early without setting Cancel. The order is not cancelled.
+                // If the user answers No to carrying the order into the next session, the send is
+                // cancelled.
                 if (m_GAModel.OrderManager.IsOrderForNextSesson())
                 {
                     string quesMsg =
@@ -1021,6 +1021,7 @@ namespace PTAnalyzer
                     LogHelper.For(this).Info(quesMsg);
                     if (XtraMessageBox.Show(quesMsg, "Confirm", MessageBoxButtons.YesNo, MessageBoxIcon.Information ) == System.Windows.Forms.DialogResult.No)
                     {
+                        eventArgs.Cancel = true;
                         return;
                     }
                 }
@@ -1350,8 +1351,7 @@ namespace PTAnalyzer
         {
             int ret = 1;
             // Both equity and option preferences must be present before any preference is read.
-            // Future preferences are not checked here, so the future branch reads
-            // FuturePreferences without a null guard.
+            // Future preferences are checked in the future branch.
             if (m_GAModel.OrderManager.EquityPreferences == null ||
                 m_GAModel.OrderManager.OptionPreferences == null ||
                 spread.Legs.Count <= 0 )
@@ -1411,7 +1411,7 @@ namespace PTAnalyzer
             else if (SpreadHelper.IsSingleFuture(spread))
             {
                 pref = m_GAModel.OrderManager.FuturePreferences;
-                if (pref.QuantityType == (int)QuantityTypeEnum.Quantity)
+                if (pref != null && pref.QuantityType == (int)QuantityTypeEnum.Quantity)
                 {
                     ret = (int)pref.Quantity;
                 }

@@ -152,7 +152,7 @@ namespace PTAnalyzer
 
             popupGallery.ImageSize = SkinCollectionHelper.SkinIconsLarge.ImageSize;
 
-            popupGallery.ItemCheckMode = ItemCheckMode.Multiple;
+            popupGallery.ItemCheckMode = ItemCheckMode.SingleCheck;
             popupGallery.ItemImageLayout = ImageLayoutMode.ForceScaledAndCrop;
             popupGallery.ShowItemText = true;
             popupGallery.ShowGroupCaption = true;

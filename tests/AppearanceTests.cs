@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.LookAndFeel;
@@ -74,6 +75,13 @@ namespace PTAnalyzer.Tests
                         Assert.Equal(12f, FontsHelper.GetCurrentFont().Size);
                         Assert.Equal(12, Ui.Field<BarEditItem>(view, "cbFontSize").EditValue);
                     });
+                    // A settings file that cannot be read: the window still opens, in the default font.
+                    File.WriteAllText(Path.Combine(data.Folder, "OSPro", "PTASettings.xml"), "<NewDataSet><broken");
+                    FontsHelper.ResetCurrentFont();
+                    GraphAnalyzer again = Ui.Start(data);
+                    Assert.True(again.Form.Visible);
+                    Assert.Equal(9f, FontsHelper.GetCurrentFont().Size);
+                    again.Close();
                 }
             }
             finally

@@ -118,6 +118,17 @@ namespace PTAnalyzer.Tests
                     Assert.Equal(Properties.Resources.Validation + ": Unknown symbol XYZ999.", boxes.Captions.Single());
                 }
                 Assert.Empty(w.Model.OrderManager.DataSet.Orders);
+
+                // A good-till order after the close, not to be carried into the next session: nothing is sent.
+                w.Model.OrderManager.Clock = () => new DateTime(2024, 1, 3, 20, 0, 0);
+                w.Helper.OnSendOrder(w, new SpreadClickEventArgs(w.Spread("SPY035C500", 1), Keys.None, false));
+                w.Bar.OrderInfo.Duration = "GTC";
+                using (var boxes = new Boxes("No"))
+                {
+                    Assert.False(w.Bar.Send());
+                    Assert.StartsWith("Confirm: You are placing a GTC/GTD order", boxes.Captions.Single());
+                }
+                Assert.Empty(w.Model.OrderManager.DataSet.Orders);
             }
         }
 

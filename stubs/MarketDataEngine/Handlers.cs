@@ -7,8 +7,7 @@ using AnalyzerInterface;
 namespace MarketDataEngine
 {
     /// <summary>One indicator: computes a value of a spread as an NVP named FieldName; Caption is its column header
-    /// (the one-argument constructors take the caption and make the field name from it without spaces, so that
-    /// "Max Reward" gives the field "MaxReward").
+    /// (the one-argument constructors take one name for both).
     /// Price values are per unit of the spread (ratios divided by their common divisor) and per share of its largest
     /// contract. Greeks are per unit and per share with PerUnit, else totals of the position (ratio x contract size).</summary>
     public abstract class HandlerBase
@@ -106,25 +105,25 @@ namespace MarketDataEngine
 
     public class BidHandler : PriceHandlerBase
     {
-        public BidHandler(string caption) : this(caption.Replace(" ", ""), caption) { }
+        public BidHandler(string caption) : this(caption, caption) { }
         public BidHandler(string fieldName, string caption) : base(fieldName, caption, SpreadHelper.GetBid) { }
     }
 
     public class AskHandler : PriceHandlerBase
     {
-        public AskHandler(string caption) : this(caption.Replace(" ", ""), caption) { }
+        public AskHandler(string caption) : this(caption, caption) { }
         public AskHandler(string fieldName, string caption) : base(fieldName, caption, SpreadHelper.GetAsk) { }
     }
 
     public class MIdHandler : PriceHandlerBase
     {
-        public MIdHandler(string caption) : this(caption.Replace(" ", ""), caption) { }
+        public MIdHandler(string caption) : this(caption, caption) { }
         public MIdHandler(string fieldName, string caption) : base(fieldName, caption, SpreadHelper.GetMid) { }
     }
 
     public class LastHandler : PriceHandlerBase
     {
-        public LastHandler(string caption) : this(caption.Replace(" ", ""), caption) { }
+        public LastHandler(string caption) : this(caption, caption) { }
         public LastHandler(string fieldName, string caption) : base(fieldName, caption, s => Sum(s, i => i.Last)) { }
     }
 
@@ -332,13 +331,11 @@ namespace MarketDataEngine
 
     public class MaxGainHandler : MaxGainLossHandlerBase
     {
-        public MaxGainHandler(string caption) : this(caption.Replace(" ", ""), caption) { }
         public MaxGainHandler(string fieldName, string caption) : base(fieldName, caption, true) { }
     }
 
     public class MaxLossHandler : MaxGainLossHandlerBase
     {
-        public MaxLossHandler(string caption) : this(caption.Replace(" ", ""), caption) { }
         public MaxLossHandler(string fieldName, string caption) : base(fieldName, caption, false) { }
     }
 

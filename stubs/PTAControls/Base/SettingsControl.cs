@@ -84,11 +84,18 @@ namespace PTAControls.Controls.SettingsControl
         }
 
         /// <summary>Reads the settings file into the row (same row object, so bindings stay); settings missing in the
-        /// file keep their defaults.</summary>
+        /// file, or in a file that cannot be read, keep their defaults.</summary>
         public void LoadSettings(string fileName)
         {
             var file = new SettingsDataSet();
-            file.ReadXml(fileName);
+            try
+            {
+                file.ReadXml(fileName);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.For(this).Error("Exception reading settings file " + fileName, ex);
+            }
             if (file.Settings.Count == 0)
             {
                 return;
