@@ -176,7 +176,8 @@ namespace PTAnalyzer
             graph.PeFunction.ConvPixelToGraph(ref px, ref py, ref rx, ref y, ref yMax, false, false, true);
 
             //convert to a single pixel above, using a long string of numbers to cover the widest possible range 
-            rx = (int)graph.CreateGraphics().MeasureString("12345.67890", graph.Font).Height + rx;
+            using (Graphics g = graph.CreateGraphics())
+                rx = (int)g.MeasureString("12345.67890", graph.Font).Height + rx;
             graph.PeFunction.ConvPixelToGraph(ref px, ref py, ref rx, ref y, ref yMax, false, false, false);
 
             return yMax;

@@ -554,6 +554,7 @@ namespace PTAnalyzer
             }
             catch (Exception ex)
             {
+                _bFromStream = false;
                 LogHelper.For(this).Error("Exception", ex);                
             }
         }
@@ -1213,7 +1214,11 @@ namespace PTAnalyzer
             int bottom = hsd.RectHotSpot.Bottom ;
 
             m_priceUDIndex = row - 1;
+            // The editor's earlier font is disposed once replaced; an equal font it keeps, or the
+            // chart's own font that it inherits, is not.
+            Font oldFont = m_priceUD.Font;
             m_priceUD.Font = f;
+            if (m_priceUD.Font != f) f.Dispose(); else if (oldFont != Pesgo1.Font) oldFont.Dispose();
             m_priceUD.Size = new Size(right - left, bottom - top );
             m_priceUD.Location = new Point(left , top);
             

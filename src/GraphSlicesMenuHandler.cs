@@ -259,30 +259,31 @@ namespace PTAnalyzer
             if (tsi.GetType() == typeof(ToolStripSeparator))
             {
                 // Paint the background.
-                e.Graphics.FillRectangle(new SolidBrush(Color.Black), e.ClipRectangle);
+                e.Graphics.FillRectangle(Brushes.Black, e.ClipRectangle);
                 // The separator line is drawn half way down the clip rectangle, taking its top as
                 // zero, so a separator 6 pixels high gets its line at y = 3.
                 var sky = new Point(e.ClipRectangle.Left, e.ClipRectangle.Height/2);
                 var pt3 = new Point(e.ClipRectangle.Right, e.ClipRectangle.Height/2);
-                e.Graphics.DrawLine(new Pen(Color.White, 1), sky, pt3);
+                e.Graphics.DrawLine(Pens.White, sky, pt3);
             }
             else if (!tsi.Enabled)
             {
                 // Paint the background.
-                e.Graphics.FillRectangle(new SolidBrush(Color.Black), e.ClipRectangle);
+                e.Graphics.FillRectangle(Brushes.Black, e.ClipRectangle);
                 // Disabled items get gray text on black, so plots beyond the available count and
                 // switched-off sigma items stay readable but look inactive.
-                e.Graphics.DrawString(tsi.Text, tsi.Font, new SolidBrush(Color.Gray), 2, 2);
+                e.Graphics.DrawString(tsi.Text, tsi.Font, Brushes.Gray, 2, 2);
             }
             else
             {
                 // Paint the background.
-                e.Graphics.FillRectangle(tsi.Selected ? new SolidBrush(Color.DarkBlue) : new SolidBrush(Color.Black),
+                e.Graphics.FillRectangle(tsi.Selected ? Brushes.DarkBlue : Brushes.Black,
                                          e.ClipRectangle);
                 Color plotCol = Color.White;
                 if (tsi.Tag is int)
                     plotCol = _mOwner.PlotsColor[(int) tsi.Tag - 1];
-                e.Graphics.DrawString(tsi.Text, tsi.Font, new SolidBrush(plotCol), 2, 2);
+                using (var brush = new SolidBrush(plotCol))
+                    e.Graphics.DrawString(tsi.Text, tsi.Font, brush, 2, 2);
             }
         }
 

@@ -375,6 +375,7 @@ namespace PTAnalyzer.Controls
 				// With both sides at the 500 sentinel it gives 500.
 				_Model.Engine.CoreCalculator.AverageParameters.StrikeProximity = (sr.ProximityOnStrikesBelow + sr.ProximityOnStrikesAbove) / 2;
 			}
+			dlg.Dispose();
 		}
 
 		// Save the spread type then rebuild the matrix if the model is loaded
@@ -401,7 +402,9 @@ namespace PTAnalyzer.Controls
 		private void cbClickAction_EditValueChanged(object sender, EventArgs e)
 		{
 			// Adjust the width of the combo for the selected click item.
-			SizeF textSize = CreateGraphics().MeasureString(cbClickAction.Text, cbClickAction.Font);
+			SizeF textSize;
+			using (Graphics g = CreateGraphics())
+				textSize = g.MeasureString(cbClickAction.Text, cbClickAction.Font);
 
 			// The 5% and 20 pixel margins leave room past the measured text for the drop-down
 			// button. Min and max are set to the same width so the layout keeps the combo at

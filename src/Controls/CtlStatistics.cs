@@ -23,13 +23,14 @@ namespace PTAnalyzer.Controls
                 // A null assignment is ignored, so the current provider and its bindings stay in
                 // place.
                 if (value == null) return;
+                if (_dataProvider != null)
+                    _dataProvider.OnExpirationIV -= new OnDataDelegate(_dataProvider_OnExpirationIV);
                 _dataProvider = value;
                 // Assigning Synchronize must happen before binding so that provider notifications
                 // can be marshalled onto this control's UI thread.
                 _dataProvider.Synchronize = this;
                 BindStatisticsData();
-                // Each assignment adds another handler and never removes the old one, so assigning
-                // the same provider twice raises the per-expiration refresh twice.
+                // The previous provider's handler was removed above, so each provider refreshes once.
                 _dataProvider.OnExpirationIV += new OnDataDelegate(_dataProvider_OnExpirationIV);                
             }
         }

@@ -188,6 +188,8 @@ namespace PTAnalyzer.CustomLegend
             var legRow = rows.Last().Value;
             tableLayoutPanel1.Controls.Remove(legRow.Label);
             tableLayoutPanel1.Controls.Remove(legRow.Panel);
+            legRow.Label.Dispose();
+            legRow.Panel.Dispose();
         }
 
         /// <summary>

@@ -25,11 +25,13 @@ namespace PTAnalyzer.Dialogs
         /// <returns></returns>
         public static bool ShowMessage()
         {
-            WarningDelayedData warning = new WarningDelayedData();
-            warning.ShowDialog();
-            // Read after ShowDialog returns. The result is true while the box stays unchecked, so
-            // the caller keeps showing the warning until the user ticks it.
-            return !warning.DontShowMessage;
+            using (WarningDelayedData warning = new WarningDelayedData())
+            {
+                warning.ShowDialog();
+                // Read after ShowDialog returns. The result is true while the box stays unchecked, so
+                // the caller keeps showing the warning until the user ticks it.
+                return !warning.DontShowMessage;
+            }
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace PTAnalyzer.Serialization
             {
                 string serializationDirectory = Path.GetDirectoryName(_serializationFile);
 
-                if (!Directory.Exists(serializationDirectory))
+                if (!string.IsNullOrEmpty(serializationDirectory) && !Directory.Exists(serializationDirectory))
                 {
                     Directory.CreateDirectory(serializationDirectory);
                 }

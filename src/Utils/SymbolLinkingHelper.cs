@@ -214,14 +214,13 @@ namespace PTAnalyzer.Utils
                         _btnSymbolLink.ShowCurves = true;
                         _isLinked = true;
                         _currentGroupIndex = index;
-                        // _currentGroupIndex is a list index used here as a menu index. That match
-                        // holds only while no swap has reordered the menu, which is true during
-                        // load.
+                        // _currentGroupIndex is a list index, not a menu index: separators stand
+                        // between group types in the menu, so the group's item is found by its tag.
                         if (group.GroupType == (int) LinkGroupType.NotLinked || _currentGroupIndex >= _btnSymbolLink.ContextMenuStrip.Items.Count)
                         {
                             break;
                         }
-                        var item = _btnSymbolLink.ContextMenuStrip.Items[_currentGroupIndex];
+                        var item = _btnSymbolLink.ContextMenuStrip.Items.Cast<ToolStripItem>().FirstOrDefault(i => i.Tag == group);
                         SwapItems(item);
                         break;
                     }
@@ -280,9 +279,9 @@ namespace PTAnalyzer.Utils
                 _btnSymbolLink.BackColor = Color.FromArgb(115,117,117);
                 _btnSymbolLink.ShowCurves = false;
                 _isLinked = false;
-                // Passing -1 saves the file with the last group name unchanged. The next load
-                // therefore restores that group as linked.
-                StoreAppSettings(-1);
+                // The NotLinked group, the last in the list, is saved, so the next load leaves
+                // linking off; the last group stays in _currentGroupIndex for turning back on.
+                StoreAppSettings(_groups.Count - 1);
             }
         }
 
@@ -371,12 +370,10 @@ namespace PTAnalyzer.Utils
                 if (File.Exists(pathName))
                 {
                     var xmls = new XmlSerializer(typeof (SymbolSettings));
-                    var fileStream = new FileStream(pathName, FileMode.Open);
-                    XmlReader xml = XmlReader.Create(fileStream);
                     // On a read error the exception is logged and _symbolSettings keeps its
                     // previous value.
-                    _symbolSettings = (SymbolSettings)xmls.Deserialize(xml);
-                    fileStream.Close();
+                    using (var fileStream = new FileStream(pathName, FileMode.Open))
+                        _symbolSettings = (SymbolSettings)xmls.Deserialize(XmlReader.Create(fileStream));
                 }
            }
             catch (Exception ex)
