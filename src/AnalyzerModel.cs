@@ -252,12 +252,12 @@ namespace PTAnalyzer
             return CreateCalculator(path, false, null, "Bid", "Ask", "Mid", "IV", "Delta", "Theta");
         }
 
-        public MarketDataSpreadCalculator CreaterRealPositionsControlCalculator(string path)
+        public MarketDataSpreadCalculator CreateRealPositionsControlCalculator(string path)
         {
             return CreateCalculator(path, false, Engine.BetaWeightCalculator, "Last", "OpenPL", "Delta", "Gamma", "Theta", "Vega");
         }
 
-        public MarketDataSpreadCalculator CreaterRealPositionsControlLegsCalculator(string path)
+        public MarketDataSpreadCalculator CreateRealPositionsControlLegsCalculator(string path)
         {
             return CreateCalculator(path, false, Engine.BetaWeightCalculator, "Bid", "Ask", "Last", "OpenPL", "IV", "Delta", "Theta");
         }

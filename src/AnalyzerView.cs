@@ -49,7 +49,7 @@ namespace PTAnalyzer
         public AnalyzerModel m_GAModel;
 
         /// <summary>
-        /// Stays false until Form1Load has run, whether or not loading succeeded.
+        /// Stays false until AnalyzerView_Load has run, whether or not loading succeeded.
         /// GaModelLoadCompleted ignores load results while it is false.
         /// </summary>
         protected bool _bFormLoaded;
@@ -69,7 +69,7 @@ namespace PTAnalyzer
         private int m_scheduledUpdates;
 
         /// <summary>
-        /// Set by RestoreWorkspace when no layout file exists. Form1Load then loads a starter
+        /// Set by RestoreWorkspace when no layout file exists. AnalyzerView_Load then loads a starter
         /// chain.
         /// </summary>
         private bool _bFirstTimeUser;
@@ -82,7 +82,7 @@ namespace PTAnalyzer
         /// Re-entrancy guard between the Save-on-Exit check item and the settings row, so that
         /// updating one from the other does not echo back.
         /// </summary>
-        private bool m_bDisbleToolBarEvent;
+        private bool m_bDisableToolBarEvent;
 
         private PTAnalyzer.Controls.DockHelper _dockHelper;
 
@@ -105,7 +105,7 @@ namespace PTAnalyzer
         private string _searchLayoutFile;
 
         /// <summary>
-        /// Snapshot of the designer dock layout, taken in Form1Load before any saved layout is
+        /// Snapshot of the designer dock layout, taken in AnalyzerView_Load before any saved layout is
         /// applied. RestoreDefaultWorkspace replays it.
         /// </summary>
         private MemoryStream m_streamDefaultLayout = new MemoryStream();
@@ -231,13 +231,12 @@ namespace PTAnalyzer
                 AppDomain.CurrentDomain.UnhandledException += CurrentDomainUnhandledException;
                 Application.ThreadException += ApplicationThreadException;
             }
-            catch (Exception exception6)
+            catch (Exception ex)
             {
-                LogHelper.For(this).Fatal("Fatal Exception", exception6);
-                ShowException(exception6);
+                LogHelper.For(this).Fatal("Fatal Exception", ex);
+                ShowException(ex);
             }
-            RepositoryItemButtonEdit repositoryItemButtonEdit = (RepositoryItemButtonEdit)(object)btnFont.Edit;
-            repositoryItemButtonEdit.ButtonClick += btnFont_ButtonClick;
+            ((RepositoryItemButtonEdit)btnFont.Edit).ButtonClick += btnFont_ButtonClick;
             CreateOSProFolder();
             try
             {
@@ -259,8 +258,8 @@ namespace PTAnalyzer
                 // The font size is truncated to a whole number to match the integer choices in the
                 // combo box, for example 9.75 pt becomes 9.
                 cbFontSize.EditValue = (int)FontsHelper.GetCurrentFont().Size;
-                ((RepositoryItemComboBox)(object)cbFontSize.Edit).Items.AddRange(new int[5] { 8, 9, 10, 12, 14 });
-                ((RepositoryItemComboBox)(object)cbFontSize.Edit).SelectedValueChanged += btnFontSize_SelectedValueChanged;
+                ((RepositoryItemComboBox)cbFontSize.Edit).Items.AddRange(new int[5] { 8, 9, 10, 12, 14 });
+                ((RepositoryItemComboBox)cbFontSize.Edit).SelectedValueChanged += btnFontSize_SelectedValueChanged;
                 btnFont.EditValue = FontsHelper.FontToDisplayString(FontsHelper.GetCurrentFont());
                 barAndDockingController1.AppearancesBar.SubMenu.AppearanceMenu.Normal.Font = FontsHelper.GetCurrentFont();
                 barAndDockingController1.AppearancesBar.SubMenu.AppearanceMenu.Normal.Options.UseFont = true;
@@ -276,8 +275,8 @@ namespace PTAnalyzer
                 // it.
                 InitSymbolLookupControl();
                 m_GAModel.Engine.ConnectionStatus += Engine_ConnectionStatus;
-                ((TradeStation.Domain.OX.Managed.Model)m_GAModel.OrderManager.LastMessage).PropertyChanged+=LastMessagePropertyChanged;
-                ((TradeStation.Domain.OX.Managed.Model)m_GAModel.OrderManager.ConnectionState).PropertyChanged+=ConnectionState_PropertyChanged;
+                m_GAModel.OrderManager.LastMessage.PropertyChanged+=LastMessagePropertyChanged;
+                m_GAModel.OrderManager.ConnectionState.PropertyChanged+=ConnectionState_PropertyChanged;
                 m_GAModel.LoadCompleted += GaModelLoadCompleted;
                 m_GAModel.PriceMonitor.PriceChanged+=Analyzing_PriceChanged;
                 m_GAModel.Engine.VolatilityStrategy.DataChanged+=VolatilityStrategy_DataChanged;
@@ -295,21 +294,21 @@ namespace PTAnalyzer
                 InitChainsControl();
                 BindControls();
                 SetDataConnectionStatus(m_GAModel.Engine.CurrentConnectionStatus);
-                ((Control)(object)ribbonControl1).SizeChanged+=ribbonControl1_SizeChanged;
+                ribbonControl1.SizeChanged+=ribbonControl1_SizeChanged;
                 settingsControl1.OnHelp += settingsControl1_OnHelp;
                 settingsControl1.SettingsChanged+=settingsControl1_SettingsChanged;
                 // The ribbon starts collapsed. btnFont_ButtonClick closes its popups before
                 // opening the font dialog.
                 ribbonControl1.Minimized = true;
-                ((BarItem)barStaticItemMessage).Caption = (m_GAModel.OrderManager.LastMessage.HasValue ? m_GAModel.OrderManager.LastMessage.Value : "");
+                barStaticItemMessage.Caption = (m_GAModel.OrderManager.LastMessage.HasValue ? m_GAModel.OrderManager.LastMessage.Value : "");
             }
-            catch (Exception exception2)
+            catch (Exception ex)
             {
-                ((Control)(object)symbolLookupControl1).Enabled = false;
-                ((BarItem)(object)barStaticItem1).Caption = $"INITIALIZATION FAILED! {exception2.Message}";
-                ((BarItem)barStaticItem1).Appearance.ForeColor = AnalyzerInterface.Constants.ErrorForeColor;
-                LogHelper.For(this).Fatal("FORM INITIALIZATION FAILED!", exception2);
-                ShowException(exception2);
+                symbolLookupControl1.Enabled = false;
+                barStaticItem1.Caption = $"INITIALIZATION FAILED! {ex.Message}";
+                barStaticItem1.Appearance.ForeColor = AnalyzerInterface.Constants.ErrorForeColor;
+                LogHelper.For(this).Fatal("FORM INITIALIZATION FAILED!", ex);
+                ShowException(ex);
             }
         }
         #endregion
@@ -392,8 +391,8 @@ namespace PTAnalyzer
             catch (Exception exception)
             {
                 string text = $"{Resources.CantCreateOSProFolder} {_ptaFolder}\n{exception.Message}\n{Resources.ConfigurationSettingsWillNotBeSaved}";
-                ((BarItem)(object)barStaticItem1).Caption = text;
-                ((BarItem)(object)barStaticItem1).Appearance.ForeColor = AnalyzerInterface.Constants.ErrorForeColor;
+                barStaticItem1.Caption = text;
+                barStaticItem1.Appearance.ForeColor = AnalyzerInterface.Constants.ErrorForeColor;
                 LogHelper.For(this).Error(text, exception);
                 XtraMessageBox.Show(text, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
@@ -424,8 +423,8 @@ namespace PTAnalyzer
             // Each calculator gets its own indicator file under OSPro\Indicators.
             underlierTickerControl1.DataCalculator = m_GAModel.CreateStockControlCalculator(Path.Combine(_ptaFolder, "Indicators", "tick.dat"));
             underlierTickerControl1.Initialize(m_GAModel.InstrumentsSet, m_GAModel.OrderManager.PositionInfoProvider);
-            underlierTickerControl1.ActionTextProvider = (IActionTextProvider)_orderHelper;
-            underlierTickerControl1.SpreadClick += UnderlierTickerControl1UnderlinerClick;
+            underlierTickerControl1.ActionTextProvider = _orderHelper;
+            underlierTickerControl1.SpreadClick += UnderlierTickerControl1SpreadClick;
             underlierTickerControl1.SendOrder += underlierTickerControl1_OnSendOrder;
             underlierTickerControl1.ClosePosition += underlierTickerControl1_ClosePosition;
             underlierTickerControl1.CurrentSymbolChanged += underlierTickerControl1_CurrentSymbolChanged;
@@ -439,7 +438,7 @@ namespace PTAnalyzer
             _ctlChains.spreadsMartixControl1.SendOrder+=spreadsMartixControl1_SendOrder;
             _ctlChains.spreadsMartixControl1.ClosePosition+=spreadsMartixControl1_ClosePosition;
             _ctlChains.spreadsMartixControl1.RollPosition+=spreadsMartixControl1_RollPosition;
-            _ctlChains.spreadsMartixControl1.SelectedSpreadProvider=(ISpreadProvider)(object)spreadOrderControl1.ViewModel.DataModel.GeneratedInfo;
+            _ctlChains.spreadsMartixControl1.SelectedSpreadProvider=spreadOrderControl1.ViewModel.DataModel.GeneratedInfo;
         }
 
         private void InitTheoPositionsControl()
@@ -455,12 +454,12 @@ namespace PTAnalyzer
 
         private void InitCampaignsControl()
         {
-            _ctlPortfolio.realPositionsListControl1.DataCalculator = m_GAModel.CreaterRealPositionsControlCalculator(Path.Combine(_ptaFolder, "Indicators", "rpos.dat"));
-            _ctlPortfolio.realPositionsListControl1.LegCalculator = m_GAModel.CreaterRealPositionsControlLegsCalculator(Path.Combine(_ptaFolder, "Indicators", "rposl.dat"));
+            _ctlPortfolio.realPositionsListControl1.DataCalculator = m_GAModel.CreateRealPositionsControlCalculator(Path.Combine(_ptaFolder, "Indicators", "rpos.dat"));
+            _ctlPortfolio.realPositionsListControl1.LegCalculator = m_GAModel.CreateRealPositionsControlLegsCalculator(Path.Combine(_ptaFolder, "Indicators", "rposl.dat"));
             _ctlPortfolio.realPositionsListControl1.Initialize(m_GAModel.InstrumentsSet, m_GAModel.OrderManager.DataSet, _realPositionsFile);
             _ctlPortfolio.realPositionsListControl1.OnClosePosition+=realPositionsListControl1_OnClosePosition;
             _ctlPortfolio.realPositionsListControl1.OnRollPosition+=realPositionsListControl1_OnRollPosition;
-            _ctlPortfolio.realPositionsListControl1.OnExercisePosition+=realPositionControl1_OnExercisePosition;
+            _ctlPortfolio.realPositionsListControl1.OnExercisePosition+=realPositionsListControl1_OnExercisePosition;
             _ctlPortfolio.realPositionsListControl1.OnLoadChain+=realPositionsListControl1_OnLoadChain;
             _ctlPortfolio.realPositionsListControl1.AnalyzeSpread+=realPositionsListControl1_AnalyzeSpread;
         }
@@ -510,7 +509,7 @@ namespace PTAnalyzer
         /// <summary>
         /// Runs once, after the constructor. Nothing runs in the designer.
         /// </summary>
-        private void Form1Load(object sender, EventArgs e)
+        private void AnalyzerView_Load(object sender, EventArgs e)
         {
             if (base.DesignMode)
             {
@@ -529,7 +528,7 @@ namespace PTAnalyzer
                 settingsControl1_SettingsChanged(settingsControl1, null);
                 dockManager1.ForceInitialize();
                 ribbonControl1.ForceInitialize();
-                ((BarManager)ribbonControl1.Manager).DockManager=dockManager1;
+                ribbonControl1.Manager.DockManager=dockManager1;
                 adjustUnderlyingPanelHeight(bShowErrorLabel: false);
                 // A bad saved window position is ignored silently, and the form keeps the size and
                 // location from the designer.
@@ -545,13 +544,13 @@ namespace PTAnalyzer
                 {
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ((Control)(object)symbolLookupControl1).Enabled = false;
-                ((BarItem)barStaticItem1).Caption = $"{Resources.INITIALIZATIONFAILED} {ex2.Message}";
-                ((BarItem)barStaticItem1).Appearance.ForeColor = AnalyzerInterface.Constants.ErrorForeColor;
-                LogHelper.For(this).FatalFormat("{0} {1}", Resources.FORMLOADFAILED, ex2);
-                ShowException(ex2);
+                symbolLookupControl1.Enabled = false;
+                barStaticItem1.Caption = $"{Resources.INITIALIZATIONFAILED} {ex.Message}";
+                barStaticItem1.Appearance.ForeColor = AnalyzerInterface.Constants.ErrorForeColor;
+                LogHelper.For(this).FatalFormat("{0} {1}", Resources.FORMLOADFAILED, ex);
+                ShowException(ex);
             }
             // Set even after a failure above, so load results are still handled.
             _bFormLoaded = true;
@@ -576,7 +575,7 @@ namespace PTAnalyzer
             _ctlOrders.BindControls();
         }
 
-        private void UnderlierTickerControl1UnderlinerClick(object sender, SpreadClickEventArgs e)
+        private void UnderlierTickerControl1SpreadClick(object sender, SpreadClickEventArgs e)
         {
             DropToTheoretical(e);
         }
@@ -774,7 +773,7 @@ namespace PTAnalyzer
             _orderHelper.OnRollPosition(sender, e.Spread, null, true);
         }
 
-        private void realPositionControl1_OnExercisePosition(object sender, SpreadClickEventArgs e)
+        private void realPositionsListControl1_OnExercisePosition(object sender, SpreadClickEventArgs e)
         {
             _orderHelper.OnExercisePosition(sender, e.Spread);
         }
@@ -898,11 +897,9 @@ namespace PTAnalyzer
         /// </summary>
         private void adjustUnderlyingPanelHeight(bool bShowErrorLabel)
         {
-            int num = 0;
             int preferredHeight = underlierTickerControl1.GetPreferredHeight();
-            ((Control)underlierTickerControl1).Left = symbolLookupControl1.Right + 4;
-            num = labelSymbolError.Location.Y + labelSymbolError.Height + 2;
-            splitContainerControl1.SplitterPosition = num;
+            underlierTickerControl1.Left = symbolLookupControl1.Right + 4;
+            splitContainerControl1.SplitterPosition = labelSymbolError.Location.Y + labelSymbolError.Height + 2;
         }
         #endregion
 
@@ -926,8 +923,8 @@ namespace PTAnalyzer
                 splashScreenManager1.ShowWaitForm();
             }
             labelSymbolError.Appearance.Options.UseForeColor = false;
-            ((BaseControl)labelSymbolError).ToolTip = (((Control)labelSymbolError).Text = Resources.Loading);
-            ((BarItem)barStaticItem1).Caption = "";
+            labelSymbolError.ToolTip = labelSymbolError.Text = Resources.Loading;
+            barStaticItem1.Caption = "";
             string text = symbol.ToUpper();
             adjustUnderlyingPanelHeight(bShowErrorLabel: true);
             m_GAModel.LoadChain(text);
@@ -939,12 +936,12 @@ namespace PTAnalyzer
         private void symbolLookupControl1_NewSymbol(object sender, SymbolLookup.SymbolLookupControl.NewSymbolEventArgs e)
         {
             _newSymbol = true;
-            string text = e.Symbol;
+            string symbol = e.Symbol;
             if (e.Type == InstrumentType.FutureRoot)
             {
-                text = InstrumentHelper.MakeInternalFutureRoot(text);
+                symbol = InstrumentHelper.MakeInternalFutureRoot(symbol);
             }
-            loadChain(text);
+            loadChain(symbol);
             // The stock volatility adjustment is reset whenever the user picks a new symbol.
             settingsControl1.DataSet.Settings[0].StockVolatilityAdjustment = 0.0;
             if (this.OnFireSymbolContext != null)
@@ -971,36 +968,26 @@ namespace PTAnalyzer
                 {
                     if (e.Error != null)
                     {
-                        ((Control)labelSymbolError).ForeColor = AnalyzerInterface.Constants.ErrorForeColor;
-                        string text = e.Error;
-                        string error = e.Error;
-                        if (error != null)
+                        labelSymbolError.ForeColor = AnalyzerInterface.Constants.ErrorForeColor;
+                        string message = e.Error;
+                        // Only this exact message is replaced by the localized disconnected
+                        // text. Other errors are shown as given.
+                        if (message == "Disconnected!")
                         {
-                            // Only this exact message is replaced by the localized disconnected
-                            // text. Other errors are shown as given.
-                            if (error == "Disconnected!")
-                            {
-                                text = Resources.Disconnected;
-                            }
+                            message = Resources.Disconnected;
                         }
-                        DevExpress.XtraEditors.LabelControl obj = labelSymbolError;
-                        string text2 = (((Control)labelSymbolError).Text = text);
-                        ((BaseControl)obj).ToolTip = text2;
-                        ((BarItem)barStaticItem1).Caption = text;
+                        labelSymbolError.ToolTip = labelSymbolError.Text = message;
+                        barStaticItem1.Caption = message;
                         adjustUnderlyingPanelHeight(bShowErrorLabel: true);
                     }
                     else if (e.Cancelled)
                     {
-                        DevExpress.XtraEditors.LabelControl obj2 = labelSymbolError;
-                        string text3 = (((Control)labelSymbolError).Text = Resources.Cancelled);
-                        ((BaseControl)obj2).ToolTip = text3;
+                        labelSymbolError.ToolTip = labelSymbolError.Text = Resources.Cancelled;
                         adjustUnderlyingPanelHeight(bShowErrorLabel: true);
                     }
                     else
                     {
-                        DevExpress.XtraEditors.LabelControl obj3 = labelSymbolError;
-                        string text4 = (((Control)labelSymbolError).Text = " ");
-                        ((BaseControl)obj3).ToolTip = text4;
+                        labelSymbolError.ToolTip = labelSymbolError.Text = " ";
                         initTickerControl(e.Symbol);
                         _ctlPositions.SetPositionsControlFilter();
                         _ctlPortfolio.SetPositionsControlFilter();
@@ -1008,11 +995,11 @@ namespace PTAnalyzer
                         // After a successful load, the graph is refreshed every second ten times
                         // while quotes arrive.
                         updateGraph(10, 1000);
-                        AnalyzerInterface.IInstrument iInstrument = m_GAModel.InstrumentsSet.Instruments.BySymbol(e.Symbol);
+                        AnalyzerInterface.IInstrument instrument = m_GAModel.InstrumentsSet.Instruments.BySymbol(e.Symbol);
                         // The delayed-data notice appears only for a symbol the user just chose
                         // whose data is delayed by more than zero minutes. The dialog result
                         // decides whether the notice is shown next time.
-                        if (_newSymbol && iInstrument != null && iInstrument.MinutesDelayed.Value > 0)
+                        if (_newSymbol && instrument != null && instrument.MinutesDelayed.Value > 0)
                         {
                             if (splashScreenManager1 != null && splashScreenManager1.IsSplashFormVisible)
                             {
@@ -1042,7 +1029,7 @@ namespace PTAnalyzer
 
         private void LastMessagePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            ((BarItem)barStaticItemMessage).Caption=(m_GAModel.OrderManager.LastMessage.HasValue ? m_GAModel.OrderManager.LastMessage.Value : "");
+            barStaticItemMessage.Caption=(m_GAModel.OrderManager.LastMessage.HasValue ? m_GAModel.OrderManager.LastMessage.Value : "");
         }
 
         private void Engine_ConnectionStatus(object sender, EngineConnectionStatus status)
@@ -1055,36 +1042,36 @@ namespace PTAnalyzer
             switch (status)
             {
                 case EngineConnectionStatus.Aborted:
-                    ((BarItem)(object)barStaticItem2).Caption = Resources.ConnectionAborted;
-                    ((BarItem)(object)barStaticItem2).Appearance.ForeColor = Color.LightCoral;
+                    barStaticItem2.Caption = Resources.ConnectionAborted;
+                    barStaticItem2.Appearance.ForeColor = Color.LightCoral;
                     break;
                 case EngineConnectionStatus.Connected:
-                    ((BarItem)(object)barStaticItem2).Caption = Resources.Online;
-                    ((BarItem)(object)barStaticItem2).Appearance.ForeColor = Color.LightGreen;
+                    barStaticItem2.Caption = Resources.Online;
+                    barStaticItem2.Appearance.ForeColor = Color.LightGreen;
                     break;
                 case EngineConnectionStatus.Connecting:
-                    ((BarItem)(object)barStaticItem2).Caption = Resources.Connecting;
-                    ((BarItem)(object)barStaticItem2).Appearance.ForeColor = Color.White;
+                    barStaticItem2.Caption = Resources.Connecting;
+                    barStaticItem2.Appearance.ForeColor = Color.White;
                     break;
                 case EngineConnectionStatus.ExitingApp:
-                    ((BarItem)(object)barStaticItem2).Caption = Resources.ConnectionExitedForUpgrade;
-                    ((BarItem)(object)barStaticItem2).Appearance.ForeColor = Color.LightCoral;
+                    barStaticItem2.Caption = Resources.ConnectionExitedForUpgrade;
+                    barStaticItem2.Appearance.ForeColor = Color.LightCoral;
                     break;
                 case EngineConnectionStatus.InsufficientDiskSpace:
-                    ((BarItem)(object)barStaticItem2).Caption = Resources.NoDiskSpace;
-                    ((BarItem)(object)barStaticItem2).Appearance.ForeColor = Color.LightCoral;
+                    barStaticItem2.Caption = Resources.NoDiskSpace;
+                    barStaticItem2.Appearance.ForeColor = Color.LightCoral;
                     break;
                 case EngineConnectionStatus.Offline:
-                    ((BarItem)(object)barStaticItem2).Caption = Resources.Offline;
-                    ((BarItem)(object)barStaticItem2).Appearance.ForeColor = Color.LightCoral;
+                    barStaticItem2.Caption = Resources.Offline;
+                    barStaticItem2.Appearance.ForeColor = Color.LightCoral;
                     break;
                 case EngineConnectionStatus.Reset:
-                    ((BarItem)(object)barStaticItem2).Caption = Resources.ConnectionReset;
-                    ((BarItem)(object)barStaticItem2).Appearance.ForeColor = Color.LightCoral;
+                    barStaticItem2.Caption = Resources.ConnectionReset;
+                    barStaticItem2.Appearance.ForeColor = Color.LightCoral;
                     break;
                 case EngineConnectionStatus.NotConnected:
-                    ((BarItem)(object)barStaticItem2).Caption = Resources.ConnectionUnknown;
-                    ((BarItem)(object)barStaticItem2).Appearance.ForeColor = Color.LightCoral;
+                    barStaticItem2.Caption = Resources.ConnectionUnknown;
+                    barStaticItem2.Appearance.ForeColor = Color.LightCoral;
                     break;
             }
         }
@@ -1129,12 +1116,12 @@ namespace PTAnalyzer
         /// </summary>
         private void initTickerControl(string loadedSymbol)
         {
-            IEnumerable<string> source = (from i in m_GAModel.GetUnderlyings(loadedSymbol)
+            IEnumerable<string> underlyingSymbols = (from i in m_GAModel.GetUnderlyings(loadedSymbol)
                                           select i.Symbol.Value);
-            if (source.Count() != 0)
+            if (underlyingSymbols.Count() != 0)
             {
                 int maxFuturesLoad = settingsControl1.DataSet.Settings[0].ProximityOnFutures;
-                underlierTickerControl1.SetSymbols(source.Take(maxFuturesLoad).ToArray());
+                underlierTickerControl1.SetSymbols(underlyingSymbols.Take(maxFuturesLoad).ToArray());
                 adjustUnderlyingPanelHeight(bShowErrorLabel: false);
             }
         }
@@ -1148,10 +1135,10 @@ namespace PTAnalyzer
             {
                 return;
             }
-            string value = s.Legs[0].DataRow.Symbol.Value;
-            if (!string.IsNullOrEmpty(value) && this.OnFireSymbolContext != null)
+            string symbol = s.Legs[0].DataRow.Symbol.Value;
+            if (!string.IsNullOrEmpty(symbol) && this.OnFireSymbolContext != null)
             {
-                this.OnFireSymbolContext(value);
+                this.OnFireSymbolContext(symbol);
             }
         }
 
@@ -1179,10 +1166,10 @@ namespace PTAnalyzer
                     panelAnalyze.Visibility = DevExpress.XtraBars.Docking.DockVisibility.Visible;
                 }
                 dockManager1.ActivePanel=panelAnalyze;
-                string value = spread.GetUnderlying().Symbol.Value;
-                if (m_GAModel.CurrentLoadedSymbol != value)
+                string underlyingSymbol = spread.GetUnderlying().Symbol.Value;
+                if (m_GAModel.CurrentLoadedSymbol != underlyingSymbol)
                 {
-                    loadChain(value);
+                    loadChain(underlyingSymbol);
                 }
                 // Filter to the current symbol so the newly added spread is visible.
                 _ctlPositions.PositionsFilter = ShowPositionsType.SymbolOnly;
@@ -1227,7 +1214,7 @@ namespace PTAnalyzer
         /// </summary>
         private void settingsControl1_SettingsChanged(object sender, DataColumn col)
         {
-            bool flag = col == null;
+            bool fullRefresh = col == null;
             // Settings are always kept in a single row, index 0.
             SettingsDataSet.SettingsRow row = settingsControl1.DataSet.Settings[0];
             SettingsDataSet.SettingsDataTable settingsDataTable = row.Table as SettingsDataSet.SettingsDataTable;
@@ -1236,34 +1223,34 @@ namespace PTAnalyzer
             _ctlPositions.SettingsChanged(row, col);
             _ctlPortfolio.SettingsChanged(row, col);
             _ctlOrders.SettingsChanged(row, col);
-            if (flag && !m_bDisbleToolBarEvent)
+            if (fullRefresh && !m_bDisableToolBarEvent)
             {
-                m_bDisbleToolBarEvent = true;
+                m_bDisableToolBarEvent = true;
                 barCheckItemSaveOnExit.Checked = row.WorkspaceSaveOnExit;
-                m_bDisbleToolBarEvent = false;
+                m_bDisableToolBarEvent = false;
             }
-            if (flag && !row.IsSymbolSelectorStateNull())
+            if (fullRefresh && !row.IsSymbolSelectorStateNull())
             {
                 symbolLookupControl1.SetState(row.SymbolSelectorState);
             }
             // The MRU size is applied in both cases, but the saved selector state is restored only
             // on a full refresh.
-            if (flag || col == settingsDataTable.SymbolSelectorMruSizeColumn)
+            if (fullRefresh || col == settingsDataTable.SymbolSelectorMruSizeColumn)
             {
                 symbolLookupControl1.MaxMruSymbols=row.SymbolSelectorMruSize;
             }
-            if (flag || col == settingsDataTable.ShowOptionCategoryColumn)
+            if (fullRefresh || col == settingsDataTable.ShowOptionCategoryColumn)
             {
                 m_GAModel.Engine.Search.MktOutlookCatBuilder.ShowOptions = (ShowOptionCategory)row.ShowOptionCategory;
             }
-            if (flag || col == settingsDataTable.ClickActionColumn)
+            if (fullRefresh || col == settingsDataTable.ClickActionColumn)
             {
                 underlierTickerControl1.LeftClickAction=(ClickAction)row.ClickAction;
             }
             // Raising the futures limit reloads a loaded future-root chain so that the extra
             // contracts are fetched. Lowering it only trims the ticker, and the engine limit is
             // updated afterwards. A full refresh with a lower or equal value changes nothing here.
-            if (flag || col == settingsDataTable.ProximityOnFuturesColumn)
+            if (fullRefresh || col == settingsDataTable.ProximityOnFuturesColumn)
             {
                 if (m_GAModel.Engine.MaxFuturesLoad < row.ProximityOnFutures)
                 {
@@ -1273,7 +1260,7 @@ namespace PTAnalyzer
                         loadChain(m_GAModel.CurrentLoadedSymbol);
                     }
                 }
-                else if (!flag)
+                else if (!fullRefresh)
                 {
                     if (!string.IsNullOrEmpty(m_GAModel.CurrentLoadedSymbol) && m_GAModel.CurrentLoadedSymbol.IsInternalFutureRoot())
                     {
@@ -1282,24 +1269,24 @@ namespace PTAnalyzer
                     m_GAModel.Engine.MaxFuturesLoad = row.ProximityOnFutures;
                 }
             }
-            if (flag || col == settingsDataTable.FractionsAsDecimalsColumn)
+            if (fullRefresh || col == settingsDataTable.FractionsAsDecimalsColumn)
             {
                 FormattersFactory.FormatType = (PriceFormatType)row.FractionsAsDecimals;
             }
-            if (flag || col == settingsDataTable.BarsBackColumn)
+            if (fullRefresh || col == settingsDataTable.BarsBackColumn)
             {
                 if (m_GAModel.Engine.BarsBack != row.BarsBack)
                 {
                     m_GAModel.Engine.BarsBack = row.BarsBack;
                 }
             }
-            if (flag || col == settingsDataTable.PricingModelColumn)
+            if (fullRefresh || col == settingsDataTable.PricingModelColumn)
             {
                 m_GAModel.Engine.Model = (PricingModelId)row.PricingModel;
             }
             // A fixed rate is given in percent and capped at 100%. For example, 5 becomes 0.05,
             // and 150 becomes 1.0.
-            if (flag || col == settingsDataTable.InterestRateFixedValueColumn || col == settingsDataTable.InterestRateAllowTrimColumn || col == settingsDataTable.InterestRateSliderPosColumn || col == settingsDataTable.InterestRateTrimValueColumn || col == settingsDataTable.InterestRateFromColumn || col==settingsDataTable.InterestRateToColumn || col == settingsDataTable.InterestRateTypeColumn)
+            if (fullRefresh || col == settingsDataTable.InterestRateFixedValueColumn || col == settingsDataTable.InterestRateAllowTrimColumn || col == settingsDataTable.InterestRateSliderPosColumn || col == settingsDataTable.InterestRateTrimValueColumn || col == settingsDataTable.InterestRateFromColumn || col==settingsDataTable.InterestRateToColumn || col == settingsDataTable.InterestRateTypeColumn)
             {
                 // If the automatic rate is unset (MinValue) or has a status message, the fixed
                 // value is used and the status is shown in place of the auto rate.
@@ -1320,34 +1307,34 @@ namespace PTAnalyzer
                 }
             }
             // Only a full refresh resets the core calculator.
-            if (flag)
+            if (fullRefresh)
             {
                 m_GAModel.Engine.CoreCalculator.Reset();
             }
-            if (flag || col == settingsDataTable.UpdateRateColumn)
+            if (fullRefresh || col == settingsDataTable.UpdateRateColumn)
             {
                 m_GAModel.Engine.TimerInterval = row.UpdateRate;
             }
-            if (flag || col == settingsDataTable.UseMidAsPriceColumn)
+            if (fullRefresh || col == settingsDataTable.UseMidAsPriceColumn)
             {
                 bool useMidAsPriceColumn = row.UseMidAsPrice;
                 m_GAModel.UseMidPrice = useMidAsPriceColumn;
                 m_GAModel.Engine.GraphCalculator.UseMidPrice = useMidAsPriceColumn;
                 m_GAModel.Engine.CoreCalculator.UseMidPrice = useMidAsPriceColumn;
             }
-            if (flag || col == settingsDataTable.ShowPositionsForAllAccountsColumn || col == settingsDataTable.OrderEntryAccountColumn || col==settingsDataTable.FuturesOrderEntryAccountColumn)
+            if (fullRefresh || col == settingsDataTable.ShowPositionsForAllAccountsColumn || col == settingsDataTable.OrderEntryAccountColumn || col==settingsDataTable.FuturesOrderEntryAccountColumn)
             {
                 // An empty account string means positions from all accounts.
                 underlierTickerControl1.PositionsProvider.EquitiesAccount = (row.ShowPositionsForAllAccounts ? "" : row.OrderEntryAccount);
                 underlierTickerControl1.PositionsProvider.FuturesAccount = (row.ShowPositionsForAllAccounts ? "" : row.FuturesOrderEntryAccount);
             }
-            if (flag || col == settingsDataTable.ProximityOnStrikesBelowColumn || col == settingsDataTable.ProximityOnStrikesAboveColumn)
+            if (fullRefresh || col == settingsDataTable.ProximityOnStrikesBelowColumn || col == settingsDataTable.ProximityOnStrikesAboveColumn)
             {
                 // The engine uses the average of the two strike proximities, using integer
                 // division. For example, 10 below and 15 above gives 12.
                 m_GAModel.Engine.ProximityOnStrikes = (row.ProximityOnStrikesBelow + row.ProximityOnStrikesAbove) / 2;
             }
-            if (flag || col == settingsDataTable.ProximityOnExpirationsColumn)
+            if (fullRefresh || col == settingsDataTable.ProximityOnExpirationsColumn)
             {
                 m_GAModel.Engine.NumExpirations = row.ProximityOnExpirations;
             }
@@ -1359,17 +1346,17 @@ namespace PTAnalyzer
                 ExcludeOutsideStrikeProximity = row.ExcludeOptionsOutsideOfStrikeProximity,
                 StrikeProximity = (row.ProximityOnStrikesBelow + row.ProximityOnStrikesAbove) / 2
             };
-            if (flag || col == settingsDataTable.GreeksDecimalsColumn)
+            if (fullRefresh || col == settingsDataTable.GreeksDecimalsColumn)
             {
                 FormattersFactory.GreeksFormatProvider.Places = row.GreeksDecimals;
             }
-            if (flag || col == settingsDataTable.ProbDecimalsColumn)
+            if (fullRefresh || col == settingsDataTable.ProbDecimalsColumn)
             {
                 FormattersFactory.ProbabilityFormatProvider.Places = row.ProbDecimals;
             }
             // Turning on quick trading needs confirmation. Answering No clears the flag. That
             // raises another change with the value false, which skips this dialog.
-            if (!flag && col == settingsDataTable.QuickTradingModeColumn && row.QuickTradingMode)
+            if (!fullRefresh && col == settingsDataTable.QuickTradingModeColumn && row.QuickTradingMode)
             {
                 DialogResult dialogResult = XtraMessageBox.Show(Resources.QuickTradeModeWarning, "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
                 if (dialogResult == DialogResult.No)
@@ -1412,9 +1399,8 @@ namespace PTAnalyzer
             catch (Exception e)
             {
                 LogHelper.For(this).Error("Failed to Save Layout", e);
-                ((BarItem)barStaticItem1).Caption = Resources.workspaceErr;
-                BarStaticItem barStaticItem = barStaticItem1;
-                ((BarItem)barStaticItem).Caption = ((BarItem)barStaticItem).Caption + " " + e.Message;
+                barStaticItem1.Caption = Resources.workspaceErr;
+                barStaticItem1.Caption = barStaticItem1.Caption + " " + e.Message;
             }
         }
 
@@ -1424,7 +1410,7 @@ namespace PTAnalyzer
         /// </summary>
         public void RestoreWorkspace()
         {
-            bool flag = true;
+            bool allRestored = true;
             if (File.Exists(_layoutFile))
             {
                 try
@@ -1437,10 +1423,10 @@ namespace PTAnalyzer
                     panelOrderEntry.Visibility = DevExpress.XtraBars.Docking.DockVisibility.AutoHide;
                     panelOrderEntry.SetDefaultHeight();
                 }
-                catch (Exception exception3)
+                catch (Exception ex)
                 {
-                    LogHelper.For(this).Error("Exception reading layout", exception3);
-                    flag = false;
+                    LogHelper.For(this).Error("Exception reading layout", ex);
+                    allRestored = false;
                 }
             }
             else
@@ -1453,23 +1439,23 @@ namespace PTAnalyzer
                 {
                     _ctlPositions.positionListControl1.ReadPositions(_positionsFile);
                 }
-                catch (Exception exception4)
+                catch (Exception ex)
                 {
-                    LogHelper.For(this).Error("Exception reading theoretical positions", exception4);
-                    flag = false;
+                    LogHelper.For(this).Error("Exception reading theoretical positions", ex);
+                    allRestored = false;
                 }
             }
             if (!_ctlPortfolio.RestoreLayout())
             {
-                flag = false;
+                allRestored = false;
             }
             if (!_ctlPositions.RestoreLayout())
             {
-                flag = false;
+                allRestored = false;
             }
             if (!_ctlChains.RestoreLayout())
             {
-                flag = false;
+                allRestored = false;
             }
             if (File.Exists(_ordersListCtrlFile))
             {
@@ -1477,10 +1463,10 @@ namespace PTAnalyzer
                 {
                     _ctlOrders.orderListControl.RestoreLayout(_ordersListCtrlFile);
                 }
-                catch (Exception exception6)
+                catch (Exception ex)
                 {
-                    LogHelper.For(this).Error("Exception reading orders control layout", exception6);
-                    flag = false;
+                    LogHelper.For(this).Error("Exception reading orders control layout", ex);
+                    allRestored = false;
                 }
             }
             if (File.Exists(_searchLayoutFile))
@@ -1489,17 +1475,17 @@ namespace PTAnalyzer
                 {
                     searchControl1.RestoreLayout(_searchLayoutFile);
                 }
-                catch (Exception exception7)
+                catch (Exception ex)
                 {
-                    LogHelper.For(this).Error("Exception reading search control layout", exception7);
-                    flag = false;
+                    LogHelper.For(this).Error("Exception reading search control layout", ex);
+                    allRestored = false;
                 }
             }
-            if (!flag)
+            if (!allRestored)
             {
                 LogHelper.For(this).Error("Exception while reading workspace");
-                ((BarItem)barStaticItem1).Caption = Resources.workspaceRestoreErr;
-                ((BarItem)barStaticItem1).Appearance.ForeColor = AnalyzerInterface.Constants.ErrorForeColor;
+                barStaticItem1.Caption = Resources.workspaceRestoreErr;
+                barStaticItem1.Appearance.ForeColor = AnalyzerInterface.Constants.ErrorForeColor;
             }
         }
 
@@ -1529,9 +1515,9 @@ namespace PTAnalyzer
                 _ctlOrders.orderListControl.RestoreDefaultLayout();
                 searchControl1.RestoreDefaultLayout();
             }
-            catch (Exception exception8)
+            catch (Exception ex)
             {
-                LogHelper.For(this).Error("Exception Restoring Default workspace", exception8);
+                LogHelper.For(this).Error("Exception Restoring Default workspace", ex);
             }
         }
 
@@ -1546,33 +1532,33 @@ namespace PTAnalyzer
         /// </summary>
         private bool IsSpreadTradable(ISpread spread)
         {
-            ((BarItem)barStaticItemMessage).Caption=(m_GAModel.OrderManager.LastMessage.HasValue ? m_GAModel.OrderManager.LastMessage.Value : "");
+            barStaticItemMessage.Caption=(m_GAModel.OrderManager.LastMessage.HasValue ? m_GAModel.OrderManager.LastMessage.Value : "");
             if (spread.HasNonStandardOptionLeg())
             {
-                string text10 = Resources.Nonstandardspreadnottradable;
-                XtraMessageBox.Show(text10, Resources.ErrorString, MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                ((BarItem)barStaticItemMessage).Caption=text10;
+                string message = Resources.Nonstandardspreadnottradable;
+                XtraMessageBox.Show(message, Resources.ErrorString, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                barStaticItemMessage.Caption=message;
                 return false;
             }
             // Distinct symbols from index legs. Only the first is named in the message.
-            IEnumerable<ISynchronized<string>> source = (from l in spread.Legs
+            IEnumerable<ISynchronized<string>> indexSymbols = (from l in spread.Legs
                                                          where l.DataRow.Type.Value == InstrumentType.Index
                                                          select l.DataRow.Symbol).Distinct();
-            if (source.Count() > 0)
+            if (indexSymbols.Count() > 0)
             {
-                string text = string.Format(Resources.SymbolnottradableFormat, source.ElementAt(0).Value);
-                XtraMessageBox.Show(text, Resources.ErrorString, MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                ((BarItem)barStaticItemMessage).Caption=text;
+                string message = string.Format(Resources.SymbolnottradableFormat, indexSymbols.ElementAt(0).Value);
+                XtraMessageBox.Show(message, Resources.ErrorString, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                barStaticItemMessage.Caption=message;
                 return false;
             }
-            IEnumerable<ISynchronized<string>> source2 = (from l in spread.Legs
+            IEnumerable<ISynchronized<string>> futureOptionSymbols = (from l in spread.Legs
                                                           where l.DataRow.Type.Value == InstrumentType.FutureOption
                                                           select l.DataRow.Symbol).Distinct();
-            if (source2.Count() > 0)
+            if (futureOptionSymbols.Count() > 0)
             {
-                string text2 = "Trading of Future Options is not yet supported";
-                XtraMessageBox.Show(text2, Resources.ErrorString, MessageBoxButtons.OK, MessageBoxIcon.Hand);
-                ((BarItem)barStaticItemMessage).Caption=text2;
+                string message = "Trading of Future Options is not yet supported";
+                XtraMessageBox.Show(message, Resources.ErrorString, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                barStaticItemMessage.Caption=message;
                 return false;
             }
             return true;
@@ -1611,8 +1597,8 @@ namespace PTAnalyzer
         /// </summary>
         private void dockManager1_BeforeLoadLayout(object sender, DevExpress.Utils.LayoutAllowEventArgs e)
         {
-            int result = ((!string.IsNullOrEmpty(e.PreviousVersion)) ? Convert.ToInt32(e.PreviousVersion) : 0);
-            if (result < 8)
+            int version = ((!string.IsNullOrEmpty(e.PreviousVersion)) ? Convert.ToInt32(e.PreviousVersion) : 0);
+            if (version < 8)
             {
                 e.Allow = false;
             }
@@ -1663,12 +1649,12 @@ namespace PTAnalyzer
 
         private void BarCheckItemSaveOnExitCheckedChanged(object sender, ItemClickEventArgs e)
         {
-            if (!m_bDisbleToolBarEvent)
+            if (!m_bDisableToolBarEvent)
             {
-                m_bDisbleToolBarEvent = true;
+                m_bDisableToolBarEvent = true;
                 settingsControl1.DataSet.Settings[0].WorkspaceSaveOnExit = barCheckItemSaveOnExit.Checked;
                 settingsControl1.Refresh();
-                m_bDisbleToolBarEvent = false;
+                m_bDisableToolBarEvent = false;
             }
         }
         
@@ -1677,7 +1663,7 @@ namespace PTAnalyzer
         /// </summary>
         private string PositionToString(Form frm)
         {
-            return (frm.Location.X.ToString() + "|" + frm.Location.Y).ToString() + "|" + frm.Size.Width + "|" + frm.Size.Height + "|" + frm.WindowState;
+            return frm.Location.X.ToString() + "|" + frm.Location.Y + "|" + frm.Size.Width + "|" + frm.Size.Height + "|" + frm.WindowState;
         }
 
         /// <summary>
@@ -1693,16 +1679,15 @@ namespace PTAnalyzer
             }
             try
             {
-                string[] array = sWindowPos.Split('|');
-                Point point = new Point(int.Parse(array[0]), int.Parse(array[1]));
-                Size size = new Size(int.Parse(array[2]), int.Parse(array[3]));
-                string text = array[4];
-                string text2 = text;
-                if (text2 != null)
+                string[] parts = sWindowPos.Split('|');
+                Point point = new Point(int.Parse(parts[0]), int.Parse(parts[1]));
+                Size size = new Size(int.Parse(parts[2]), int.Parse(parts[3]));
+                string windowState = parts[4];
+                if (windowState != null)
                 {
-                    if (!(text2 == "Normal"))
+                    if (windowState != "Normal")
                     {
-                        if (text2 == "Maximized")
+                        if (windowState == "Maximized")
                         {
                             form.Location = point;
                             form.StartPosition = FormStartPosition.Manual;
@@ -1713,16 +1698,16 @@ namespace PTAnalyzer
                     {
                         // For a normal window, an out-of-range location still keeps the saved size
                         // when the size fits.
-                        bool flag = IsWindowLocationOk(point, size);
-                        bool flag2 = IsWindowSizeOk(size);
-                        if (bOverrideSize || flag && flag2)
+                        bool locationOk = IsWindowLocationOk(point, size);
+                        bool sizeOk = IsWindowSizeOk(size);
+                        if (bOverrideSize || locationOk && sizeOk)
                         {
                             form.Location = point;
                             form.Size = size;
                             form.StartPosition = FormStartPosition.Manual;
                             form.WindowState = FormWindowState.Normal;
                         }
-                        else if (flag2)
+                        else if (sizeOk)
                         {
                             form.Size = size;
                         }
@@ -1733,9 +1718,9 @@ namespace PTAnalyzer
                     base.Width++;
                 }
             }
-            catch (Exception exception2)
+            catch (Exception ex)
             {
-                LogHelper.For(this).Error("Exception trying to restore window size and position. Using defaults. ", exception2);
+                LogHelper.For(this).Error("Exception trying to restore window size and position. Using defaults. ", ex);
             }
         }
 
@@ -1745,18 +1730,18 @@ namespace PTAnalyzer
         /// </summary>
         private bool IsWindowSizeOk(Size size)
         {
-            int num = 0;
-            int num2 = 0;
+            int totalWidth = 0;
+            int maxHeight = 0;
             Screen[] allScreens = Screen.AllScreens;
             foreach (Screen screen in allScreens)
             {
-                num = num + screen.WorkingArea.Width;
-                if (screen.WorkingArea.Height > num2)
+                totalWidth = totalWidth + screen.WorkingArea.Width;
+                if (screen.WorkingArea.Height > maxHeight)
                 {
-                    num2 = screen.WorkingArea.Height;
+                    maxHeight = screen.WorkingArea.Height;
                 }
             }
-            return size.Height <= num2 && size.Width <= num;
+            return size.Height <= maxHeight && size.Width <= totalWidth;
         }
 
         /// <summary>
@@ -1765,23 +1750,23 @@ namespace PTAnalyzer
         /// </summary>
         private bool IsWindowLocationOk(Point point, Size size)
         {
-            int num = 0;
-            int num2 = 0;
+            int totalWidth = 0;
+            int totalHeight = 0;
             Screen[] allScreens = Screen.AllScreens;
             foreach (Screen screen in allScreens)
             {
-                num = num + screen.WorkingArea.Width;
-                num2 = num2 + screen.WorkingArea.Height;
+                totalWidth = totalWidth + screen.WorkingArea.Width;
+                totalHeight = totalHeight + screen.WorkingArea.Height;
             }
             if (point.X < 0 || point.Y < 0)
             {
                 return false;
             }
-            if (point.X + size.Width > num)
+            if (point.X + size.Width > totalWidth)
             {
                 return false;
             }
-            if (point.Y + size.Height > num2)
+            if (point.Y + size.Height > totalHeight)
             {
                 return false;
             }
@@ -1820,12 +1805,12 @@ namespace PTAnalyzer
 
         private void settingsControl1_OnHelp()
         {
-            NativeInterops.PostMessage(_windowHandle, 1026, (IntPtr)74000, IntPtr.Zero);
+            NativeInterops.PostMessage(_windowHandle, 1026, (IntPtr)(int)ActivePanelEnum.Settings, IntPtr.Zero);
         }
 
         private void iHelp_ItemClick(object sender, ItemClickEventArgs e)
         {
-            NativeInterops.PostMessage(_windowHandle, 1026, (IntPtr)70100, IntPtr.Zero);
+            NativeInterops.PostMessage(_windowHandle, 1026, (IntPtr)(int)ActivePanelEnum.Main, IntPtr.Zero);
         }
 
         /// <summary>
@@ -1882,8 +1867,8 @@ namespace PTAnalyzer
             {
                 return;
             }
-            int num = (int)FontsHelper.GetCurrentFont().Size;
-            System.Drawing.Size size = new System.Drawing.Size(num + 3, num + 3);
+            int fontSize = (int)FontsHelper.GetCurrentFont().Size;
+            System.Drawing.Size size = new System.Drawing.Size(fontSize + 3, fontSize + 3);
             SkinElement skinElement = skin[GridSkins.SkinPlusMinusEx];
             if (skinElement != null)
             {
@@ -1978,7 +1963,7 @@ namespace PTAnalyzer
 
         private void AnalyzerView_Shown(object sender, EventArgs e)
         {
-            ((Control)(object)symbolLookupControl1).Select();
+            symbolLookupControl1.Select();
         }
 
         #region Windows Form Designer generated code
@@ -2860,7 +2845,7 @@ namespace PTAnalyzer
             StatusBar = ribbonStatusBar1;
             Text = "OptionStation Pro";
             FormClosing += AnalyzerView_FormClosing;
-            Load += Form1Load;
+            Load += AnalyzerView_Load;
             Shown += AnalyzerView_Shown;
             KeyDown += AnalyzerViewKeyDown;
             ((ISupportInitialize)ribbonControl1).EndInit();
