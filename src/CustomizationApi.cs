@@ -20,13 +20,13 @@ namespace PTAnalyzer
             {
                 var api = new ManagedCustomizationInterface();
 
-                string colorString = api.GetTradeManagerPositivePosition();
-                string colorString2 = api.GetTradeManagerNegativePosition();
+                string positiveColor = api.GetTradeManagerPositivePosition();
+                string negativeColor = api.GetTradeManagerNegativePosition();
 
 
                 // An unparsable colour string yields Color.Empty rather than an exception.
-                Constants.BuyColor = GetColorFromRGBString(colorString);
-                Constants.SellColor = GetColorFromRGBString(colorString2);
+                Constants.BuyColor = GetColorFromRGBString(positiveColor);
+                Constants.SellColor = GetColorFromRGBString(negativeColor);
                 Constants.UpBaseColor = Constants.BuyColor;
                 Constants.DownBaseColor = Constants.SellColor;
                 // Outside en-US the expiry format follows the UI culture's short date pattern, and

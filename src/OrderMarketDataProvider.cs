@@ -52,19 +52,19 @@ namespace PTAnalyzer
             this.Clear();
             
             _oinfo = oi;
-            ISpread sp = this.CreateSpread(oi);
+            ISpread fullSpread = this.CreateSpread(oi);
 
-            sp.SpreadID = FullSpreadID;
+            fullSpread.SpreadID = FullSpreadID;
 
-            _calc.AddSpread(sp);
+            _calc.AddSpread(fullSpread);
 
             if(oi.PositionAction == PositionActionType.Roll)
             {
-                ISpread sp1 = this.CreateSpread(oi, true);
+                ISpread openSpread = this.CreateSpread(oi, true);
 
-                sp1.SpreadID = OpenSpreadID;
+                openSpread.SpreadID = OpenSpreadID;
 
-                _calc.AddSpread(sp1);
+                _calc.AddSpread(openSpread);
             }
 
             // The flag is reset only on a normal return; if anything throws, later Subscribe calls
@@ -109,7 +109,7 @@ namespace PTAnalyzer
                     case "Last":
                         // Single-leg prices are shown unsigned; multi-leg values keep their
                         // credit/debit sign.
-                        double d = IsSingleLeg ? Math.Abs((double)nvp.Value) : +(double)nvp.Value;
+                        double d = IsSingleLeg ? Math.Abs((double)nvp.Value) : (double)nvp.Value;
                         PriceTick(nvp.Field, d);
                         break;
                 }

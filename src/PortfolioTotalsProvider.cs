@@ -50,7 +50,7 @@ namespace PTAnalyzer
             this._calc.AddHandler(PLIndicator, true );
 
             // Every spread tick is passed on as TotalChanged.
-            this._calc.SpreadTick += _deltaCalc_SpreadTick;
+            this._calc.SpreadTick += _calc_SpreadTick;
             this._oxSet.RealPositions.DefaultView.ListChanged += DefaultView_ListChanged;
             _oxSet.DataEvents.OnDataReady += DataEvents_OnDataReady;
             if(_bwProvider != null)
@@ -158,7 +158,7 @@ namespace PTAnalyzer
 
         // Private Methods (2) 
 
-        private void _deltaCalc_SpreadTick(DataTickEventArgs e)
+        private void _calc_SpreadTick(DataTickEventArgs e)
         {
 
             if (TotalChanged != null)

@@ -390,7 +390,7 @@ namespace PTAnalyzer
                 {
                     // For mixed spreads the big point value comes from the last option leg;
                     // spreads with no option leg keep 1.
-                    oi.BigPoint = (double)sleg.DataRow.ContractSize.Value;
+                    oi.BigPoint = sleg.DataRow.ContractSize.Value;
                     oiLeg.IsRollTarget = true;
                 }
                 oi.Legs.Add(oiLeg);
@@ -628,7 +628,7 @@ namespace PTAnalyzer
                 var oiLeg = CreateLegInfo(targetSpread.Legs[n].DataRow);
                 oiLeg.IsRollTarget = true;
                 oiLeg.RollSource = oi.Legs[n];
-                oiLeg.Side = ((Side)(oi.Legs[n].Side)).OppositeSide();
+                oiLeg.Side = oi.Legs[n].Side.OppositeSide();
                 oiLeg.Quantity = -oi.Legs[n].Quantity;
                 string msg = null;
                 // Absolute quantity is passed here, while ChooseTargetLegs passes the signed
@@ -916,7 +916,7 @@ namespace PTAnalyzer
             // route, so the bar never shows an invalid route.
             if( os != null && !os.Routes.Contains( oi.Route ) )
             {
-                oi.Route = Resources.ResourceManager.GetString("Intelligent");
+                oi.Route = Resources.Intelligent;
             }
             // The height handler is moved from the old order's leg list to the new one. Without
             // this, the old list would keep resizing the bar and the new list would not.
@@ -1159,8 +1159,8 @@ namespace PTAnalyzer
             if (currSettings != null)
             {
                 // Aliases are shown when any account has its alias flag set.
-                bool bShowALias = m_GAModel.OrderManager.DataSet.Accounts.Where(m => m.AC_ShowAlias == true).Any();
-                currSettings.ShowAlias = bShowALias;                    
+                bool bShowAlias = m_GAModel.OrderManager.DataSet.Accounts.Where(m => m.AC_ShowAlias == true).Any();
+                currSettings.ShowAlias = bShowAlias;                    
             }
         }
 
@@ -1501,9 +1501,9 @@ namespace PTAnalyzer
         {
             Keys modifiers = e.ModifierKeys;
 
-            // The flag is inverted, so bLongTips being true selects the short tip texts below and
-            // false selects the detailed ones with quantity and price.
-            bool bLongTips = !m_GAModel.GetSettings().Settings[0].LongTips;
+            // bShortTips is the inverse of the LongTips setting: true selects the short tip texts
+            // below and false selects the detailed ones with quantity and price.
+            bool bShortTips = !m_GAModel.GetSettings().Settings[0].LongTips;
            
             if (e is SpreadClickEventArgs)
             {
@@ -1531,7 +1531,7 @@ namespace PTAnalyzer
                 {
                     if (modifiers == Keys.Control)
                     {
-                        if (bLongTips == true)
+                        if (bShortTips == true)
                         {
                             info.Text = string.Format("Send to Order Bar: {0}", buySell);
                         }
@@ -1544,7 +1544,7 @@ namespace PTAnalyzer
                     }
                     else
                     {
-                        if (bLongTips == true)
+                        if (bShortTips == true)
                         {
                             info.Text = string.Format("Analyze {0}: ", buySell);
                         }
@@ -1566,7 +1566,7 @@ namespace PTAnalyzer
                         }
                         else if (od.ShowConfirmation)
                         {
-                            if (bLongTips == true)
+                            if (bShortTips == true)
                             {
                                 info.Text = string.Format("Send to market <b>WITH</b> confirmation: {0}", buySell);
                             }
@@ -1580,7 +1580,7 @@ namespace PTAnalyzer
                         else
                         {
                             info.IconType = ToolTipIconType.Warning;
-                            if (bLongTips == true)
+                            if (bShortTips == true)
                             {
                                 info.Text = string.Format("Send to market <b>NO</b> confirmation: {0}", buySell);
                             }
@@ -1594,7 +1594,7 @@ namespace PTAnalyzer
                     }
                     else
                     {
-                        if (bLongTips == true)
+                        if (bShortTips == true)
                         {
                             info.Text = string.Format("Analyze: {0}", buySell);
                         }
@@ -1612,7 +1612,7 @@ namespace PTAnalyzer
                 var od = GetDefaultsForOrder(rp.Spread);
                 if (!od.QuickTradeMode)
                 {
-                    if (bLongTips == true)
+                    if (bShortTips == true)
                     {
                         info.Text = string.Format("Roll");
                     }
@@ -1627,7 +1627,7 @@ namespace PTAnalyzer
                     {
                         if (od.ShowConfirmation)
                         {
-                            if (bLongTips == true)
+                            if (bShortTips == true)
                             {
                                 info.Text = string.Format("Roll <b>WITH</b> confirmation");
                             }
@@ -1639,7 +1639,7 @@ namespace PTAnalyzer
                         else
                         {
                             info.IconType = ToolTipIconType.Warning;
-                            if (bLongTips == true)
+                            if (bShortTips == true)
                             {
                                 info.Text = string.Format("Roll <b>NO</b> confirmation");
                             }
@@ -1651,7 +1651,7 @@ namespace PTAnalyzer
                     }
                     else
                     {
-                        if (bLongTips == true)
+                        if (bShortTips == true)
                         {
                             info.Text = string.Format("Roll");
                         }
@@ -1687,7 +1687,7 @@ namespace PTAnalyzer
                 
                 if (!od.QuickTradeMode)
                 {
-                    if (bLongTips == true)
+                    if (bShortTips == true)
                     {
                         info.Text = string.Format("Send to Order Bar: {0} to Close", buySell);
                     }
@@ -1704,7 +1704,7 @@ namespace PTAnalyzer
                     {
                         if (od.ShowConfirmation)
                         {
-                            if (bLongTips == true)
+                            if (bShortTips == true)
                             {
                                 info.Text = string.Format("Send to market <b>WITH</b> confirmation: {0} to Close", buySell);
                             }
@@ -1718,7 +1718,7 @@ namespace PTAnalyzer
                         else
                         {
                             info.IconType = ToolTipIconType.Warning;
-                            if (bLongTips == true)
+                            if (bShortTips == true)
                             {
                                 info.Text = string.Format("Send to market <b>NO</b> confirmation: {0} to Close", buySell);
                             }
@@ -1732,7 +1732,7 @@ namespace PTAnalyzer
                     }
                     else
                     {
-                        if (bLongTips == true)
+                        if (bShortTips == true)
                         {
                             info.Text = string.Format("Send to Order Bar: {0} to Close", buySell);
                         }

@@ -60,7 +60,7 @@ namespace PTAnalyzer
             // Price is updated on every tick, even when the rounded value does not move and no
             // event is raised.
             Price = instrument.Last.Value;
-            var priceCR = AnalyzerInterface.FormattersFactory.GetPriceFormatterCR((short)instrument.BaseCode.Value);
+            var priceCR = AnalyzerInterface.FormattersFactory.GetPriceFormatterCR(instrument.BaseCode.Value);
             var incr = priceCR.Increment;
             // Rounding to the increment suppresses events for moves inside one tick size. The
             // rounded value starts at 0, so the first nonzero rounded price always raises the
