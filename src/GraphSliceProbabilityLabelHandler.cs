@@ -171,14 +171,14 @@ namespace PTAnalyzer
         /// </summary>
         private double CalcYPos()
         {
-            int px = 0, py = 0, rx = 0;
-            double yMax = graph.PeGrid.Configure.ManualMaxY, y = 0;
-            graph.PeFunction.ConvPixelToGraph(ref px, ref py, ref rx, ref y, ref yMax, false, false, true);
+            int axis = 0, pixelX = 0, pixelY = 0;
+            double yMax = graph.PeGrid.Configure.ManualMaxY, graphX = 0;
+            graph.PeFunction.ConvPixelToGraph(ref axis, ref pixelX, ref pixelY, ref graphX, ref yMax, false, false, true);
 
             //convert to a single pixel above, using a long string of numbers to cover the widest possible range 
             using (Graphics g = graph.CreateGraphics())
-                rx = (int)g.MeasureString("12345.67890", graph.Font).Height + rx;
-            graph.PeFunction.ConvPixelToGraph(ref px, ref py, ref rx, ref y, ref yMax, false, false, false);
+                pixelY = (int)g.MeasureString("12345.67890", graph.Font).Height + pixelY;
+            graph.PeFunction.ConvPixelToGraph(ref axis, ref pixelX, ref pixelY, ref graphX, ref yMax, false, false, false);
 
             return yMax;
         }
@@ -203,9 +203,9 @@ namespace PTAnalyzer
         /// </summary>
         bool IsEnoughRoomToDisplay(double x1, double x2, double y, string val)
         {
-            int px = 0, py = 0, pr = 0, rx = 0, ry = 0, rr = 0;
-            int valid1 = graph.PeFunction.ConvPixelToGraph(ref px, ref py, ref pr, ref x1, ref y, false, false, true);
-            int valid2 = graph.PeFunction.ConvPixelToGraph(ref px, ref ry, ref rr, ref x2, ref y, false, false, true);
+            int axis = 0, pixelX1 = 0, pixelY1 = 0, pixelX2 = 0, pixelY2 = 0;
+            int valid1 = graph.PeFunction.ConvPixelToGraph(ref axis, ref pixelX1, ref pixelY1, ref x1, ref y, false, false, true);
+            int valid2 = graph.PeFunction.ConvPixelToGraph(ref axis, ref pixelX2, ref pixelY2, ref x2, ref y, false, false, true);
 
             if (valid1 != 1 || valid2 != 1)
                 return false;
@@ -213,8 +213,7 @@ namespace PTAnalyzer
             using (Graphics gfx = graph.CreateGraphics())
             {
                 SizeF size = gfx.MeasureString(val, graph.Font);
-                // The pixel X comes back in the second argument, hence comparing py and ry.
-                return (size.Width + 3 <= Math.Abs(py - ry)); //return true if the size is less than the distance
+                return (size.Width + 3 <= Math.Abs(pixelX1 - pixelX2)); //return true if the size is less than the distance
             }
         }
     } //end GraphSliceProbabilityLabelHandler

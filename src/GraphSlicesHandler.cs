@@ -179,10 +179,9 @@ namespace PTAnalyzer
         }
         Color GetUnusedColor()
         {
-            var vals = usedColors.Values;
             // Colours that are still free are taken in palette order, and the fore colour is used
             // once none are left.
-            var freeColors = colors.Except(vals).ToArray();
+            var freeColors = colors.Except(usedColors.Values).ToArray();
             if(freeColors.Length > 0)
                 return freeColors[0];
             return ForeColor;
@@ -354,8 +353,8 @@ namespace PTAnalyzer
             m_priceUD.Parent = Pesgo1;
             m_priceUD.BackColor = BackColor;
             m_priceUD.ForeColor = ForeColor;
-            m_priceUD.Leave += tb_Leave;
-            m_priceUD.ValueChanged += tb_ValueChanged;
+            m_priceUD.Leave += priceUD_Leave;
+            m_priceUD.ValueChanged += priceUD_ValueChanged;
             m_priceUD.Hide();
         }
 
@@ -450,7 +449,7 @@ namespace PTAnalyzer
         /// </summary>
         private int addSlice( int ind, SliceData sd, Color color, PriceHandler ph)
         {            
-            CreateAnnotationVerticalLine(ind, (real)sd.uprice, color, sd.PlotID);
+            CreateAnnotationVerticalLine(ind, sd.uprice, color, sd.PlotID);
             int newrow=AddAnnotationRow(color);
             m_lstPriceHandlers.Add(ph);
             UpdateAnnotationRow(newrow, sd);
@@ -488,7 +487,7 @@ namespace PTAnalyzer
             result.PlotID = ph.PlotID;
             result.Offset = ph.Offset;
             // This is the value that FromStream checks. A missing Version marks an older file.
-            result.Version = "1";
+            result.Version = SliceInfo.SliceInfoVersion;
             return result;
         }
 
@@ -589,7 +588,7 @@ namespace PTAnalyzer
 
         public void UpdateSlice(int n, SliceData sd)
         {
-            moveAnnotationLine(n, (real)(sd.uprice));
+            moveAnnotationLine(n, sd.uprice);
             UpdateAnnotationRow(n, sd);
             SetAddHotSpotState();
             UpdateSliceDTE(n, sd.PlotID);
@@ -763,7 +762,7 @@ namespace PTAnalyzer
             }
             
             if (OnPriceChanged != null)
-                OnPriceChanged(this, new OnPriceChangedEventArgs(sliceIndex, (real)result,ph.PlotID));                    
+                OnPriceChanged(this, new OnPriceChangedEventArgs(sliceIndex, result,ph.PlotID));                    
         }
 
         public void PriceTick(double price)
@@ -775,8 +774,7 @@ namespace PTAnalyzer
 
         private void updatePinnedAnnotationColumn(int sliceIndex)
         {
-            string result = m_lstPriceHandlers[sliceIndex].Name;
-            Pesgo1.PeAnnotation.Table.Text[sliceIndex + 1, (int)AnnotationIndex.Pinned] = result;                   
+            Pesgo1.PeAnnotation.Table.Text[sliceIndex + 1, (int)AnnotationIndex.Pinned] = m_lstPriceHandlers[sliceIndex].Name;                   
         }
 
         private void UpdateAnnotationRow(int sliceIndex, SliceData d)
@@ -834,13 +832,13 @@ namespace PTAnalyzer
         // approximate number of data characters (for Column Width)
         const int TableTextSize = 100;  
         const int AnnotationTextSize = 90;
-        const int ImageColWithInChars = 3;
-        const int PriceColumnWithInChars = 7;
+        const int ImageColWidthInChars = 3;
+        const int PriceColumnWidthInChars = 7;
         const int DataColWidthInChars = 11;
 
         // creates a vertical line slice annotation
         bool m_bShowText;
-        private void CreateAnnotationVerticalLine( int iIndex, real dXCood, Color color, int plotId)
+        private void CreateAnnotationVerticalLine( int iIndex, real dXCoord, Color color, int plotId)
         {
             int[] subindexes = getSubIndexes(iIndex);
 
@@ -850,7 +848,7 @@ namespace PTAnalyzer
             real dTop = getYTop(0);
 
             
-	        Pesgo1.PeAnnotation.Graph.X[subindexes[(int)AnnotationLineType.Graph]]     = dXCood;                    
+	        Pesgo1.PeAnnotation.Graph.X[subindexes[(int)AnnotationLineType.Graph]]     = dXCoord;                    
 	        Pesgo1.PeAnnotation.Graph.Y[subindexes[(int)AnnotationLineType.Graph]]     = dbottom;                   
 	        // Point types 38 and 45 (used for the top point) are ProEssentials annotation codes
 	        // that together draw the vertical line between the bottom and top points.
@@ -858,12 +856,12 @@ namespace PTAnalyzer
 	        Pesgo1.PeAnnotation.Graph.Color[subindexes[(int)AnnotationLineType.Graph]] = System.Drawing.Color.FromArgb(255, color); 
             if (m_bShowText)
             {
-                Pesgo1.PeAnnotation.Graph.Text[subindexes[(int)AnnotationLineType.Graph]] = dXCood.ToString("0.00");
+                Pesgo1.PeAnnotation.Graph.Text[subindexes[(int)AnnotationLineType.Graph]] = dXCoord.ToString("0.00");
             }
 	        Pesgo1.PeAnnotation.Graph.Axis[subindexes[(int)AnnotationLineType.Graph]]      = 0;                         
 	        Pesgo1.PeAnnotation.Graph.HotSpot[subindexes[(int)AnnotationLineType.Graph]]   = Gigasoft.ProEssentials.Enums.AnnotationHotSpot.AnnotationLine; 
 
-	        Pesgo1.PeAnnotation.Graph.X[subindexes[(int)AnnotationLineType.GraphTop]]     = dXCood;                    
+	        Pesgo1.PeAnnotation.Graph.X[subindexes[(int)AnnotationLineType.GraphTop]]     = dXCoord;                    
 	        Pesgo1.PeAnnotation.Graph.Y[subindexes[(int)AnnotationLineType.GraphTop]]     = dTop;                   
 	        Pesgo1.PeAnnotation.Graph.Type[subindexes[(int)AnnotationLineType.GraphTop]]  = 45;             
 	        Pesgo1.PeAnnotation.Graph.Color[subindexes[(int)AnnotationLineType.GraphTop]] = System.Drawing.Color.FromArgb(255, color); 
@@ -871,10 +869,10 @@ namespace PTAnalyzer
 	        Pesgo1.PeAnnotation.Graph.Axis[subindexes[(int)AnnotationLineType.GraphTop]]      = 0;                         
 	        Pesgo1.PeAnnotation.Graph.HotSpot[subindexes[(int)AnnotationLineType.GraphTop]]   = Gigasoft.ProEssentials.Enums.AnnotationHotSpot.AnnotationLine; 
 
-            double scalingFactor = 0;
+            double daysToExpiry = 0;
             if (OnDTENeeded != null)
-                OnDTENeeded(plotId, out scalingFactor);
-            sliceLines.AddLine(iIndex, plotId, 0.0, scalingFactor, dXCood);
+                OnDTENeeded(plotId, out daysToExpiry);
+            sliceLines.AddLine(iIndex, plotId, 0.0, daysToExpiry, dXCoord);
         }
 
         // creates the table with the column headers 
@@ -945,9 +943,9 @@ namespace PTAnalyzer
             }
             g.Justification[0, (int)AnnotationIndex.Price] = TAJustification.TAJustificationRight;
             // Setup widths for the special columns.
-            g.ColumnWidth[(int)AnnotationIndex.Pinned]  = PriceColumnWithInChars;
+            g.ColumnWidth[(int)AnnotationIndex.Pinned]  = PriceColumnWidthInChars;
             g.Justification[0, (int)AnnotationIndex.Pinned] = TAJustification.TAJustificationCenter;
-            g.ColumnWidth[(int)AnnotationIndex.Plot]        = PriceColumnWithInChars;
+            g.ColumnWidth[(int)AnnotationIndex.Plot]        = PriceColumnWidthInChars;
             g.Justification[0, (int)AnnotationIndex.Plot] = TAJustification.TAJustificationCenter;
 
             SetAddHotSpotState();
@@ -1043,7 +1041,7 @@ namespace PTAnalyzer
 
             // This returns the new slice index, not the table row. When the table grows from 3 to
             // 4 rows, newIndex is 3 and the method returns 2.
-            return ((int)newIndex-1);
+            return newIndex-1;
         }
 
         private void DeleteAnnotation(int row)
@@ -1100,12 +1098,12 @@ namespace PTAnalyzer
             }
             else if (row == 0 && (col == (int)AnnotationIndex.Pinned || col == (int)AnnotationIndex.PinnedDrop))
             {                
-                Point mouseLocation = ((Gigasoft.ProEssentials.CursorUIItems)Pesgo1.PeUserInterface.Cursor).LastMouseMove;
+                Point mouseLocation = Pesgo1.PeUserInterface.Cursor.LastMouseMove;
                 m_mnuHandler.ShowPinnedMainMenu(Pesgo1, mouseLocation);                
             }
             else if (row > 0 && (col == (int)AnnotationIndex.Pinned || col == (int)AnnotationIndex.PinnedDrop))
             {
-                Point mouseLocation = ((Gigasoft.ProEssentials.CursorUIItems)Pesgo1.PeUserInterface.Cursor).LastMouseMove;
+                Point mouseLocation = Pesgo1.PeUserInterface.Cursor.LastMouseMove;
                 var sliceindex = row - 1;
                 var dte = sliceLines[sliceindex].DaysToExpiry;
                 m_mnuHandler.ShowPinnedSliceMenu(Pesgo1, mouseLocation,sliceindex);                
@@ -1120,13 +1118,13 @@ namespace PTAnalyzer
             else if (row == 0 && (col == (int)AnnotationIndex.Plot || col == (int)AnnotationIndex.PlotDrop))
             {         
                 m_mnuHandler.SetPlotMenuOptions(NoOfPlots, true);
-                Point mouseLocation = ((Gigasoft.ProEssentials.CursorUIItems)Pesgo1.PeUserInterface.Cursor).LastMouseMove;
+                Point mouseLocation = Pesgo1.PeUserInterface.Cursor.LastMouseMove;
                 m_mnuHandler.ShowMainPlotMenu(Pesgo1, mouseLocation);                
             }
             else if (row > 0 && (col == (int)AnnotationIndex.Plot || col == (int)AnnotationIndex.PlotDrop))
             {
                 m_mnuHandler.SetPlotMenuOptions(NoOfPlots, false);
-                Point mouseLocation = ((Gigasoft.ProEssentials.CursorUIItems)Pesgo1.PeUserInterface.Cursor).LastMouseMove;
+                Point mouseLocation = Pesgo1.PeUserInterface.Cursor.LastMouseMove;
                 m_mnuHandler.ShowSlicePlotMenu(Pesgo1, mouseLocation,row-1);
             }
             else if (row > 0 && col == (int)AnnotationIndex.Add)
@@ -1139,21 +1137,21 @@ namespace PTAnalyzer
 
         private void DisplayColorDialog(int sliceIndex)
         {
-            ColorDialog colorDialog1 = new ColorDialog();
+            ColorDialog colorDialog = new ColorDialog();
                          
             // Allows the user to create custom colors.
-            colorDialog1.AnyColor = true;
+            colorDialog.AnyColor = true;
 
             // Sets the initial color select to the current text color
             var slicecolor = getSliceColor(sliceIndex);
-            colorDialog1.Color=slicecolor;
+            colorDialog.Color=slicecolor;
             
-            if(colorDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if(colorDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 // The old colour is released only when the dialog is confirmed. Cancelling leaves
                 // it in use.
                 usedColors.Remove(slicecolor);
-                setSliceColor(sliceIndex, colorDialog1.Color);
+                setSliceColor(sliceIndex, colorDialog.Color);
             }
         }
 
@@ -1199,15 +1197,15 @@ namespace PTAnalyzer
             {
                 sb.Append("0");
             }
-            int desiredWitdth= (int)g.MeasureString(sb.ToString(),f).Width;
+            int desiredWidth= (int)g.MeasureString(sb.ToString(),f).Width;
             g.Dispose();
             // The control is widened by 40% beyond the measured digits, leaving room for the spin
             // buttons and padding.
-            desiredWitdth =(int)(desiredWitdth * 1.4);
+            desiredWidth =(int)(desiredWidth * 1.4);
             
             
             int left =hsd.RectHotSpot.Left;
-            int right = left + desiredWitdth;
+            int right = left + desiredWidth;
             
             
             int top = hsd.RectHotSpot.Top;
@@ -1231,13 +1229,13 @@ namespace PTAnalyzer
             
             // The handler is detached while the editor is loaded with the current price. Otherwise
             // loading the value would pin the slice and fire OnPriceChanged.
-            m_priceUD.ValueChanged -= tb_ValueChanged;
+            m_priceUD.ValueChanged -= priceUD_ValueChanged;
             var sliceInfo = getSliceInfo(m_priceUDIndex);
             m_priceUD.Value = Convert.ToDecimal(sliceInfo.Price);
-            m_priceUD.ValueChanged += tb_ValueChanged;
+            m_priceUD.ValueChanged += priceUD_ValueChanged;
         }
 
-        void tb_ValueChanged(object sender, EventArgs e)
+        void priceUD_ValueChanged(object sender, EventArgs e)
         {
             var ud = sender as OrderEntryControls.PriceSpinEdit;
             // The index is -1 whenever the editor is hidden, so late value changes after leaving
@@ -1253,7 +1251,7 @@ namespace PTAnalyzer
             if (!m_bDisableRefresh)
                 Pesgo1.Refresh();            
         }
-        void tb_Leave(object sender, EventArgs e)
+        void priceUD_Leave(object sender, EventArgs e)
         {
 
             m_priceUD.Hide();
@@ -1275,10 +1273,10 @@ namespace PTAnalyzer
         {
             if (e.Button == MouseButtons.Left)
             {
-                Point cursorPos = ((Gigasoft.ProEssentials.CursorUIItems)Pesgo1.PeUserInterface.Cursor).LastMouseMove;
+                Point cursorPos = Pesgo1.PeUserInterface.Cursor.LastMouseMove;
                 int pixelX = cursorPos.X;
                 int pixelY = cursorPos.Y;
-                ((Gigasoft.ProEssentials.FunctionItems)Pesgo1.PeFunction).GetHotSpot(pixelX, pixelY);
+                Pesgo1.PeFunction.GetHotSpot(pixelX, pixelY);
                 HotSpotData hsInfo = Pesgo1.PeFunction.GetHotSpotData();
                 // clicking on the x axis area starts panning the graph
                 if (hsInfo.Type == HotSpotType.hsXAxis)
@@ -1314,11 +1312,11 @@ namespace PTAnalyzer
 
         private int GetAnnotationLineIndex()
         {
-            Point cursorPos = ((Gigasoft.ProEssentials.CursorUIItems)Pesgo1.PeUserInterface.Cursor).LastMouseMove;
+            Point cursorPos = Pesgo1.PeUserInterface.Cursor.LastMouseMove;
             int pixelX = cursorPos.X;
             int pixelY = cursorPos.Y;
             int ret_val = -1;
-            ((Gigasoft.ProEssentials.FunctionItems)Pesgo1.PeFunction).GetHotSpot(pixelX, pixelY);
+            Pesgo1.PeFunction.GetHotSpot(pixelX, pixelY);
             HotSpotData hsInfo = Pesgo1.PeFunction.GetHotSpotData();
             if (hsInfo.Type == HotSpotType.hsGraphAnnotation)
             {
@@ -1333,11 +1331,11 @@ namespace PTAnalyzer
 
         private void Pego1_MouseMove(object sender, MouseEventArgs e)
         {
-            Point cursorPos = ((Gigasoft.ProEssentials.CursorUIItems)Pesgo1.PeUserInterface.Cursor).LastMouseMove;
+            Point cursorPos = Pesgo1.PeUserInterface.Cursor.LastMouseMove;
             int pixelX = cursorPos.X;
             int pixelY = cursorPos.Y;
             
-            ((Gigasoft.ProEssentials.FunctionItems)Pesgo1.PeFunction).GetHotSpot(pixelX, pixelY);
+            Pesgo1.PeFunction.GetHotSpot(pixelX, pixelY);
             HotSpotData hsInfo = Pesgo1.PeFunction.GetHotSpotData();
 
             // if hovering over a moveable slice line, change the cursor
@@ -1440,7 +1438,7 @@ namespace PTAnalyzer
                 double fX = 0.0;
                 double fY = 0.0;           
                                
-                cursorPos = ((Gigasoft.ProEssentials.CursorUIItems)Pesgo1.PeUserInterface.Cursor).LastMouseMove;
+                cursorPos = Pesgo1.PeUserInterface.Cursor.LastMouseMove;
                 pixelX = cursorPos.X;
                 pixelY = cursorPos.Y;
 
@@ -1538,13 +1536,13 @@ namespace PTAnalyzer
             // Setting WorkingAxis is needed first, because Configure.ManualMinY and ManualMaxY
             // apply to whichever axis is current.
             Pesgo1.PeGrid.WorkingAxis = yAxis;
-            return (real)( Pesgo1.PeGrid.Configure.ManualMinY);
+            return Pesgo1.PeGrid.Configure.ManualMinY;
         }
 
         private real getYTop(int yAxis)
         {
             Pesgo1.PeGrid.WorkingAxis = yAxis;
-            return (real)(Pesgo1.PeGrid.Configure.ManualMaxY);
+            return Pesgo1.PeGrid.Configure.ManualMaxY;
         }
 
         public void OnNewData()
@@ -1611,7 +1609,7 @@ namespace PTAnalyzer
             // GraphAnnotationBaseIndex. Slice 2 uses slots 108, 109, 110 and 111, but only the
             // first two are written. The mouse handlers invert this mapping with (index - 100) /
             // 4, so the stride of 4 and the base must change together.
-            return new int[] { (int)n * 4+ GraphAnnotationBaseIndex, n * 4 + 1+ GraphAnnotationBaseIndex, n * 4 + 2+ GraphAnnotationBaseIndex, n * 4 + 3+ GraphAnnotationBaseIndex };
+            return new int[] { n * 4+ GraphAnnotationBaseIndex, n * 4 + 1+ GraphAnnotationBaseIndex, n * 4 + 2+ GraphAnnotationBaseIndex, n * 4 + 3+ GraphAnnotationBaseIndex };
         }
 
         private Color getSliceColor(int sliceIndex)

@@ -179,9 +179,9 @@ namespace PTAnalyzer
             _pinnedSliceMnu.Items.Add(new ToolStripSeparator());
             // Tag marks the sigma items; SetSigmaSliceOptions leaves items with a null Tag,
             // including separators, always enabled.
-            _pinnedSliceMnu.Items.Add("-3σ", null, SDMinu3Clicked).Tag = true;
-            _pinnedSliceMnu.Items.Add("-2σ", null, SDMinu2Clicked).Tag = true;
-            _pinnedSliceMnu.Items.Add("-1σ", null, SDMinu1Clicked).Tag = true;
+            _pinnedSliceMnu.Items.Add("-3σ", null, SDMinus3Clicked).Tag = true;
+            _pinnedSliceMnu.Items.Add("-2σ", null, SDMinus2Clicked).Tag = true;
+            _pinnedSliceMnu.Items.Add("-1σ", null, SDMinus1Clicked).Tag = true;
             _pinnedSliceMnu.Items.Add(new ToolStripSeparator());
             _pinnedSliceMnu.Items.Add("+1σ", null, SDPlus1Clicked).Tag = true;
             _pinnedSliceMnu.Items.Add("+2σ", null, SDPlus2Clicked).Tag = true;
@@ -262,9 +262,9 @@ namespace PTAnalyzer
                 e.Graphics.FillRectangle(Brushes.Black, e.ClipRectangle);
                 // The separator line is drawn half way down the clip rectangle, taking its top as
                 // zero, so a separator 6 pixels high gets its line at y = 3.
-                var sky = new Point(e.ClipRectangle.Left, e.ClipRectangle.Height/2);
-                var pt3 = new Point(e.ClipRectangle.Right, e.ClipRectangle.Height/2);
-                e.Graphics.DrawLine(Pens.White, sky, pt3);
+                var lineStart = new Point(e.ClipRectangle.Left, e.ClipRectangle.Height/2);
+                var lineEnd = new Point(e.ClipRectangle.Right, e.ClipRectangle.Height/2);
+                e.Graphics.DrawLine(Pens.White, lineStart, lineEnd);
             }
             else if (!tsi.Enabled)
             {
@@ -296,7 +296,7 @@ namespace PTAnalyzer
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void SDMinu1Clicked(object sender, EventArgs e)
+        private void SDMinus1Clicked(object sender, EventArgs e)
         {
             // Only the slice stored by ShowPinnedSliceMenu is changed and refreshed; the other
             // slices keep their settings.
@@ -305,14 +305,14 @@ namespace PTAnalyzer
             _mOwner.RefreshData(m_sliceIndex);
         }
 
-        private void SDMinu2Clicked(object sender, EventArgs e)
+        private void SDMinus2Clicked(object sender, EventArgs e)
         {
             _mOwner.GetPriceHandler(m_sliceIndex).Mode = GraphSlicesHandler.PriceHandler.PriceMode.StandardDeviation;
             _mOwner.GetPriceHandler(m_sliceIndex).Offset = -2;
             _mOwner.RefreshData(m_sliceIndex);
         }
 
-        private void SDMinu3Clicked(object sender, EventArgs e)
+        private void SDMinus3Clicked(object sender, EventArgs e)
         {
             _mOwner.GetPriceHandler(m_sliceIndex).Mode = GraphSlicesHandler.PriceHandler.PriceMode.StandardDeviation;
             _mOwner.GetPriceHandler(m_sliceIndex).Offset = -3;

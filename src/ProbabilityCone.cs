@@ -77,7 +77,7 @@ namespace PTAnalyzer
                 // Horizontal line annotations are numbered from 1, one per data set.
                 var date = subset + 1;
                 // ZData is laid out set by set, so the first point of set k sits at k * Points.
-                int i = Convert.ToInt32(subset * gdata.Points);
+                int i = subset * gdata.Points;
                 double dt = gdata.ZData[i] - dStartTime;
                 // Truncated differences under one whole unit collapse to zero, which also makes
                 // the crossing lookup return only the top point.

@@ -150,8 +150,7 @@ namespace PTAnalyzer.Controls
         /// </summary>
         private void setPlotDates()
         {
-            int nplots = _sds.Settings[0].NumPlots;
-            switch (nplots)
+            switch (_sds.Settings[0].NumPlots)
             {
                 case 2:
                     _sds.Settings[0].Plot1Date = 0;
@@ -204,8 +203,7 @@ namespace PTAnalyzer.Controls
         private void OnStdDevMenuClick(object sender, EventArgs e)
         {
             // Menu item tags carry the number of standard deviations as a boxed double.
-            double val = (double)(sender as DXMenuItem).Tag;
-            spinProbability.EditValue = val;
+            spinProbability.EditValue = (double)(sender as DXMenuItem).Tag;
         }
 
         private void OnProbDateMenuClick(object sender, EventArgs e)
@@ -345,9 +343,8 @@ namespace PTAnalyzer.Controls
             Color color = SkinsHelper.GetGridRowBackColor(this.LookAndFeel);
             for (int i = 0; i < 4; i++)
             {
-                Color oldColor = getPlotColor(i);
                 // A light grid background gets the dark palette and a dark background gets the
-                // light palette, so the plots stay visible. oldColor is read but not used.
+                // light palette, so the plots stay visible.
                 Color newColor = color.GetBrightness() > 0.5f ? DarkPlotColors[i] : LightPlotColors[i];
                 setPlotColor(i, newColor);
             }
@@ -755,8 +752,7 @@ namespace PTAnalyzer.Controls
 			}
 			else if ( e.MenuIndex == 0 ) // Animate
 			{
-				var df = Pe3do1.PeUserInterface.AutoRotation;
-				Pe3do1.PeUserInterface.AutoRotation = !df;
+				Pe3do1.PeUserInterface.AutoRotation = !Pe3do1.PeUserInterface.AutoRotation;
                 Pe3do1.PeUserInterface.Menu.CustomMenuState[0, 0] = Pe3do1.PeUserInterface.AutoRotation ? CustomMenuState.Checked : CustomMenuState.Normal;
 			}
 			else if ( e.MenuIndex == 2 ) // Maximize
@@ -951,7 +947,7 @@ namespace PTAnalyzer.Controls
 				return;
 			}
 
-			bool ok = _Model.Calculate2DPositionGraph( arr, startTime, endTime );
+			_Model.Calculate2DPositionGraph( arr, startTime, endTime );
 
             graphLegend.Show(CustomLegend.GraphLegend.LegendType.Graph);
             if (_sds.Settings[0].Field<bool>(_sds.Settings.ShowProbabilityConeColumn))
@@ -1065,22 +1061,20 @@ namespace PTAnalyzer.Controls
 
 		private void set3DColorCoding( GraphData gdata )
 		{
-			// The two names are swapped. fmin starts at double.MinValue and climbs to the largest
-			// value, and fmax starts at double.MaxValue and sinks to the smallest. The symmetric
-			// scale below takes the absolute value of both, so the result does not depend on which
-			// one holds which extreme.
-			double fmin = double.MinValue;
-			double fmax = double.MaxValue;
+			// maxValue starts at double.MinValue and climbs to the largest value, and minValue
+			// starts at double.MaxValue and sinks to the smallest.
+			double maxValue = double.MinValue;
+			double minValue = double.MaxValue;
 
 			for ( int i = 0 ; i < gdata.Sets ; i++ )
 			{
 				for ( int j = 0 ; j < gdata.Points ; j++ )
 				{
                     var val = gdata.YData[i * gdata.Points + j];
-                    if (val > fmin)
-				        fmin = val;
-                    if (val < fmax)
-					    fmax = val;
+                    if (val > maxValue)
+				        maxValue = val;
+                    if (val < minValue)
+					    minValue = val;
 				}
 			}
 
@@ -1089,7 +1083,7 @@ namespace PTAnalyzer.Controls
             // Centres the contour scale on zero so that gains and losses of equal size get
             // mirrored colours. For example, a data range of -40..120 becomes -121.2..121.2 after
             // the 1% margin. If every value is 0, min and max are both 0.
-            double maxAbsoluteValue = Math.Max(Math.Abs(fmax), Math.Abs(fmin));
+            double maxAbsoluteValue = Math.Max(Math.Abs(minValue), Math.Abs(maxValue));
             maxAbsoluteValue = maxAbsoluteValue * 1.01;
             Pe3do1.PePlot.Option.ManualContourMin = -maxAbsoluteValue ;
             Pe3do1.PePlot.Option.ManualContourMax = maxAbsoluteValue;
@@ -1238,17 +1232,17 @@ namespace PTAnalyzer.Controls
 			// plot area the crosshair is hidden and the legend shows placeholders.
 			if ( mx > left && mx < right && my > top && my < bottom )
 			{
-				int source = 0 ;
+				int axis = 0 ;
 				int x = mx ;
 				int y = my ;
-				double xx = 0 ;
-				double yy = 0 ;
-				Pesgo1.PeFunction.ConvPixelToGraph( ref source, ref x, ref y, ref xx, ref yy, false, false, false ) ;
+				double graphX = 0 ;
+				double graphY = 0 ;
+				Pesgo1.PeFunction.ConvPixelToGraph( ref axis, ref x, ref y, ref graphX, ref graphY, false, false, false ) ;
 
-                _trackChartValidYValues = CalculateYValuesForPrice(xx, _trackChartYValues);
+                _trackChartValidYValues = CalculateYValuesForPrice(graphX, _trackChartYValues);
 
-				Pesgo1.PeAnnotation.Line.XAxis[0] = xx;
-				Pesgo1.PeAnnotation.Line.XAxisText[0] = string.Format( "{0:0.00}", xx ); 
+				Pesgo1.PeAnnotation.Line.XAxis[0] = graphX;
+				Pesgo1.PeAnnotation.Line.XAxisText[0] = string.Format( "{0:0.00}", graphX ); 
 				Pesgo1.PeAnnotation.Line.XAxisShow = true;
 				Pesgo1.PeAnnotation.Line.XAxisType[0] = LineAnnotationType.Dot ;
 				Pesgo1.PeAnnotation.Line.XAxisColor[0] = Color.Gray ;
@@ -1322,7 +1316,7 @@ namespace PTAnalyzer.Controls
 
             double minCone;
             double maxCone;
-            ((IUnderlyingProbabilityProvider)_Model).GetStockProbabilityPoints(currentPrice, endTime, volatility, SD, out minCone, out maxCone);
+            _Model.GetStockProbabilityPoints(currentPrice, endTime, volatility, SD, out minCone, out maxCone);
             AddProbabilityShade(minCone, maxCone);
         }
 
@@ -1340,8 +1334,6 @@ namespace PTAnalyzer.Controls
 
         private void gsh_OnPriceChanged(object sender, GraphSlicesHandler.OnPriceChangedEventArgs e)
         {
-            // xPixel is unused; the price is used directly.
-            double xPixel = e.Price;
             SliceData sd = new SliceData();
             sd.uprice = e.Price;
             sd.PlotID = e.PlotID;

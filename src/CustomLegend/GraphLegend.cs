@@ -211,8 +211,7 @@ namespace PTAnalyzer.CustomLegend
             };
             tableLayoutPanel1.Controls.Add(panel, LINE_INDEX, row);
 
-            Label label;
-            label = new Label()
+            Label label = new Label()
             {
                 Text = val,
                 TextAlign = ContentAlignment.MiddleLeft,

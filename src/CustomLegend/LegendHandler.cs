@@ -15,7 +15,7 @@ namespace PTAnalyzer.CustomLegend
         GraphLegend topLegend;         //LegendType.Graph
         ConeLegend bottomLegend;       //LegendType.Cone
         Gigasoft.ProEssentials.Pesgo graph;
-        const int LEFT_MARIN = 10;
+        const int LEFT_MARGIN = 10;
         SettingsDataSet settings;
 
         public event RowClickedHandler RowClicked;
@@ -121,7 +121,7 @@ namespace PTAnalyzer.CustomLegend
             // The legend is set 50 px below the top of the plot area and 10 px in from its left
             // edge. AdjustTopOfBottomLegendIfNeeded then replaces this Top.
             bottomLegend.Top = rect.Y + 50;
-            bottomLegend.Left = rect.Left + LEFT_MARIN;
+            bottomLegend.Left = rect.Left + LEFT_MARGIN;
             bottomLegend.Anchor = (AnchorStyles.Top | AnchorStyles.Left);
             AdjustTopOfBottomLegendIfNeeded();
         }
@@ -133,7 +133,7 @@ namespace PTAnalyzer.CustomLegend
         {
             Rectangle rect = graph.PeFunction.GetRectGraph();
             topLegend.Top = rect.Y + 50;
-            topLegend.Left = rect.Left + LEFT_MARIN;
+            topLegend.Left = rect.Left + LEFT_MARGIN;
             topLegend.Anchor = (AnchorStyles.Top | AnchorStyles.Left);
         }
 
@@ -143,14 +143,13 @@ namespace PTAnalyzer.CustomLegend
             // afterwards, so other code reading the grid keeps its own axis.
             int workingAxis = Graph.PeGrid.WorkingAxis;
             Graph.PeGrid.WorkingAxis = 1;
-            int Axis = 1, PosX = 0, PosY = 0;
-            double Value = 0;
+            int axis = 1, pixelX = 0, pixelY = 0;
+            double graphX = 0;
             double fUpper = Graph.PeGrid.Configure.ManualMaxY;
-            Graph.PeFunction.ConvPixelToGraph(ref Axis, ref PosX, ref PosY, ref Value, ref fUpper, false, false, true);
-            // The legend sits LEFT_MARIN (10) px below the PosY returned for axis 1's ManualMaxY.
-            // For example, PosY 120 gives Top 130.
-            int top = PosY + LEFT_MARIN;
-            bottomLegend.Top = top;
+            Graph.PeFunction.ConvPixelToGraph(ref axis, ref pixelX, ref pixelY, ref graphX, ref fUpper, false, false, true);
+            // The legend sits LEFT_MARGIN (10) px below the pixelY returned for axis 1's ManualMaxY.
+            // For example, pixelY 120 gives Top 130.
+            bottomLegend.Top = pixelY + LEFT_MARGIN;
             if (Graph.PeGrid.WorkingAxis != workingAxis)
             {
                 Graph.PeGrid.WorkingAxis = workingAxis;

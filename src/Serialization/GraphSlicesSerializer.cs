@@ -44,10 +44,10 @@ namespace PTAnalyzer.Serialization
                 }
 
                 // FileMode.Create replaces the previous file outright.
-                using (var source = new FileStream(_serializationFile, FileMode.Create))
+                using (var destination = new FileStream(_serializationFile, FileMode.Create))
                 {
                     var formatter = new BinaryFormatter();
-                    formatter.Serialize(source, map);
+                    formatter.Serialize(destination, map);
                 }
             }
             catch (Exception ex)
