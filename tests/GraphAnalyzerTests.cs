@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Serialization;
+using AnalyzerInterface.Utils;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Docking;
 using MarketDataEngine;
@@ -185,7 +186,7 @@ namespace PTAnalyzer.Tests
             {
                 // SLink.xml beside the settings links the window to the red group.
                 using (FileStream file = File.Create(Path.Combine(data.Folder, "OSPro", "SLink.xml")))
-                    new XmlSerializer(typeof(SymbolSettings)).Serialize(file, new SymbolSettings { GroupName = "Red", GroupType = 1 });
+                    new XmlSerializer(typeof(SymbolSettings)).Serialize(file, new SymbolSettings { GroupName = "Red", GroupType = (int)LinkGroupType.GlobalSymbolLink });
                 analyzer.SetGroups("Red-255,0,0-1;Blue-0,0,255-1");
                 var lookup = Ui.Field<SymbolLookup.SymbolLookupControl>(view, "symbolLookupControl1");
 

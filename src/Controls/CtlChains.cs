@@ -73,7 +73,7 @@ namespace PTAnalyzer.Controls
 			spreadsMartixControl1.DataCalculator = _Model.CreateChainsControlCalculator(Path.Combine(_ptaFolder, "Indicators", "chan.dat"));
             spreadsMartixControl1.Initialize( _Model.InstrumentsSet, 
 			                                  _Model.Engine as IVolatilityAverageProvider, 
-											  _Model as IUnderlyingProbabilityProvider, 
+											  _Model, 
 											  _Model.OrderManager.PositionInfoProvider);
 
 			InitPopupChainsFilterControl();
@@ -248,25 +248,25 @@ namespace PTAnalyzer.Controls
 		// Returns the string version of the strikes values.
 		string GetStrikesString()
 		{
-			var so = _sds.Settings[0].ProximityOnStrikesAbove;
-			var so2 = _sds.Settings[0].ProximityOnStrikesBelow;
-			if(so == 500 && so2 == 500)
+			var above = _sds.Settings[0].ProximityOnStrikesAbove;
+			var below = _sds.Settings[0].ProximityOnStrikesBelow;
+			if(above == 500 && below == 500)
 			{
 				return ((NumStrikes)500).GetDescription();
 			}
-			if(so2 == 500)
+			if(below == 500)
 			{
-				return $"{((NumStrikes)500).GetDescription()}-{so}";
+				return $"{((NumStrikes)500).GetDescription()}-{above}";
 			}
-			if(so == 500)
+			if(above == 500)
 			{
-				return $"{so2}-{((NumStrikes)500).GetDescription()}";
+				return $"{below}-{((NumStrikes)500).GetDescription()}";
 			}
-			if(so == so2)
+			if(above == below)
 			{
-				return (so + so2).ToString();
+				return (above + below).ToString();
 			}
-			return $"{so2}-{so}";
+			return $"{below}-{above}";
 		}
 
 		// Handle the Strikes menu.

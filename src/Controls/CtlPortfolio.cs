@@ -75,10 +75,8 @@ namespace PTAnalyzer.Controls
 
         public void SetPositionsControlFilter()
         {
-            string s = _Model.SelectedSymbol;
-
             // Limits the position list to the model's selected underlying.
-            realPositionsListControl1.SetUnderlier(s);
+            realPositionsListControl1.SetUnderlier(_Model.SelectedSymbol);
         }
 
         public void SaveLayout()
@@ -139,8 +137,7 @@ namespace PTAnalyzer.Controls
             // read while it is still null.
             if (bColIsNull || (col == tab.UseMidAsPriceColumn))
             {
-                bool bVal = srow.UseMidAsPrice;
-                realPositionsListControl1.SetUseMidPrice(bVal);
+                realPositionsListControl1.SetUseMidPrice(srow.UseMidAsPrice);
             }
             if (bColIsNull || (col == tab.SingleSymbolRealPositionsColumn))
             {
@@ -205,7 +202,7 @@ namespace PTAnalyzer.Controls
             // to layoutControl1, which fills this control from 0,0, so it also works as a point in
             // this control.
             Point p = new Point(btnRealPosActions.Location.X, btnRealPosActions.Location.Y + btnRealPosActions.Height);
-            this.realPositionsListControl1.ShowActionMenu(p, this as Control);
+            this.realPositionsListControl1.ShowActionMenu(p, this);
         }
 
         #endregion

@@ -91,10 +91,9 @@ namespace PTAnalyzer.Utils
         /// </summary>
         public static double PriceChangeToNumStdDevs(double TargetPrice, double Last, double periodVol)
         {
-            double dStdDev;
             // Log return, so a target equal to Last gives 0; a zero or negative target or last is
             // outside the log's domain.
-            dStdDev = Math.Log(TargetPrice / Last);
+            double dStdDev = Math.Log(TargetPrice / Last);
             dStdDev /= periodVol;
             return (dStdDev);
         }

@@ -49,17 +49,17 @@ namespace PTAnalyzer.Utils
         {
             switch (offset)
             {
-                case -5:
+                case (int)IncrementOptions.Minus5:
                     return 1;
-                case 5:
+                case (int)IncrementOptions.Plus5:
                     return 2;
-                case -10:
+                case (int)IncrementOptions.Minus10:
                     return 3;
-                case 10:
+                case (int)IncrementOptions.Plus10:
                     return 4;
-                case -15:
+                case (int)IncrementOptions.Minus15:
                     return 5;
-                case 15:
+                case (int)IncrementOptions.Plus15:
                     return 6;
                 default:
                     return 0;

@@ -35,7 +35,7 @@ namespace PTAnalyzer.Utils
         /// Filled only by SetGroups. When any group parses, the last entry is always the NotLinked
         /// group, so _currentGroupIndex indexes this list.
         /// </summary>
-        private readonly List<SymbolLingingGroup> _groups = new List<SymbolLingingGroup>();
+        private readonly List<SymbolLinkingGroup> _groups = new List<SymbolLinkingGroup>();
         private readonly SymbolLinkButton _btnSymbolLink = new SymbolLinkButton();
 
         private const string LinkFileName = "SLink.xml";
@@ -66,7 +66,7 @@ namespace PTAnalyzer.Utils
                     _sCurrentSymbol = sSymbol;
                     // Called from outside the UI thread's flow, so the form update is marshalled
                     // with BeginInvoke.
-                    _form.BeginInvoke(new MyDelegate(_form.OnSymbolContextChange), sSymbol);
+                    _form.BeginInvoke(new SymbolContextChangeHandler(_form.OnSymbolContextChange), sSymbol);
                 }
             }
 
@@ -87,14 +87,14 @@ namespace PTAnalyzer.Utils
                 {
                     string[] rgb = subPairs[1].Split(',');
                     Color color = Color.FromArgb(Convert.ToInt32(rgb[0]), Convert.ToInt32(rgb[1]), Convert.ToInt32(rgb[2]));
-                    _groups.Add(new SymbolLingingGroup(){GroupName = subPairs[0], GroupColor = color, GroupType = Convert.ToInt32(subPairs[2])});
+                    _groups.Add(new SymbolLinkingGroup(){GroupName = subPairs[0], GroupColor = color, GroupType = Convert.ToInt32(subPairs[2])});
                 }
             }
             // The NotLinked entry and the button are added only when at least one group parsed.
             // With an empty list the window never shows a link button.
             if (_groups.Count > 0)
             {
-                _groups.Add(new SymbolLingingGroup(){GroupName = Resources.NotLinked, GroupColor = Color.DarkGray, GroupType = (int)LinkGroupType.NotLinked } );
+                _groups.Add(new SymbolLinkingGroup(){GroupName = Resources.NotLinked, GroupColor = Color.DarkGray, GroupType = (int)LinkGroupType.NotLinked } );
                 ConfigureSymbolLinking();
             }
         }
@@ -116,9 +116,9 @@ namespace PTAnalyzer.Utils
         {
             _btnSymbolLink.Text = LinkCaption;
             _btnSymbolLink.Image = null;
-            var groupInfo = e.ClickedItem.Tag as SymbolLingingGroup;
+            var groupInfo = e.ClickedItem.Tag as SymbolLinkingGroup;
             // This is an index into _groups, not into the menu. The menu order changes when
-            // SwapItems moves items.
+            // MoveItemToTop moves items.
             _currentGroupIndex = _groups.IndexOf(groupInfo);
             // The choice is saved before the branch. Choosing NotLinked therefore persists the
             // NotLinked group too.
@@ -136,7 +136,7 @@ namespace PTAnalyzer.Utils
                 _isLinked = true;
                 // Moves the chosen group to the top of the menu, so menu position 0 is the most
                 // recently used linked group.
-                SwapItems(e.ClickedItem);
+                MoveItemToTop(e.ClickedItem);
             }
             else
             {
@@ -177,11 +177,11 @@ namespace PTAnalyzer.Utils
             barForm.Items.Add(_btnSymbolLink);
         }
 
-        private void SwapItems(ToolStripItem item)
+        private void MoveItemToTop(ToolStripItem item)
         {
             if (item != null)
             {
-                var groupInfo = item.Tag as SymbolLingingGroup;
+                var groupInfo = item.Tag as SymbolLinkingGroup;
                 if (groupInfo != null && groupInfo.GroupType != (int) LinkGroupType.NotLinked)
                 {
                     // An item is removed and then inserted, so the menu keeps its count and only
@@ -221,7 +221,7 @@ namespace PTAnalyzer.Utils
                             break;
                         }
                         var item = _btnSymbolLink.ContextMenuStrip.Items.Cast<ToolStripItem>().FirstOrDefault(i => i.Tag == group);
-                        SwapItems(item);
+                        MoveItemToTop(item);
                         break;
                     }
                     index++;
@@ -255,9 +255,9 @@ namespace PTAnalyzer.Utils
                     }
                     else //the NON LINK group is saved, than start with the first group
                     {
-                        // After a swap, menu item 0 is the last linked group picked from the menu,
+                        // After a move to the top, menu item 0 is the last linked group picked from the menu,
                         // so turning back on resumes it.
-                        var groupInfo = _btnSymbolLink.ContextMenuStrip.Items[0].Tag as SymbolLingingGroup;
+                        var groupInfo = _btnSymbolLink.ContextMenuStrip.Items[0].Tag as SymbolLinkingGroup;
                         if (groupInfo != null)
                         {
                             _btnSymbolLink.BackColor = groupInfo.GroupColor;
@@ -382,7 +382,7 @@ namespace PTAnalyzer.Utils
             }
         }
 
-        public delegate void MyDelegate(string sSymbol);
+        public delegate void SymbolContextChangeHandler(string sSymbol);
 
     }
 

@@ -5,7 +5,7 @@ namespace PTAnalyzer.Utils
     /// <summary>
     /// Name, colour and type for a group of symbols.
     /// </summary>
-    class SymbolLingingGroup
+    class SymbolLinkingGroup
     {
         public string GroupName { get; set; }
         public Color GroupColor { get; set; }
