@@ -551,9 +551,8 @@ namespace DevExpress.XtraBars.Ribbon
             _body.Controls.Cast<Control>().ToList().ForEach(c => c.Dispose());
             foreach (RibbonPage page in Pages.Where(p => p.Visible))
             {
-                RibbonPage p = page;
                 ToolStripButton tab = new ToolStripButton(page.Text) { Tag = page, DoubleClickEnabled = true };
-                tab.Click += (s, e) => OnTabClick(p);
+                tab.Click += (s, e) => OnTabClick(page);
                 tab.DoubleClick += (s, e) => Minimized = !Minimized;
                 _tabs.Items.Add(tab);
                 FlowLayoutPanel content = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = false, Tag = page, Visible = false };
@@ -755,8 +754,7 @@ namespace DevExpress.XtraBars.Ribbon
                 }
                 foreach (GalleryItem item in group.Items)
                 {
-                    GalleryItem clicked = item;
-                    dropDown.Items.Add(new ToolStripMenuItem(popup.ShowItemText ? item.Caption : "", item.Image, (s, e) => popup.OnItemClick(clicked)) { Checked = item.Checked, ToolTipText = item.Hint });
+                    dropDown.Items.Add(new ToolStripMenuItem(popup.ShowItemText ? item.Caption : "", item.Image, (s, e) => popup.OnItemClick(item)) { Checked = item.Checked, ToolTipText = item.Hint });
                 }
             }
         }

@@ -175,8 +175,7 @@ namespace DevExpress.XtraBars.Docking
             {
                 foreach (DockPanel child in ShownChildren)
                 {
-                    DockPanel tab = child;
-                    _bar.Items.Add(new ToolStripButton(child.Text, null, (s, e) => ActiveChild = tab) { Checked = child == active });
+                    _bar.Items.Add(new ToolStripButton(child.Text, null, (s, e) => ActiveChild = child) { Checked = child == active });
                 }
             }
             else if (ParentPanel == null && !(_dock == DockingStyle.Float && _visibility == DockVisibility.Visible))

@@ -46,12 +46,12 @@ namespace DevExpress.Skins
     {
         private readonly Dictionary<string, SkinElement> _elements = new Dictionary<string, SkinElement>();
 
-        internal Skin(int[] c)
+        internal Skin(int[] colors)
         {
             string[] names = { "Control", "ControlText", "Window", "WindowText", "Highlight" };
             for (int i = 0; i < names.Length; i++)
             {
-                Colors[names[i]] = Color.FromArgb(255, Color.FromArgb(c[i]));
+                Colors[names[i]] = Color.FromArgb(255, Color.FromArgb(colors[i]));
             }
             Colors["HighlightText"] = Colors["Highlight"].GetBrightness() > 0.6f ? Color.Black : Color.White;
         }

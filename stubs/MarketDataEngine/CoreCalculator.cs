@@ -80,7 +80,7 @@ namespace MarketDataEngine
 
         #region Prices
 
-        private static double? Q(Synchronized<double> f)
+        private static double? ValueOrNull(Synchronized<double> f)
         {
             return f.Empty || double.IsNaN(f.Value) ? (double?)null : f.Value;
         }
@@ -88,7 +88,7 @@ namespace MarketDataEngine
         /// <summary>Mid of bid and ask (a missing or zero bid counts as 0 when there is an ask); null without an ask.</summary>
         public static double? Mid(IInstrument inst)
         {
-            double? bid = Q(inst.Bid), ask = Q(inst.Ask);
+            double? bid = ValueOrNull(inst.Bid), ask = ValueOrNull(inst.Ask);
             if (ask == null || ask.Value <= 0)
                 return bid;
             return ((bid ?? 0) + ask.Value) / 2;
@@ -99,9 +99,9 @@ namespace MarketDataEngine
         {
             if (inst == null)
                 return double.NaN;
-            double? last = Q(inst.Last), mid = Mid(inst);
+            double? last = ValueOrNull(inst.Last), mid = Mid(inst);
             double? p = UseMidPrice ? mid ?? last : last ?? mid;
-            p = p ?? Q(inst.Close);
+            p = p ?? ValueOrNull(inst.Close);
             return p ?? double.NaN;
         }
 
@@ -109,8 +109,8 @@ namespace MarketDataEngine
         /// (the ask to buy, the bid to sell); the last when the quote is missing.</summary>
         public double MarketPrice(IInstrument inst, int sign, bool mid)
         {
-            double? p = mid ? Mid(inst) : sign >= 0 ? Q(inst.Ask) : Q(inst.Bid);
-            return p ?? Q(inst.Last) ?? Q(inst.Close) ?? double.NaN;
+            double? p = mid ? Mid(inst) : sign >= 0 ? ValueOrNull(inst.Ask) : ValueOrNull(inst.Bid);
+            return p ?? ValueOrNull(inst.Last) ?? ValueOrNull(inst.Close) ?? double.NaN;
         }
 
         /// <summary>What the spread cost (in money): a real position's trade cost, a user-priced spread's price, else the
@@ -161,7 +161,7 @@ namespace MarketDataEngine
             if (!InstrumentHelper.IsOption(option))
                 return double.NaN;
             double s = UnderlyingPrice(option.Underlying);
-            double? price = Mid(option) ?? Q(option.Last);
+            double? price = Mid(option) ?? ValueOrNull(option.Last);
             DateTime now = Clock();
             double t = YearsBetween(now, ExpirationOf(option));
             if (price == null || double.IsNaN(s) || t <= 0)

@@ -171,7 +171,7 @@ namespace MarketDataEngine
             row.Close = Num(get("Close"));
             row.Volume = (long)(Num(get("Volume")) ?? 0);
             row.OpenInterest = (long)(Num(get("OpenInterest")) ?? 0);
-            row.ContractSize = (int)(Num(get("ContractSize")) ?? (row.IsOption ? 100 : 1));
+            row.ContractSize = (int)(Num(get("ContractSize")) ?? (row.IsOption ? InstrumentHelper.StandardContractSize : 1));
             row.MinMove = Num(get("MinMove")) ?? 1;
             row.BaseCode = (short)(Num(get("BaseCode")) ?? 102);
             row.MinutesDelayed = (int)(Num(get("MinutesDelayed")) ?? 0);

@@ -56,7 +56,7 @@ namespace MarketDataEngine
                 S("Long Call", (l, u) => Legs(l(0, OptionType.Call, 1))),
                 S("Bull Call Spread", (l, u) => Legs(l(0, OptionType.Call, 1), l(1, OptionType.Call, -1))),
                 S("Bull Put Spread", (l, u) => Legs(l(0, OptionType.Put, -1), l(-1, OptionType.Put, 1))),
-                S("Covered Call", (l, u) => Legs(new Spread.Leg(u, 100), l(1, OptionType.Call, -1))),
+                S("Covered Call", (l, u) => Legs(new Spread.Leg(u, InstrumentHelper.StandardContractSize), l(1, OptionType.Call, -1))),
             } },
             { MarketOutlook.Bearish, new List<KeyValuePair<string, Build>>
             {

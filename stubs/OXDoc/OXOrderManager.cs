@@ -457,7 +457,7 @@ namespace OXDoc
             Enum.TryParse(type, true, out parsed);
             row.RP_Type = parsed.ToString();
             row.RP_Underlying = string.IsNullOrEmpty(underlying) ? symbol : underlying;
-            row.RP_CNTRSIZE = size > 0 ? size : (InstrumentHelper.IsOption(parsed) ? 100 : 1);
+            row.RP_CNTRSIZE = size > 0 ? size : (InstrumentHelper.IsOption(parsed) ? InstrumentHelper.StandardContractSize : 1);
         }
 
         /// <summary>The symbol's line in MarketData.csv, or null.</summary>

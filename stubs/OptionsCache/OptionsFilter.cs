@@ -36,12 +36,12 @@ namespace OptionsCache
         {
             if (!InstrumentHelper.IsOption(instrument))
                 return true;
-            ShowOptionCategory of = CategoryOf(instrument);
+            ShowOptionCategory categories = CategoryOf(instrument);
             const ShowOptionCategory sizes = ShowOptionCategory.Big | ShowOptionCategory.Mini | ShowOptionCategory.NonStandard;
             const ShowOptionCategory expiries = ShowOptionCategory.Weekly | ShowOptionCategory.Quarterly;
-            if ((Category & sizes) != 0 && (of & sizes & Category) == 0)
+            if ((Category & sizes) != 0 && (categories & sizes & Category) == 0)
                 return false;
-            if ((Category & expiries) != 0 && (of & expiries) != 0 && (of & expiries & Category) == 0)
+            if ((Category & expiries) != 0 && (categories & expiries) != 0 && (categories & expiries & Category) == 0)
                 return false;
             return true;
         }

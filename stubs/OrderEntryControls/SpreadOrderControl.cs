@@ -336,10 +336,10 @@ namespace OrderEntryControls
                 {
                     _quantity.Increment = Math.Max(1, Settings.QuantityIncrement);
                     _quantity.Value = Math.Max(_quantity.Minimum, Math.Min(_quantity.Maximum, oi.Quantity));
-                    Select(_orderType, Settings.OrderTypes.Cast<object>(), o => ((OrderTypeTag)o).Tag, oi.OrderType);
-                    Select(_account, Settings.Accounts.Cast<object>(), o => ((AccountData)o).Account, oi.Account);
-                    Select(_duration, Settings.Durations.Cast<object>(), o => ((DurationTag)o).Tag, oi.Duration);
-                    Select(_route, Settings.Routes.Cast<object>(), o => (string)o, oi.Route);
+                    Select(_orderType, Settings.OrderTypes, o => ((OrderTypeTag)o).Tag, oi.OrderType);
+                    Select(_account, Settings.Accounts, o => ((AccountData)o).Account, oi.Account);
+                    Select(_duration, Settings.Durations, o => ((DurationTag)o).Tag, oi.Duration);
+                    Select(_route, Settings.Routes, o => (string)o, oi.Route);
                     ShowPrice(_limit, oi.LimitPrice, oi);
                     ShowPrice(_stop, oi.StopPrice, oi);
                     _limit.Enabled = oi.OrderType == "LMT" || oi.OrderType == "STL";

@@ -191,8 +191,7 @@ namespace PTAControls.Controls.SettingsControl
             {
                 foreach (DataColumn col in DataSet.Settings.Columns)
                 {
-                    object v = valueOf(col);
-                    Row[col] = v ?? DBNull.Value;
+                    Row[col] = valueOf(col) ?? DBNull.Value;
                 }
             }
             finally

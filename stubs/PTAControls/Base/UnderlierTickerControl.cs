@@ -426,9 +426,8 @@ namespace PTAControls.Controls.UnderlierControl
                     (s, e) => SendOrder?.Invoke(this, new SpreadClickEventArgs(sell, Keys.None, true))));
             }
             bool first = true;
-            foreach (RealPositionSpread position in PositionsProvider.GetPositionSpreads(symbol, _instruments == null ? null : _instruments.Instruments))
+            foreach (RealPositionSpread p in PositionsProvider.GetPositionSpreads(symbol, _instruments == null ? null : _instruments.Instruments))
             {
-                RealPositionSpread p = position;
                 // The close item reads as the closing order: the position's legs inverted.
                 var closing = new Spread(p);
                 SpreadHelper.Invert(closing);

@@ -142,7 +142,7 @@ namespace PTAControls
 
         public IEnumerable<ISpreadMenuLink> GetSupportedSpreads()
         {
-            return Defs.Select(d => (ISpreadMenuLink)new SpreadMenuLink(d.Name, d.Name, d.Name, d.Group)).ToList();
+            return Defs.Select(d => new SpreadMenuLink(d.Name, d.Name, d.Name, d.Group)).ToList();
         }
 
         public string GetLastError()

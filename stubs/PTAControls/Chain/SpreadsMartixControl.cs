@@ -207,7 +207,7 @@ namespace PTAControls
 
         private IEnumerable<HandlerBase> Handlers
         {
-            get { return _calculator == null || _calculator.Handlers == null ? Enumerable.Empty<HandlerBase>() : _calculator.Handlers.Cast<HandlerBase>(); }
+            get { return _calculator == null || _calculator.Handlers == null ? Enumerable.Empty<HandlerBase>() : _calculator.Handlers; }
         }
 
         private static DateTime ExpirationOf(ISpread s)
@@ -384,7 +384,7 @@ namespace PTAControls
                 return;
             }
             var spread = e.Spread;
-            var values = e.Values == null ? new List<NVP>() : e.Values.Cast<NVP>().Where(v => v != null).ToList();
+            var values = e.Values == null ? new List<NVP>() : e.Values.Where(v => v != null).ToList();
             RunOnUi(() => ApplyTick(spread, values));
         }
 
@@ -719,9 +719,8 @@ namespace PTAControls
             if (closes.Count > 0)
             {
                 var close = new ToolStripMenuItem("Close Position");
-                foreach (var pos in closes)
+                foreach (var p in closes)
                 {
-                    var p = pos;
                     close.DropDownItems.Add(p.Account + ": " + p, null, (s, e) =>
                         ClosePosition?.Invoke(this, new RealPositionEventArgs(p, Control.ModifierKeys)));
                 }
@@ -739,9 +738,8 @@ namespace PTAControls
             if (rolls.Count > 0)
             {
                 var roll = new ToolStripMenuItem("Roll Position To " + spread);
-                foreach (var pos in rolls)
+                foreach (var p in rolls)
                 {
-                    var p = pos;
                     roll.DropDownItems.Add(p.Account + ": " + p, null, (s, e) =>
                         RollPosition?.Invoke(this, new RollPositionEventArgs(p, MakeRollTarget(p, spread), Control.ModifierKeys)));
                 }

@@ -40,8 +40,7 @@ namespace PTAControls
             var current = SelectedItem as ISpreadMenuLink;
             _links.Clear();
             _links.AddRange(links);
-            var pick = Find(current == null ? _defaultLinkName : current.LinkName) ?? Find(_defaultLinkName) ?? _links.FirstOrDefault();
-            EditValue = pick;
+            EditValue = Find(current == null ? _defaultLinkName : current.LinkName) ?? Find(_defaultLinkName) ?? _links.FirstOrDefault();
         }
 
         /// <summary>Selects the link with this link name (or spread name); raises SelectionChanged when that changes the
@@ -92,8 +91,7 @@ namespace PTAControls
                 {
                     item.Image = Images.Images[link.SpreadName];
                 }
-                var picked = link;
-                item.Click += (s, e) => Select(picked);
+                item.Click += (s, e) => Select(link);
                 if (string.IsNullOrEmpty(link.Group))
                 {
                     menu.Items.Add(item);

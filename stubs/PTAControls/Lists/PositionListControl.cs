@@ -409,7 +409,7 @@ namespace PTAControls.Controls
                 Side side;
                 if (Enum.TryParse(ListsXml.Str(entry.Saved, "Side"), out side))
                     spread.Side = side;
-                spread.Legs.AddRange(legs.Select(l => (ISpreadLeg)new Spread.Leg(l.Inst, l.Value)));
+                spread.Legs.AddRange(legs.Select(l => new Spread.Leg(l.Inst, l.Value)));
                 _suspendEvents = true;
                 AddEntry(spread, ListsXml.Bool(entry.Saved, "Visible", true), ListsXml.Bool(entry.Saved, "Selected", false),
                     ListsXml.Bool(entry.Saved, "Expanded", true), entry);
