@@ -175,18 +175,20 @@ namespace PTAnalyzer
         private void ReplaceSpread()
         {
             RealPositionSpread spread = new RealPositionSpread();
-            // This is a deferred query. The loop and the Sum below each read the table as it is at
-            // that moment.
             var rows = GetRealPosRows();
+            double cost = 0;
             foreach (var rp in rows)
             {
                 var inst = this._instrumentsCache.BySymbol(rp.RP_Symbol);
                 if (inst != null)
+                {
                     spread.Legs.Add(new RealPositionLeg(inst, rp.RP_Quantity));
+                    // Each row with a leg adds price times contract size times quantity. For
+                    // example, 2.50 × 100 × 3 = 750, and a short quantity makes the term negative.
+                    cost += rp.RP_AvgPrice * rp.RP_CNTRSIZE * rp.RP_Quantity;
+                }
             }
-            // Each row with a leg adds price times contract size times quantity. For example,
-            // 2.50 × 100 × 3 = 750, and a short quantity makes the term negative.
-            spread.TradeCost = rows.Where(rpr => this._instrumentsCache.BySymbol(rpr.RP_Symbol) != null).Sum(rpr => rpr.RP_AvgPrice * rpr.RP_CNTRSIZE * rpr.RP_Quantity);
+            spread.TradeCost = cost;
 
             // clean out any spreads that haven't been unsubscribed.
             _calc.RemoveAllSpreads();
